@@ -1,0 +1,35 @@
+using Xilium.CefGlue;
+using System.Windows;
+
+namespace TelroNor.BrowserCommon
+{
+    public class CefJsV8Handler : CefV8Handler
+    {
+        private object ObjectJs;
+
+        public CefJsV8Handler(object obj)
+        {
+            ObjectJs = obj;
+        }
+
+        protected override bool Execute(string name, CefV8Value obj, CefV8Value[] arguments, out CefV8Value returnValue, out string exception)
+        {
+            exception = null;
+
+            switch (name)
+            {
+                case "ActiveX":
+                    string ModuleName = arguments[0].GetStringValue();
+                    string MethodName = arguments[1].GetStringValue();
+
+                    string result = Global.CallMethod(ObjectJs, ModuleName, MethodName);
+
+                    returnValue = CefV8Value.CreateString(result);
+                    return true;
+                default:
+                    returnValue = null;
+                    return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,66 @@
+using System.Runtime.CompilerServices;
+
+namespace TelroNor.ChatRichTextBox
+{
+    /// <summary>
+    /// Pairs one piece of chat content with its font settings and message kind.
+    /// </summary>
+    public class MessageContent
+    {
+        // Fields
+        private TelroNor.ChatRichTextBox.FontClass _fontClass;
+        /// <summary>
+        /// Typed as object, so readers must check or cast by msgType; nothing here ties the two
+        /// together.
+        /// </summary>
+        private object _messageContent;
+        private MessageType _msgType;
+
+        // Properties
+        public TelroNor.ChatRichTextBox.FontClass fontClass
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                return this._fontClass;
+            }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            set
+            {
+                this._fontClass = value;
+            }
+        }
+        public object messageContent
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                return this._messageContent;
+            }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            set
+            {
+                this._messageContent = value;
+            }
+        }
+        public MessageType msgType
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                return this._msgType;
+            }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            set
+            {
+                this._msgType = value;
+            }
+        }
+
+        // Methods
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public MessageContent()
+        {
+        }
+    }
+}

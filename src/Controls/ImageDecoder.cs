@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Runtime.CompilerServices;
+using System.Windows.Media.Animation;
+using System.Windows.Media.Imaging;
+
+namespace TelroNor.Controls
+{
+	public static class ImageDecoder
+	{
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static string GetSource(Image image)
+		{
+			if (image == null)
+			{
+				throw new ArgumentNullException("image");
+			}
+			return (string)image.GetValue(ImageDecoder.SourceProperty);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static void SetSource(Image image, string value)
+		{
+			if (image == null)
+			{
+				throw new ArgumentNullException("image");
+			}
+			image.SetValue(ImageDecoder.SourceProperty, value);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static void ImageQueue_OnComplate(Image i, string u, BitmapImage b)
+		{
+			string source = ImageDecoder.GetSource(i);
+			if (source == u.ToString())
+			{
+				i.Source = b;
+				Storyboard storyboard = new Storyboard();
+				DoubleAnimation animation = new DoubleAnimation(0.0, 1.0, new Duration(TimeSpan.FromMilliseconds(500.0)));
+				storyboard.Children.Add(animation);
+				Storyboard.SetTarget(animation, i);
+				Storyboard.SetTargetProperty(animation, new PropertyPath("PropertyPathPlaceholder", new object[0]));
+				storyboard.Begin();
+				if (i.Parent is Grid)
+				{
+					Grid grid = i.Parent as Grid;
+					foreach (UIElement control in grid.Children)
+					{
+						if (control is WaitingProgress)
+						{
+							WaitingProgress waitingProgress = control as WaitingProgress;
+							if (control != null)
+							{
+								waitingProgress.Stop();
+								break;
+							}
+						}
+					}
+				}
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static void OnSourceWithSourceChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
+		{
+			ImageQueue.Queue((Image)o, (string)e.NewValue);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		static ImageDecoder()
+		{
+			ImageQueue.OnComplate += ImageDecoder.ImageQueue_OnComplate;
+		}
+
+		private static readonly DependencyProperty SourceProperty = DependencyProperty.RegisterAttached("SourcePropertyPlaceholder", typeof(string), typeof(ImageDecoder), new PropertyMetadata(new PropertyChangedCallback(ImageDecoder.OnSourceWithSourceChanged)));
+	}
+}

@@ -1,0 +1,18 @@
+using TelroNor.Net;
+using TelroNor.Pages.ViewModel.Exam;
+using System;
+using System.Windows.Data;
+using TransCommand;
+using TransCommand.Exam;
+
+namespace TelroNor.Public
+{
+    public partial class ExamStatusConvert : IValueConverter
+    {
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            // Exam states are display-only, so bindings using this converter must not write back.
+            throw new NotSupportedException();
+        }
+    }
+}
