@@ -11,7 +11,13 @@ namespace TransCommand
     {
         public int Length;
         public NetCmd MajorCmd;
+        /// <summary>
+        /// 0 on a request and on the reply to its sender; 1 on a copy sent on to the rest of the school.
+        /// </summary>
         public int MinorCmd;
+        /// <summary>
+        /// 0 when the request succeeded.
+        /// </summary>
         public int Result;
     }
 

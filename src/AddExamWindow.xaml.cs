@@ -164,7 +164,7 @@ namespace TelroNor
                 return;
             }
 
-            // Save stays disabled after sending; nothing here turns it back on.
+            // Save stays disabled after sending; the server's reply turns it back on.
             this.btnSave.IsEnabled = false;
             this.btnSave.Content = "正在保存...";
             Examination emActivate = new Examination();
@@ -181,6 +181,28 @@ namespace TelroNor
             byte[] buffer = MyClientSocket.CreateCommand<Examination>(UserCommand.NEW_EXAM, emActivate);
             MyClientSocket.ws.Send(buffer, 0, buffer.Length);
 
+        }
+
+        /// <summary>
+        /// 服务器通知考试已添加: shows the result and lets Save be used again.
+        /// </summary>
+        public void NetCallback(TelroNor.NetCallback callback)
+        {
+            this.txtMsg.Foreground = new SolidColorBrush(Colors.Green);
+            this.txtMsg.Text = "考试已添加！";
+            this.btnSave.Content = "保存";
+            this.btnSave.IsEnabled = true;
+        }
+
+        /// <summary>
+        /// 添加试卷返回: shows the saved exam and lets Save be used again.
+        /// </summary>
+        public void AddExamResultUpdate(Examination exam)
+        {
+            this.txtMsg.Foreground = new SolidColorBrush(Colors.Green);
+            this.txtMsg.Text = "考试“" + exam.ExaminationName + "”保存成功！";
+            this.btnSave.Content = "保存";
+            this.btnSave.IsEnabled = true;
         }
 
         /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using TelroNor.Module;
 using TelroNor.Other;
 using TelroNor.OAuth;
 using System.Windows.Threading;

@@ -7,6 +7,7 @@ using Xilium.CefGlue;
 using Xilium.CefGlue.WPF;
 using TelroNor.Other;
 using TelroNor.BrowserCommon;
+using TelroNor.BrowserCommon.MemoryShare;
 using Newtonsoft.Json;
 
 namespace TelroNor
@@ -27,12 +28,12 @@ namespace TelroNor
             ShowIconOnTitleBar = false;
             // The shared attach info is read, changed and written back as JSON, so any fields not
             // in IDS are dropped from it.
-            MemoryShare.IDS ic = JsonConvert.DeserializeObject<MemoryShare.IDS>(PublicProperty.PS.Md.AttachInfo);
+            IDS ic = JsonConvert.DeserializeObject<IDS>(PublicProperty.PS.Md.AttachInfo);
             ic.ToUserID = OAuthUserInfo.MyUser.UserID;
             PublicProperty.PS.Md.AttachInfo = JsonConvert.SerializeObject(ic);
             // Action is appended directly after "_Content", so it must carry its own separator and
             // query text.
-            this.browser.StartUrl = PublicProperty.WelvidexMainHome + "api/ExamPlateform/_Content" + Action;
+            this.browser.StartUrl = PublicProperty.WelvidexMainHome + "/api/ExamPlateform/_Content" + Action;
         }
 
         /// <summary>

@@ -352,7 +352,7 @@ namespace TelroNor
         private async void tvSchoolContextMenu_Click(object sender, RoutedEventArgs e)
         {
                 Model.Permission per = (e.Source as MenuItem).DataContext as Model.Permission;
-                TreeViewItem tvItem = tvSchool.SelectedItem as TreeViewItem;
+                TreeViewItem tvItem = TreeViewTools.GetItemFromObject(tvSchool, tvSchool.SelectedItem);
                 // Publishing and creating act on the parent of the selected node, not the node
                 // itself.
                 if ((per.OpName.IndexOf("发布") != -1) ||
@@ -374,7 +374,7 @@ namespace TelroNor
                         UserCommand gameUc = new UserCommand();
                         gameUc.OpUserID = OAuth.OAuthUserInfo.MyUser.UserID;
                         gameUc.SchoolID = OAuth.OAuthUserInfo.MyUser.SchoolID;
-                        gameUc.ID = TreeViewTools.GetParentItem(tvSchool.SelectedItem as TreeViewItem).Tag.DynamicCast<string>();
+                        gameUc.ID = TreeViewTools.GetParentItem(TreeViewTools.GetItemFromObject(tvSchool, tvSchool.SelectedItem)).Tag.DynamicCast<string>();
                         gameUc.AllowedGatherMessage = false;
                         gameUc.AllowedP2PMessage = false;
                         gameUc.ShowGameList = true;
@@ -432,6 +432,7 @@ namespace TelroNor
                         // the right. One grid means a single answering window. The first grid
                         // always carries the ExamParamDataContext.
                         List<Grid> lgrid = LoadingQuestionData.LoadingQuestionPaper(o_Examination);
+                        Window examWindow;
 
                         exam_Param = lgrid[0].DataContext as ExamParamDataContext;
                         exam_Param.BeginTime = BeginTime;
@@ -447,7 +448,7 @@ namespace TelroNor
                                 {
                                     if (arg.id == "1")
                                     {
-                                        ExamForeAndAnswerWindow.Clear -= ExamForeAndAnswerWindow_Closing;
+                                        ExamForeAndAnswerWindow.Closing -= ExamForeAndAnswerWindow_Closing;
                                         // The grids are detached before the window closes. A WPF
                                         // element can have only one parent, so they must be free
                                         // to be re-added on a later pass.
@@ -471,6 +472,7 @@ namespace TelroNor
                             ExamForeAndAnswerWindow.ExamAnswerRight.Children.Add(lgrid[1]);
                             PublicParam.QuestionGrid = ExamForeAndAnswerWindow.ExamForeLeft;
                             PublicParam.AnswerGrid = ExamForeAndAnswerWindow.ExamAnswerRight;
+                            examWindow = ExamForeAndAnswerWindow;
                         }
                         else
                         {
@@ -482,7 +484,7 @@ namespace TelroNor
                             {
                                 if (arg.id == "1")
                                 {
-                                    AnsweringWindow.Clear -= AnsweringWindow_Closing;
+                                    AnsweringWindow.Closing -= AnsweringWindow_Closing;
                                     AnsweringWindow.Close();
                                     AnsweringWindow = null;
                                     this.WindowState = System.Windows.WindowState.Normal;
@@ -495,12 +497,14 @@ namespace TelroNor
                                     }
                                 }
                             };
+                            examWindow = AnsweringWindow;
                         }
 
 
                         // The main window is minimized while the exam runs and set back to Normal
                         // when the exam window clears with id "1".
                         this.WindowState = System.Windows.WindowState.Minimized;
+                        examWindow.ShowDialog();
 
 
                         #endregion
@@ -619,6 +623,8 @@ namespace TelroNor
                         downLoadDialog.LocalPath = "WorkFile/SourceData/schooldata.db";
                         // The game runs unless Progress is 2, 3 or 14.
                         var z = (PublicParam.Current.Progress == 2||PublicParam.Current.Progress == 3||PublicParam.Current.Progress == 14) ? false : true;
+                        downLoadDialog.IsPublish = false;
+                        downLoadDialog.Answer = false;
                         if (PublicParam.Current.Progress == 14)
                         {
                             downLoadDialog.Answer = true;
@@ -629,9 +635,7 @@ namespace TelroNor
                             downLoadDialog.Answer = true;
                             downLoadDialog.IsPublish = false;
                         }
-                        downLoadDialog.IsPublish = false;
                         downLoadDialog.IsRunGame = z;
-                        downLoadDialog.Answer = false;
                         Modules.Cache.Visibility = Visibility.Collapsed;
                         downLoadDialog.MiniCurrent = "DaoshiGuanKa";
                         Modules.Cache.Visibility = Visibility.Visible;
@@ -663,7 +667,7 @@ namespace TelroNor
                           // it again.
                           if (PublicParam.ExamQuestionsTree!=null)
                           {
-                              Examination.AddExamination(PublicParam.ExamQuestionsTree, Examination.Exam.发布);
+                              ExamPublish.Examination.AddExamination(PublicParam.ExamQuestionsTree, ExamPublish.Examination.Exam.发布);
                               PublicParam.ExamQuestionsTree = null;
                           }
                           publilshWindow.Close();
@@ -672,7 +676,7 @@ namespace TelroNor
                       {
                           if (PublicParam.ExamQuestionsTree != null)
                           {
-                              Examination.AddExamination(PublicParam.ExamQuestionsTree, Examination.Exam.补考);
+                              ExamPublish.Examination.AddExamination(PublicParam.ExamQuestionsTree, ExamPublish.Examination.Exam.补考);
                               PublicParam.ExamQuestionsTree = null;
                           }
                           publilshWindow.Close();
@@ -701,17 +705,17 @@ namespace TelroNor
                     if (buildExamination.ShowDialog().DynamicCast<bool>())
                     {
                         //发布试卷
-                        Examination.AddExamination(buildExamination.examQuestionSet, Examination.Exam.发布);
+                        ExamPublish.Examination.AddExamination(buildExamination.examQuestionSet, ExamPublish.Examination.Exam.发布);
                     }
                 }
                 else if (sender.DynamicCast<Button>().Content.ToString() == "全部点赞")
                 {
                     UserCommand uc = new UserCommand();
-                    uc.OpUserID = 0;
+                    uc.OpUserID = OAuth.OAuthUserInfo.MyUser.UserID;
                     uc.ID = PublicParam.Current.ID;
                     uc.Data = new byte[10] { 6, 0, 0, 0, 0, 1, 0, 0, 0, 1 };
                     uc.SendTime = DateTime.Now;
-                    uc.SchoolID = 0;
+                    uc.SchoolID = OAuth.OAuthUserInfo.MyUser.SchoolID;
                     byte[] data = MyClientSocket.CreateCommand<UserCommand>(UserCommand.RunState, uc);
                     MyClientSocket.ws.Send(data, 0, data.Length);
                 }
@@ -732,13 +736,13 @@ namespace TelroNor
             {
                 // Tag is read as a Guid here but sent as a string below, so Tag has to convert to
                 // both.
-                __btnKillUserOk_ClickID = (tvSchool.SelectedItem as TreeViewItem).Tag.DynamicCast<Guid>();
+                __btnKillUserOk_ClickID = TreeViewTools.GetItemFromObject(tvSchool, tvSchool.SelectedItem).Tag.DynamicCast<Guid>();
             }
             else
             {
                 return;
             }
-            TreeViewItem tvItem = tvSchool.SelectedItem as TreeViewItem;
+            TreeViewItem tvItem = TreeViewTools.GetItemFromObject(tvSchool, tvSchool.SelectedItem);
             if (tvItem.Tag.DynamicCast<Guid>() == __btnKillUserOk_ClickID)
             {
                 __btnKillUserOk_ClickID = Guid.Empty;
@@ -760,13 +764,13 @@ namespace TelroNor
         {
                 if (__btnKillUserCancel_ClickID==Guid.Empty)
                 {
-                    __btnKillUserCancel_ClickID = (tvSchool.SelectedItem as TreeViewItem).Tag.DynamicCast<Guid>();
+                    __btnKillUserCancel_ClickID = TreeViewTools.GetItemFromObject(tvSchool, tvSchool.SelectedItem).Tag.DynamicCast<Guid>();
                 }
                 else
                 {
                     return;
                 }
-            TreeViewItem tvItem = tvSchool.SelectedItem as TreeViewItem;
+            TreeViewItem tvItem = TreeViewTools.GetItemFromObject(tvSchool, tvSchool.SelectedItem);
             if (tvItem.Tag.DynamicCast<Guid>()==__btnKillUserCancel_ClickID)
             {
                 __btnKillUserCancel_ClickID = Guid.Empty;
@@ -788,13 +792,13 @@ namespace TelroNor
         {
             if (__btnAllowedOk_ClickID == Guid.Empty)
             {
-                __btnAllowedOk_ClickID = (tvSchool.SelectedItem as TreeViewItem).Tag.DynamicCast<Guid>();
+                __btnAllowedOk_ClickID = TreeViewTools.GetItemFromObject(tvSchool, tvSchool.SelectedItem).Tag.DynamicCast<Guid>();
             }
             else
             {
                 return;
             }
-            TreeViewItem tvItem = tvSchool.SelectedItem as TreeViewItem;
+            TreeViewItem tvItem = TreeViewTools.GetItemFromObject(tvSchool, tvSchool.SelectedItem);
             if (tvItem.Tag.DynamicCast<Guid>()==__btnAllowedOk_ClickID)
             {
                 __btnAllowedOk_ClickID = Guid.Empty;
@@ -818,13 +822,13 @@ namespace TelroNor
         {
             if (__btnAllowedCancel_ClickID == Guid.Empty)
             {
-                __btnAllowedCancel_ClickID = (tvSchool.SelectedItem as TreeViewItem).Tag.DynamicCast<Guid>();
+                __btnAllowedCancel_ClickID = TreeViewTools.GetItemFromObject(tvSchool, tvSchool.SelectedItem).Tag.DynamicCast<Guid>();
             }
             else
             {
                 return;
             }
-            TreeViewItem tvItem = tvSchool.SelectedItem as TreeViewItem;
+            TreeViewItem tvItem = TreeViewTools.GetItemFromObject(tvSchool, tvSchool.SelectedItem);
             if (tvItem.Tag.DynamicCast<Guid>() == __btnAllowedCancel_ClickID)
             {
                 __btnAllowedCancel_ClickID = Guid.Empty;
@@ -835,7 +839,7 @@ namespace TelroNor
                 // Unlike the handlers above, no ClassID is set here.
                 uc.Data = new byte[10] { 5, 0, 0, 0, 0, 0, 0, 0, 0, 0 };
                 uc.SendTime = DateTime.Now;
-                byte[] data = MyClientSocket.CreateCommand<UserCommand>(uc);
+                byte[] data = MyClientSocket.CreateCommand<UserCommand>(UserCommand.AllowedMessage, uc);
                 MyClientSocket.SendData2(data);
             }
         }

@@ -4,14 +4,12 @@ using Engine;
 using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
 using Newtonsoft.Json;
-using TelroNor.JuHeApis.Services;
 using TelroNor.Model;
 using TelroNor.Net;
 using TelroNor.OAuth;
 using TelroNor.Properties;
 using TelroNor.ServerWCF;
 using TelroNor.TeacherExamControl;
-using Welvidex_Update;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -319,7 +317,7 @@ namespace TelroNor
             CourseClassID = (from op in OAuthUserInfo.O_Course
                              from ep in op.exam
                              where ep.PaperSelectUserID.Equals(user.UserID) && ep.ExamID.Equals(user.ExamID)
-                             select op.CourseClassID).SingleOrDefault();
+                             select op.ClassID).SingleOrDefault();
 
 
 
@@ -736,9 +734,9 @@ namespace TelroNor
                 #region 转让班主任
                 var user = listViewMain.SelectedValue as User;
 
-                // This loading dialog is not closed in the code shown here.
                 var controller = await this.ShowLoadingAsync("获取管理员数量...");
                 var healthManger = await AccountHelper.LoadSchoolUserHealthManager(user.ExamID, AccountHelper.SelectedSchool.GroupID);
+                await controller.CloseAsync();
                 if (healthManger == null)
                 {
                     await this.ShowMessageAsync("操作失败", "获取管理员信息失败");
@@ -1005,7 +1003,7 @@ namespace TelroNor
 
                 // Distinct().SingleOrDefault() needs all matching exams to share one GroupIDsList,
                 // otherwise it throws.
-                var group = OAuthUserInfo.O_Course.Select(c => c.exam.Where(W => W.ExamID.Equals(user.ExamID)).SingleOrDefault()).Select(ex => ex.GroupIDsList).Distinct().SingleOrDefault();
+                var group = OAuthUserInfo.O_Course.Select(c => c.exam.Where(W => W.ExamID.Equals(user.ExamID)).SingleOrDefault()).Where(ex => ex != null).Select(ex => ex.GroupIDsList).Distinct().SingleOrDefault();
                 var adds = new ManagerLXTeacher(group, groupsList);//课程班管理
                 OpenFlyout(Tabcontrol_SchoolMessage.Items[0] as MetroTabItem, adds, extend: false);
             }

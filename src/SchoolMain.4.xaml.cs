@@ -193,10 +193,10 @@ namespace TelroNor
             {
                 var groups = from c in OAuth.OAuthUserInfo.O_Course
                              from exam in c.exams
-                             where exam.ID == OAuth.OAuthFunction.SetExamid
+                             where exam.ID == OAuth.OAuthUserInfo.MyUser.ExamID
                              select c;
                 // SingleOrDefault throws if more than one course contains an exam with the
-                // SetExamid; with no match the click does nothing.
+                // user's ExamID; with no match the click does nothing.
                 var course = groups.SingleOrDefault();
                 if (course == null)
                     return;

@@ -21,12 +21,12 @@ namespace TelroNor
         {
             // The action is chosen by matching the button's caption text exactly, so each caption
             // here must match what is set elsewhere. Any other caption does nothing.
-            if (this.BtnReady.Content.ToString().Equals("我已准备好，进入考试"))
+            if (this.BtnReady.Content.ToString().Equals("未开始考试"))
             {
-                // SingleOrDefault gives null when no exam across all courses matches the current
-                // school's ID, and throws if more than one matches.
-                var o_Exam = OAuthUserInfo.O_Course.SelectMany(o => o.O_Examinations, (o, exam) => new { o, exam })
-                    .Where(o => o.exam.SSID == OAuthUserInfo.CurrentSchool.ID).Select(o => o.exam).SingleOrDefault();
+                // SingleOrDefault gives null when no exam across all courses matches the user's room
+                // (SSID), and throws if more than one matches.
+                var o_Exam = OAuthUserInfo.O_Course.SelectMany(o => o.exam, (o, exam) => new { o, exam })
+                    .Where(o => o.exam.SSID == OAuthUserInfo.MyUser.SSID).Select(o => o.exam).SingleOrDefault();
                 if (o_Exam != null)
                 {
                     if (o_Exam.Paper != null)
@@ -43,12 +43,12 @@ namespace TelroNor
                 }
 
             }
-            else if (this.BtnReady.Content.ToString().Equals("预览试卷"))
+            else if (this.BtnReady.Content.ToString().Equals("已经开始考试"))
             {
                 var bs = MyClientSocket.CreateCommand<bool>(UserCommand.PreviewExaminationPaper, true);
                 MyClientSocket.ws.Send(bs, 0, bs.Length);
             }
-            else if (this.BtnReady.Content.ToString().Equals("强制开始考试"))
+            else if (this.BtnReady.Content.ToString().Equals("出卷(进行中)"))
             {
                 var mySettings = new MetroDialogSettings()
                 {
@@ -68,7 +68,7 @@ namespace TelroNor
                 }
 
             }
-            else if (this.BtnReady.Content.ToString().Equals("考试结束"))
+            else if (this.BtnReady.Content.ToString().Equals("查看详情"))
             {
                 var bs = MyClientSocket.CreateCommand<bool>(UserCommand.PreviewExaminationPaper, true);
                 MyClientSocket.ws.Send(bs, 0, bs.Length);

@@ -8,7 +8,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using System.Linq;
-using WS_Net.Socket;
 using System.Threading;
 using System.Windows.Media.Effects;
 using System.Windows.Controls.Primitives;
@@ -23,11 +22,9 @@ using TelroNor.ChatRichTextBox;
 using TelroNor.Other;
 using System.Threading.Tasks;
 using TelroNor.BrowserCommon.MemoryShare;
-using TelroNor.DataResult;
 using TelroNor.Controls;
 using ClientEngine.Simple;
 using System.Data.SQLite;
-using TelroNor.SqlAccess;
 
 namespace TelroNor
 {
@@ -66,6 +63,9 @@ namespace TelroNor
             // Hooked after InitFontName sets SelectedIndex, so the initial selection does not
             // overwrite the stored school font colour.
             cbx_FontColor.SelectionChanged += cbx_FontColor_SelectionChanged;
+            FillMoreMenu();
+            Main_Permi();
+            Kcgl_Permi();
         }
 
         /// <summary>
@@ -93,6 +93,7 @@ namespace TelroNor
             };
             UserExperienceAnimationWindow w = new UserExperienceAnimationWindow(image);
             w.Owner = this;
+            w.Show();
             // Keeps the animation window for about 4 seconds without blocking the UI thread, then
             // closes it.
             await Task.Factory.StartNew(() => Thread.Sleep(4000));
@@ -121,7 +122,7 @@ namespace TelroNor
             // Every public static property of Colors is a named colour, so each name converts back
             // to a Color through ColorConverter.
             var datas = colors.Select(p => new { ColorName = p, ColorBrush = (Color)ColorConverter.ConvertFromString(p) });
-            var colorentities = datas.Select(p => new ChatColors { ColorBrush = p.ColorBrush, ColorName = p.ColorName });
+            var colorentities = datas.Select(p => new ChatColors { ColorBrush = p.ColorBrush, Name = p.ColorName });
             cbx_FontColor.ItemsSource = colorentities;
 
             // Preselects the eighth entry of the reflected Colors property list; the list order
@@ -141,7 +142,7 @@ namespace TelroNor
                     O_School school = ((TreeViewItem)tvSchool.SelectedValue).Header as O_School;
                     // SingleOrDefault throws if the class holds the same MemberID twice; null
                     // means the member list lacks the current member and must be queried.
-                    var user = school.users.Where(c => c.MemberID == OAuthUserInfo.CurrentSchool.MemberID).SingleOrDefault();
+                    var user = school.users.Where(c => c.MemberID == OAuthUserInfo.MyUser.MemberID).SingleOrDefault();
                     if (user == null)
                     {
                         byte[] command = MyClientSocket.CreateCommand(UserCommand.QueryUserBySchool, OAuthUserInfo.MyUser);
@@ -153,7 +154,7 @@ namespace TelroNor
                     O_Examination exam = tvSchool.SelectedValue as O_Examination;
                     if (exam.user != null)
                     {
-                        var user = exam.user.Where(c => c.MemberID == OAuthUserInfo.CurrentSchool.MemberID).SingleOrDefault();
+                        var user = exam.user.Where(c => c.MemberID == OAuthUserInfo.MyUser.MemberID).SingleOrDefault();
                         if (user == null)
                         {
                             byte[] command = MyClientSocket.CreateCommand(UserCommand.QueryUserByExamination, exam.SSID);

@@ -9,7 +9,6 @@ using TelroNor.Net;
 using TelroNor.OAuth;
 using TelroNor.Other;
 using TransCommand;
-using WS_Net.MSocket;
 
 namespace TelroNor
 {
@@ -143,7 +142,7 @@ namespace TelroNor
             UploadButton.Content = "上传中";
             // The cropped image is sent as PNG bytes.
             byte[] TempByte = PublicFunction.ConvertImageToByteArray(CurBitMap, ImageFormat.Png);
-            string res = await OAuthFunc.PostObject(URLConfig.Dic_URL["unhandler"], "School", TempByte);
+            string res = await OAuthFunc.PostObject(URLConfig.Dic_URL["unhandler"], "POST", TempByte);
             // An empty reply or "UploadError" counts as failure, and the button then stays
             // disabled with its "上传中" label.
             if (!string.IsNullOrWhiteSpace(res) && !res.Equals("UploadError"))

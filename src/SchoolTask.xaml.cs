@@ -112,12 +112,12 @@ namespace TelroNor
             }
 
             // After either action, or after the dialog is declined, the list is rebuilt from page
-            // 1, but pageIndex is not reset, so a later "load more" continues from the old page
-            // count.
-            var data = DBOperation.GetNotReaderSchoolTask(SchoolID);
+            // 1, so the next "load more" fetches page 2 again.
+            var data = DBOperation.GetAllSchoolTasks(SchoolID);
             data = GetMany<TaskPaper>(data, 1, pageSize, out totalRecord);
             O_TaskPaperList = new ObservableCollection<TaskPaper>(data);
             lbTask.DataContext = O_TaskPaperList;
+            pageIndex = 2;
 
             School single = OAuthUserInfo.SchoolAttentionList.Where(p => p.ID == SchoolID).SingleOrDefault();
             int num = OAuthUserInfo.SchoolAttentionList.IndexOf(single);
@@ -139,7 +139,7 @@ namespace TelroNor
             ((Button)sender).Content = "正在加载...";
             ((Button)sender).IsEnabled = false;
 
-            var data = DBOperation.GetNotReaderSchoolTask(SchoolID);
+            var data = DBOperation.GetAllSchoolTasks(SchoolID);
             // Reads the page at the current pageIndex, then advances it so the next click reads
             // the following page.
             data = this.GetMany<TaskPaper>(data, pageIndex, pageSize, out totalRecord);

@@ -6,7 +6,6 @@ using TransCommand;
 using WS_Net;
 using TelroNor.Classes;
 using TelroNor.Controls;
-using TelroNor.Pages;
 using Microsoft.Win32;
 using System.Windows.Threading;
 using System.ServiceModel;
@@ -16,9 +15,6 @@ using TelroNor.Model;
 using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
 using System.Windows.Markup;
-using TelroNor.Interface.SchoolMain;
-using TelroNor.Interface;
-using TelroNor.MessageServer;
 using System.Windows.Interop;
 
 namespace TelroNor

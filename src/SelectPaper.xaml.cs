@@ -47,5 +47,13 @@ namespace TelroNor
             // Window names are used as keys, so a second open SelectPaper would make Add throw.
             PublicProperty.GlobalWindows.Add(this.GetType().Name, this);
         }
+
+        /// <summary>
+        /// 设置指定试卷之后返回: puts the paper into the page.
+        /// </summary>
+        public void NetSP_Exam(TransCommand.Examination exam)
+        {
+            TelroNor.Net.TransMessageProcess.RefreshCurrentExamOK(this, exam, this, null);
+        }
     }
 }

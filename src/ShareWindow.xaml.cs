@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using TelroNor.OAuth;
-using TelroNor.Module;
 using TelroNor.Other;
 
 namespace TelroNor
@@ -24,6 +23,7 @@ namespace TelroNor
             browser.StartUrl = PublicProperty.WelvidexMainHome + "/Pages/SportList.aspx?UID=" +
                 OAuthUserInfo.MyUser.UserID + "&r=" + new Random().Next();
             this.Loaded += ShareWindow_Loaded;
+            this.Closing += ShareWindow_Closing;
             browser.LoadEnd += browser_LoadEnd;
             browser.LoadStart += browser_LoadStart;
 
@@ -33,7 +33,13 @@ namespace TelroNor
 
         void ShareWindow_Loaded(object sender, RoutedEventArgs e)
         {
+            PublicProperty.GlobalWindows.Add(this.GetType().Name, this);
+        }
 
+        void ShareWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            PublicProperty.GlobalWindows.Remove(this.GetType().Name);
+            browser.Dispose();
         }
 
 

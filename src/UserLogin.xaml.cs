@@ -13,6 +13,7 @@ using Newtonsoft.Json;
 using Qianji_Update;
 using System.Reflection;
 using System.Collections.Generic;
+using WebSocket4Net;
 
 namespace TelroNor
 {
@@ -31,6 +32,8 @@ namespace TelroNor
             this.Closed += UserLogin_Closed;
 
             this.Icon = PublicFunction.BitmapToBitmapImage(Properties.Resources.logo_48);
+            this.linkRegister.NavigateUri = new Uri(PublicProperty.UserRegister);
+            this.linkGetPassword.NavigateUri = new Uri(PublicProperty.GetPassword);
         }
 
         private void UserLogin_Closed(object sender, EventArgs e)
@@ -168,6 +171,24 @@ namespace TelroNor
             OAuthFunc.Password = ul.UserPassword;
 
             e.Handled = true;
+        }
+
+        /// <summary>
+        /// 注册成功后刷新登录窗口: shows the server's notice and reloads the saved accounts.
+        /// </summary>
+        public void RefreshUserLogin(byte[] ObjData)
+        {
+            this.LabErrorInfo.Text = ReturnMessageInfoList.dic[NetPublicFuncation.Proto_BytesToObject<MessageInfoList>(ObjData)];
+            txtUserName.ItemsSource = DBOperation.GetUsers();
+        }
+
+        /// <summary>
+        /// 重新取回用户信息后刷新登录窗口: shows the reply's message and reloads the saved accounts.
+        /// </summary>
+        public void RefreshUserLogin(string json, WebSocket ws)
+        {
+            this.LabErrorInfo.Text = JsonConvert.DeserializeObject<ShowMessage>(json).Message;
+            txtUserName.ItemsSource = DBOperation.GetUsers();
         }
 
         private void txtUserName_SelectionChanged(object sender, SelectionChangedEventArgs e)

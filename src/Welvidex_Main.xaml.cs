@@ -18,7 +18,6 @@ using TelroNor.Model;
 using TelroNor.Net;
 using TelroNor.OAuth;
 using TelroNor.Other;
-using Welvidex_Update;
 using TransCommand;
 using Xilium.CefGlue.WPF;
 using Button = System.Windows.Controls.Button;
@@ -37,7 +36,7 @@ namespace TelroNor {
 
         public Welvidex_Main() {
             InitializeComponent();
-            Icon = Properties.Resources.logo_48.BitmapToBitmapImage();
+            Icon = PublicFunction.BitmapToBitmapImage(Properties.Resources.logo_48);
 
             //加载浏览器
             IntializeChromeBrowser();
@@ -99,6 +98,23 @@ namespace TelroNor {
             });
             // The window closes only after the user dismisses the dialog.
             Close();
+        }
+
+        /// <summary>
+        /// 显示通知
+        /// </summary>
+        public async void NotifyMessage(string title, string msg) {
+            var dialogResult = await DialogManager.ShowMessageAsync(this, title, msg, MessageDialogStyle.Affirmative, new MetroDialogSettings {
+                AffirmativeButtonText = "确定",
+                ColorScheme = MetroDialogOptions.ColorScheme
+            });
+        }
+
+        /// <summary>
+        /// 显示服务器返回的提示
+        /// </summary>
+        public void ShowMessageBox(MessageInfoList mil) {
+            ShowMessage(ReturnMessageInfoList.dic[mil]);
         }
         #endregion
 
@@ -162,12 +178,11 @@ namespace TelroNor {
                 tvFirendList.DataContext = Root;
                 string hp = OAuthUserInfo.MyUser.HeadPic;
                 Header.DataContext = OAuthUserInfo.MyUser;
-                // An empty or whitespace HeadPic falls back to a bundled picture chosen by the
+                // An empty or whitespace HeadPic falls back to the loader's default picture for the
                 // user's Sex. Otherwise HeadPic is JSON and its 72-pixel path is used.
                 if (string.IsNullOrWhiteSpace(hp))
                     ImageDecoder.SetSource(ImgHeadPic,
-                                           "/TelroNor;component/Images/usercenter/user184_" +
-                                           OAuthUserInfo.MyUser.Sex);
+                                           OAuthUserInfo.MyUser.Sex != true ? "res://woman" : "res://man");
                 else {
                     var imagePathInfo = JsonConvert.DeserializeObject<ImagePathInfo>(hp);
                     ImageDecoder.SetSource(ImgHeadPic, imagePathInfo.HeadPic_72);
@@ -555,6 +570,10 @@ namespace TelroNor {
                 // A school with stored tasks opens its task list. A school with none goes straight
                 // into the exam for that school's SID.
                 if (DBOperation.GetSchoolTaskCount(school.ID) > 0) {
+                    if (PublicFunction.GlobalWindowIsExists("SchoolTask")) {
+                        PublicProperty.GlobalWindows["SchoolTask"].Activate();
+                        return;
+                    }
                     var st = new SchoolTask(school.ID, school.SchoolName);
                     st.Show();
                 } else {
@@ -571,6 +590,10 @@ namespace TelroNor {
         /// </summary>
         private void miShowTask_Click(object sender, RoutedEventArgs e) {
             var school = (School)tvAttention.SelectedValue;
+            if (PublicFunction.GlobalWindowIsExists("SchoolTask")) {
+                PublicProperty.GlobalWindows["SchoolTask"].Activate();
+                return;
+            }
             var st = new SchoolTask(school.ID, school.SchoolName);
             st.Show();
         }
@@ -590,7 +613,7 @@ namespace TelroNor {
                 var text = (String)e.DataObject.GetData(typeof(String));
                 // Pasted text is allowed only if it passes the same isNumberic check used for
                 // typed input. Pastes that are not strings are always cancelled.
-                if (!text.isNumberic()) {
+                if (!PublicFunction.isNumberic(text)) {
                     e.CancelCommand();
                 }
             } else {
@@ -620,7 +643,7 @@ namespace TelroNor {
         }
 
         private void txtSID_PreviewTextInput(object sender, TextCompositionEventArgs e) {
-            if (!e.Text.isNumberic()) {
+            if (!PublicFunction.isNumberic(e.Text)) {
                 e.Handled = true;
             } else {
                 e.Handled = false;
@@ -666,9 +689,8 @@ namespace TelroNor {
             switch (header) {
                 case "切换账号":
                     // Makes the login window the application's main window before this one closes.
-                    // The login window must already be registered under "UserLogin", or the
-                    // indexer throws.
-                    var this_ = (UserLogin)PublicProperty.GlobalWindows["UserLogin"];
+                    // Entering a school closes the login window, so then a new one is opened.
+                    var this_ = PublicFunction.GlobalWindowIsExists("UserLogin") ? (UserLogin)PublicProperty.GlobalWindows["UserLogin"] : new UserLogin();
                     Application.Current.MainWindow = this_;
                     this_.Show();
                     Close();

@@ -18,7 +18,7 @@ namespace TelroNor.BrowserCommon
 
             switch (name)
             {
-                case "ActiveX":
+                case "Cef2CsNatively":
                     string ModuleName = arguments[0].GetStringValue();
                     string MethodName = arguments[1].GetStringValue();
 

@@ -24,7 +24,7 @@ namespace TelroNor.BrowserCommon
 			System.Reflection.MethodInfo method = type.GetMethod(methodName);
 			if (method == null)
 			{
-				return "对应方法找到";
+				return "对应方法未找到";
 			}
 			object[] parameters = null;
 			string[] actParams = new string[0];

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 
@@ -125,6 +126,68 @@ namespace TelroNor.ChatRichTextBox
                     sInformation.Style = style;
                 }
             } 
+        }
+
+        /// <summary>
+        /// Appends the text of a message piece as a header or body run.
+        /// </summary>
+        public void AppendText(MessageContent content, SelfDefineRun.SelfDefineRunType runType, SelfDefineRun.SelfDefineRunAlignment alignment)
+        {
+            AppendText(content.messageContent.ToString(), runType, alignment);
+        }
+
+        /// <summary>
+        /// Appends text as a header or body run to the last paragraph; "\r\n" ends that paragraph
+        /// and starts the next one.
+        /// </summary>
+        public void AppendText(string text, SelfDefineRun.SelfDefineRunType runType, SelfDefineRun.SelfDefineRunAlignment alignment)
+        {
+            Paragraph para = LastParagraph();
+            para.TextAlignment = (TextAlignment)Enum.Parse(typeof(TextAlignment), alignment.ToString());
+            if (text == "\r\n")
+            {
+                Document.Blocks.Add(new Paragraph());
+                return;
+            }
+            para.Inlines.Add(new SelfDefineRun(text, runType, alignment));
+        }
+
+        /// <summary>
+        /// As above; spacing is the room, in pixels, left below the paragraph the text ends.
+        /// </summary>
+        public void AppendText(string text, SelfDefineRun.SelfDefineRunType runType, SelfDefineRun.SelfDefineRunAlignment alignment, int spacing)
+        {
+            Paragraph para = LastParagraph();
+            AppendText(text, runType, alignment);
+            para.Margin = new Thickness(0, 0, 0, spacing);
+        }
+
+        /// <summary>
+        /// Appends one piece of a received message to the last paragraph: text in its own font,
+        /// with emoticons, or a base64 image.
+        /// </summary>
+        public void AppendText(MessageContent content)
+        {
+            Paragraph para = LastParagraph();
+            if (content.msgType == MessageType.Image)
+            {
+                RichTextBoxRealization.AddUserImageEx(para, content.messageContent.ToString());
+            }
+            else
+            {
+                RichTextBoxRealization.AppendMsgRichTextBox(para, content.fontClass, content.messageContent.ToString());
+            }
+        }
+
+        private Paragraph LastParagraph()
+        {
+            Paragraph para = Document.Blocks.LastBlock as Paragraph;
+            if (para == null)
+            {
+                para = new Paragraph();
+                Document.Blocks.Add(para);
+            }
+            return para;
         }
     }
 }

@@ -84,8 +84,9 @@ namespace TelroNor.ChatRichTextBox
         {
             Bitmap bitmap;
 
-            // Round-trips through PNG so the pixel format and alpha survive the conversion.
-            using (MemoryStream stream = new MemoryStream())
+            // Round-trips through PNG so the pixel format and alpha survive the conversion. The
+            // stream stays open: GDI+ reads from it for as long as the Bitmap lives.
+            MemoryStream stream = new MemoryStream();
             {
                 BitmapEncoder encoder = new PngBitmapEncoder();
                 encoder.Frames.Add(BitmapFrame.Create(source));

@@ -49,7 +49,7 @@ namespace TelroNor.ChatRichTextBox
             }
             catch (System.ArgumentException)
             {
-                string uri = System.IO.Path.Combine("Resources/BQ_Images", "NotFound.jpg");
+                string uri = "Resources/BQ_Images/NotFound.jpg";
 
                 var stream = System.Windows.Application.GetResourceStream(new Uri(uri, UriKind.Relative)).Stream;
 

@@ -19,11 +19,11 @@ using Newtonsoft.Json;
 
 namespace TelroNor.ChatRichTextBox
 {
-    public class RichTextBoxRealization
+    public static class RichTextBoxRealization
     {
         #region Const  Definition
         public static string FacePath = Path.Combine(AppDomain.CurrentDomain.SetupInformation.ApplicationBase, "emot");
-        public static string syscomponent = "/ChatRichTextBox;component/emot/";
+        public static string syscomponent = "/TelroNor;component/ChatRichTextBox/emot/";
         private static List<ImageExtendControl> LoadingImgList = new List<ImageExtendControl>();
         #endregion
 
@@ -177,7 +177,7 @@ namespace TelroNor.ChatRichTextBox
             while (true)
             {
                 int nLeft = sMsg.IndexOf(ProtocolFactory.bmpLeft);
-                int nRight = sMsg.IndexOf(ProtocolFactory.bmpRight);
+                int nRight = sMsg.IndexOf(ProtocolFactory.bmpRight, Math.Max(nLeft, 0));
                 if (nLeft < 0 || nRight < 0)
                 {
                     break;
@@ -208,7 +208,7 @@ namespace TelroNor.ChatRichTextBox
         }
 
 
-        public static void AppendRecvRichTextBoxEx(System.Windows.Controls.RichTextBox _rtbRecv, string ShowName, string FromUID, List<MessageContent> MessageContent, ShowTime TypeTime = ShowTime.Current, HeaderColor hColor = HeaderColor.Blue, string time = null)
+        public static void AppendRecvRichTextBoxEx(this System.Windows.Controls.RichTextBox _rtbRecv, string ShowName, string FromUID, List<MessageContent> MessageContent, ShowTime TypeTime = ShowTime.Current, HeaderColor hColor = HeaderColor.Blue, string time = null)
         {
             Paragraph paraEnd = new Paragraph();
 
@@ -241,7 +241,7 @@ namespace TelroNor.ChatRichTextBox
         /// <param name="para">Paragraph实例</param>
         /// <param name="font">字体格式</param>
         /// <param name="MessageContent">消息主题内容</param>
-        private static void AppendMsgRichTextBox(Paragraph para, FontClass font, string MessageContent)
+        internal static void AppendMsgRichTextBox(Paragraph para, FontClass font, string MessageContent)
         {
             string tempMes = string.Copy(MessageContent);
 
@@ -253,7 +253,11 @@ namespace TelroNor.ChatRichTextBox
                     break;
                 }
 
-                int nRight = tempMes.IndexOf(ProtocolFactory.EmoticonRight) + 1;
+                int nRight = tempMes.IndexOf(ProtocolFactory.EmoticonRight, nLeft) + 1;
+                if (nRight == 0)
+                {
+                    break;
+                }
                 string str1 = tempMes.Substring(0, nLeft);
                 string str2 = tempMes.Substring(nLeft, nRight - nLeft);
 
@@ -502,7 +506,7 @@ namespace TelroNor.ChatRichTextBox
             //去除末尾的"\n"
             newPara.Inlines.Remove(newPara.Inlines.LastInline);
 
-            List list = AppendMessage(_rtbReceive, FromUID, showName, hColor, newPara, ShowTime.Server, DateTime.Now.ToString("yyyy年MM月dd日 hh:mm:ss"));
+            List list = AppendMessage(_rtbReceive, FromUID, showName, hColor, newPara, ShowTime.Server, DateTime.Now.ToString("yyyy年MM月dd日 HH:mm:ss"));
 
             if (list != null)
             {

@@ -41,7 +41,7 @@ namespace TelroNor.Controls
 				DoubleAnimation animation = new DoubleAnimation(0.0, 1.0, new Duration(TimeSpan.FromMilliseconds(500.0)));
 				storyboard.Children.Add(animation);
 				Storyboard.SetTarget(animation, i);
-				Storyboard.SetTargetProperty(animation, new PropertyPath("PropertyPathPlaceholder", new object[0]));
+				Storyboard.SetTargetProperty(animation, new PropertyPath("Opacity", new object[0]));
 				storyboard.Begin();
 				if (i.Parent is Grid)
 				{
@@ -74,6 +74,6 @@ namespace TelroNor.Controls
 			ImageQueue.OnComplate += ImageDecoder.ImageQueue_OnComplate;
 		}
 
-		private static readonly DependencyProperty SourceProperty = DependencyProperty.RegisterAttached("SourcePropertyPlaceholder", typeof(string), typeof(ImageDecoder), new PropertyMetadata(new PropertyChangedCallback(ImageDecoder.OnSourceWithSourceChanged)));
+		private static readonly DependencyProperty SourceProperty = DependencyProperty.RegisterAttached("Source", typeof(string), typeof(ImageDecoder), new PropertyMetadata(new PropertyChangedCallback(ImageDecoder.OnSourceWithSourceChanged)));
 	}
 }

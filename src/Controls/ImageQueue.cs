@@ -78,7 +78,7 @@ namespace TelroNor.Controls
                         {
                             //文件类型
                             case "file":
-                                using (FileStream fs = new FileStream(info.url, FileMode.Open))
+                                using (FileStream fs = new FileStream(uri.LocalPath, FileMode.Open))
                                 {
                                     bimg = new BitmapImage();
                                     bimg.BeginInit();

@@ -16,6 +16,26 @@ namespace TelroNor.Model
 
         public Nullable<UserGroup> Group { get; set; }//反回指定ID的成员组
 
+        public string OpName { get; set; }//菜单显示的名称
+        public AllowedType Type { get; set; }//所属节点类型
+        public PermissionEnum PID { get; set; }//ALL：只用于树菜单
+
+    }
+
+    //权限所属的节点类型
+    public enum AllowedType
+    {
+        学校,
+        课程,
+        考试,
+        用户,
+        全部
+    }
+
+    [Flags]
+    public enum PermissionEnum
+    {
+        ALL = 1
     }
 
 
@@ -32,6 +52,52 @@ namespace TelroNor.Model
         /// Numbers are stored as strings here; Json.NET converts them to the int and enum members
         /// when deserializing.
         /// </summary>
-        static string PermissionName = @"[{""ID"":""1001"",""PermissionName"":""编辑题库"",""UG"":""2"",""Group"":""2""}]";
+        static string PermissionName = @"[{""ID"":""1001"",""PermissionName"":""编辑题库"",""UG"":[""2""],""Group"":""2"",""Type"":""全部""},
+{""ID"":""1101"",""OpName"":""Expand"",""PermissionName"":""展开"",""Type"":""学校"",""PID"":""ALL""},
+{""ID"":""1102"",""OpName"":""Expanded"",""PermissionName"":""收起"",""Type"":""学校"",""PID"":""ALL""},
+{""ID"":""1103"",""OpName"":""允许消息"",""PermissionName"":""允许消息"",""Type"":""学校"",""PID"":""ALL"",""Group"":""8""},
+{""ID"":""1104"",""OpName"":""禁止消息"",""PermissionName"":""禁止消息"",""Type"":""学校"",""PID"":""ALL"",""Group"":""8""},
+{""ID"":""1105"",""OpName"":""创建学科"",""PermissionName"":""创建学科"",""Type"":""学校"",""PID"":""ALL"",""Group"":""8""},
+{""ID"":""1106"",""OpName"":""刷新"",""PermissionName"":""刷新"",""Type"":""学校"",""PID"":""ALL""},
+{""ID"":""1107"",""OpName"":""全部展开"",""PermissionName"":""全部展开"",""Type"":""学校"",""PID"":""ALL""},
+{""ID"":""1108"",""OpName"":""全部折叠"",""PermissionName"":""全部折叠"",""Type"":""学校"",""PID"":""ALL""},
+{""ID"":""1201"",""OpName"":""Expand"",""PermissionName"":""展开"",""Type"":""课程"",""PID"":""ALL""},
+{""ID"":""1202"",""OpName"":""Expanded"",""PermissionName"":""收起"",""Type"":""课程"",""PID"":""ALL""},
+{""ID"":""1203"",""OpName"":""创建考试"",""PermissionName"":""创建考试"",""Type"":""课程"",""PID"":""ALL"",""Group"":""8""},
+{""ID"":""1204"",""OpName"":""创建班级"",""PermissionName"":""创建班级"",""Type"":""课程"",""PID"":""ALL"",""Group"":""8""},
+{""ID"":""1301"",""OpName"":""Expand"",""PermissionName"":""展开"",""Type"":""考试"",""PID"":""ALL""},
+{""ID"":""1302"",""OpName"":""Expanded"",""PermissionName"":""收起"",""Type"":""考试"",""PID"":""ALL""},
+{""ID"":""1303"",""OpName"":""允许消息"",""PermissionName"":""允许消息"",""Type"":""考试"",""PID"":""ALL"",""Group"":""10""},
+{""ID"":""1304"",""OpName"":""禁止消息"",""PermissionName"":""禁止消息"",""Type"":""考试"",""PID"":""ALL"",""Group"":""10""},
+{""ID"":""1305"",""OpName"":""修改考试"",""PermissionName"":""修改考试"",""Type"":""考试"",""PID"":""ALL"",""Group"":""10""},
+{""ID"":""1306"",""OpName"":""开通考试"",""PermissionName"":""开通考试"",""Type"":""考试"",""PID"":""ALL"",""Group"":""10""},
+{""ID"":""1307"",""OpName"":""关闭考试"",""PermissionName"":""关闭考试"",""Type"":""考试"",""PID"":""ALL"",""Group"":""10""},
+{""ID"":""1308"",""OpName"":""打印准考证"",""PermissionName"":""打印准考证"",""Type"":""考试"",""PID"":""ALL"",""Group"":""10""},
+{""ID"":""1309"",""OpName"":""删除考试"",""PermissionName"":""删除考试"",""Type"":""考试"",""PID"":""ALL"",""Group"":""8""},
+{""ID"":""1310"",""OpName"":""考卷设置"",""PermissionName"":""考卷设置"",""Type"":""考试"",""PID"":""ALL"",""Group"":""10""},
+{""ID"":""1311"",""OpName"":""自动布局"",""PermissionName"":""自动布局"",""Type"":""考试"",""PID"":""ALL"",""Group"":""10""},
+{""ID"":""1312"",""OpName"":""手工布局"",""PermissionName"":""手工布局"",""Type"":""考试"",""PID"":""ALL"",""Group"":""10""},
+{""ID"":""1313"",""OpName"":""进入考试"",""PermissionName"":""进入考试"",""Type"":""考试"",""PID"":""ALL"",""Group"":""14""},
+{""ID"":""1314"",""OpName"":""发布过关卷(Admin)"",""PermissionName"":""发布过关卷(Admin)"",""Type"":""考试"",""PID"":""ALL"",""Group"":""14""},
+{""ID"":""1401"",""OpName"":""关注"",""PermissionName"":""关注"",""Type"":""用户"",""PID"":""ALL"",""Group"":""14""},
+{""ID"":""1402"",""OpName"":""取注"",""PermissionName"":""取消关注"",""Type"":""用户"",""PID"":""ALL"",""Group"":""14""},
+{""ID"":""1403"",""OpName"":""禁言"",""PermissionName"":""禁言"",""Type"":""用户"",""PID"":""ALL"",""Group"":""10""},
+{""ID"":""1404"",""OpName"":""允许"",""PermissionName"":""允许发言"",""Type"":""用户"",""PID"":""ALL"",""Group"":""10""},
+{""ID"":""1405"",""OpName"":""十"",""PermissionName"":""十"",""Type"":""用户"",""PID"":""ALL"",""Group"":""10""},
+{""ID"":""1406"",""OpName"":""解"",""PermissionName"":""解"",""Type"":""用户"",""PID"":""ALL"",""Group"":""10""},
+{""ID"":""1407"",""OpName"":""设置权限为管理员"",""PermissionName"":""创建班级管理员"",""Type"":""用户"",""PID"":""ALL"",""Group"":""8""},
+{""ID"":""1408"",""OpName"":""设置权限为老师"",""PermissionName"":""创建班级管理员2"",""Type"":""用户"",""PID"":""ALL"",""Group"":""8""},
+{""ID"":""1409"",""OpName"":""删除用户(账号)"",""PermissionName"":""删除用户(账号)"",""Type"":""用户"",""PID"":""ALL"",""Group"":""8""},
+{""ID"":""4"",""PermissionName"":""取消选择"",""Type"":""全部""},
+{""ID"":""5"",""PermissionName"":""复制"",""Type"":""全部""},
+{""ID"":""6"",""PermissionName"":""解除禁言"",""Type"":""全部""},
+{""ID"":""11"",""PermissionName"":""查看他的模拟卷记录"",""Type"":""全部""},
+{""ID"":""12"",""PermissionName"":""查看他的做题记录"",""Type"":""全部""},
+{""ID"":""13"",""PermissionName"":""转让班主任"",""Type"":""全部""},
+{""ID"":""14"",""PermissionName"":""聊天纪录"",""Type"":""全部""},
+{""ID"":""15"",""PermissionName"":""同科补录"",""Type"":""全部""},
+{""ID"":""16"",""PermissionName"":""考试信息"",""Type"":""全部""},
+{""ID"":""61"",""PermissionName"":""禁言"",""Type"":""全部""},
+{""ID"":""66"",""PermissionName"":""解除科目禁言"",""Type"":""全部""}]";
     }
 }

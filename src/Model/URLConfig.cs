@@ -65,7 +65,11 @@ namespace TelroNor.Model
 			{ "Key51", "Value51" },
 			{ "Key52", "Value52" },
 			{ "Key53", "Value53" },
-			{ "Key54", "Value54" }
+			{ "Key54", "Value54" },
+			// 学校服务器的地址，取自config.xml
+			{ "UserInfo", TelroNor.Other.PublicProperty.GetAppConfig("UserInfo") },
+			{ "ExamHost", TelroNor.Other.PublicProperty.GetAppConfig("ExamHost") },
+			{ "unhandler", TelroNor.Other.PublicProperty.GetAppConfig("unhandler") }
 		};
 	}
 }

@@ -20,8 +20,8 @@ namespace TelroNor.Net
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		static NetPublicFuncation()
 		{
-			defualtEncode = Encoding.GetEncoding("EncodingNamePlaceholder");
-			responseEncode = Encoding.GetEncoding("EncodingNamePlaceholder");
+			defualtEncode = Encoding.GetEncoding("utf-8");
+			responseEncode = Encoding.GetEncoding("utf-8");
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -48,6 +48,25 @@ namespace TelroNor.Net
 				result = Serializer.Deserialize<T>(memoryStream);
 			}
 			return result;
+		}
+
+		/// <summary>
+		/// 消息内容(JSON文本)转换为对象
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static T Proto_OffsetConvert<T>(string content)
+		{
+			return JsonConvert.DeserializeObject<T>(content);
+		}
+
+		/// <summary>
+		/// 消息内容(JSON文本)中的文字部分
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static string FromByteString(this string content)
+		{
+			List<TelroNor.ChatRichTextBox.MessageContent> lmc = JsonConvert.DeserializeObject<List<TelroNor.ChatRichTextBox.MessageContent>>(content);
+			return string.Concat(lmc.Where(mc => mc.msgType == TelroNor.ChatRichTextBox.MessageType.Text).Select(mc => mc.messageContent));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -135,7 +154,7 @@ namespace TelroNor.Net
 			try
 			{
 				WebRequest webRequest = WebRequest.Create(postUrl);
-				webRequest.Method = "GetMethodPlaceholder";
+				webRequest.Method = "GET";
 				webRequest.ContentType = "application/x-www-form-urlencoded";
 				webRequest.Timeout = 30000;
 				if (!string.IsNullOrEmpty(cookies))
@@ -180,7 +199,7 @@ namespace TelroNor.Net
 				}
 				byte[] bytes = resquestEn.GetBytes(postData);
 				WebRequest webRequest = WebRequest.Create(postUrl);
-				webRequest.Method = "PostMethodPlaceholder";
+				webRequest.Method = "POST";
 				webRequest.ContentType = "application/x-www-form-urlencoded";
 				webRequest.ContentLength = (long)bytes.Length;
 				webRequest.Timeout = 30000;
@@ -234,7 +253,7 @@ namespace TelroNor.Net
 			data = await TaskEx.Run<string>(() => NetPublicFuncation.WebRequestGet(UpdateURL + ver, null, null));
 			msg = data;
 			updateDic = JsonConvert.DeserializeObject<Dictionary<string, string>>(msg);
-			result = ((updateDic != null && updateDic.Count > 0) ? (updateDic["message"] + updateDic["downloadURL"]) : "");
+			result = ((updateDic != null && updateDic.Count > 0) ? updateDic["downloadURL"] : "");
 			return result;
 		}
 

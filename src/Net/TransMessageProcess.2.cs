@@ -4,12 +4,9 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using TelroNor.BrowserCommon.MemoryShare;
 using TelroNor.Common;
-using TelroNor.Common.Telegram;
-using TelroNor.Css;
 using TelroNor.Model;
 using TelroNor.OAuth;
 using TelroNor.Other;
-using TelroNor.Other.Control;
 using Welvidex_Launcher;
 using System;
 using System.Collections.Generic;
@@ -43,7 +40,7 @@ namespace TelroNor.Net
             // the list and written the shared memory.
             mainWindow.Dispatcher.Invoke((ThreadStart)delegate
             {
-                UserInfo user = NetPublicFuncation.Proto_BytesToObject<UserInfo>(ObjData);
+                TransCommand.UserInfo user = NetPublicFuncation.Proto_BytesToObject<TransCommand.UserInfo>(ObjData);
                 // Only the first school of the pushed user is added to the local attention list,
                 // and the whole user is sent on to the companion. An empty Schools list throws
                 // here, inside the dispatcher call.
@@ -245,6 +242,8 @@ namespace TelroNor.Net
                     binWriter.Write(json.Length);//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字符。否则会出现很大的空格。
                     binWriter.Write(Encoding.Default.GetBytes(json));
                 });
+                // The user leaves the fans, friend and attention lists, which the trees are bound to.
+                AttentionUserOK(null, UserId, delegate { }, mainWindow, new WS_Net.ReturnMessageEventArgs());
             }
             catch (Exception ex)
             {
@@ -281,6 +280,8 @@ namespace TelroNor.Net
                 binWriter.Write(json.Length);//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字符。否则会出现很大的空格。
                 binWriter.Write(Encoding.Default.GetBytes(json));
             });
+            // The DeleteFirend flags move or remove the entry in the bound lists.
+            RemoveAttentionOK(df, delegate { }, mainWindow, new WS_Net.ReturnMessageEventArgs());
         }
         /// <summary>
         /// 修改资料
@@ -312,7 +313,7 @@ namespace TelroNor.Net
                 IDS sIDS = JsonConvert.DeserializeObject<IDS>(PublicProperty.PS.Md.AttachInfo);
                 // The current user must appear exactly once in ScoreInfo. If the user is absent,
                 // SingleOrDefault returns null and reading ProgressID throws.
-                sIDS.ProgressID = exam.ScoreInfo.Where(t => t.UserID == NetPublicFuncation.ESK.UserID).SingleOrDefault().ProgressID;
+                sIDS.ProgressID = exam.ScoreInfo.Where(t => t.UserID == OAuthUserInfo.MyUser.UserID).SingleOrDefault().ProgressID;
                 sIDS.SchoolExaminationID = exam.ID;
                 sIDS.PaperID = exam.Paper.ID;
                 PublicProperty.PS.Md.AttachInfo = JsonConvert.SerializeObject(sIDS);

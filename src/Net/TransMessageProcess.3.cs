@@ -38,9 +38,9 @@ namespace TelroNor.Net
                         cWin.Activate();
 
                         ChatRichTextBox.MessageContent mc = new ChatRichTextBox.MessageContent();
-                        mc.contentType = ChatRichTextBox.MessageType.text;
+                        mc.msgType = ChatRichTextBox.MessageType.Text;
                         // The header line shows the current user's nickname, styled as a time run.
-                        mc.content = OAuth.OAuthUserInfo.MyUser.Nickname;
+                        mc.messageContent = OAuth.OAuthUserInfo.MyUser.NickName;
                         cWin.txt.AppendText(mc, ChatRichTextBox.SelfDefineRun.SelfDefineRunType.time, ChatRichTextBox.SelfDefineRun.SelfDefineRunAlignment.Left);
                         cWin.txt.AppendText("\r\n", ChatRichTextBox.SelfDefineRun.SelfDefineRunType.time, ChatRichTextBox.SelfDefineRun.SelfDefineRunAlignment.Left, 2);
                         cWin.txt.AppendText(sum.MessageContent.FromByteString(), ChatRichTextBox.SelfDefineRun.SelfDefineRunType.other, ChatRichTextBox.SelfDefineRun.SelfDefineRunAlignment.Left);
@@ -54,7 +54,7 @@ namespace TelroNor.Net
                     DBOperation.AddMessage(sum, false);
 
                     //聊天未打开
-                    Window gWin = PublicProperty.GlobalWindows["chat_list"];
+                    Window gWin = PublicProperty.GlobalWindows["ChatListWindow"];
                     gWin.Dispatcher.Invoke(new System.Threading.ThreadStart(delegate
                     {
                         gWin.Activate();
@@ -92,9 +92,9 @@ namespace TelroNor.Net
             User u = NetPublicFuncation.Proto_BytesToObject<User>(DataBytes);
             // Nothing is updated while the school main window is closed; the user's status change
             // is lost, not queued.
-            if (PublicFunction.GlobalWindowIsExists("schoolmain") == false)
+            if (PublicFunction.GlobalWindowIsExists("SchoolMain") == false)
                 return;
-            SchoolMain sm = (SchoolMain)PublicProperty.GlobalWindows["schoolmain"];
+            SchoolMain sm = (SchoolMain)PublicProperty.GlobalWindows["SchoolMain"];
             sm.Dispatcher.Invoke(new System.Threading.ThreadStart(delegate
             {
                 // All list reads and writes happen on the UI thread of the main window, since the
@@ -117,9 +117,9 @@ namespace TelroNor.Net
         public static void UserExitSchoolResult(Byte[] DataBytes, WebSocket4Net.WebSocket ws)
         {
             var u = NetPublicFuncation.Proto_BytesToObject<User>(DataBytes);
-            if (PublicFunction.GlobalWindowIsExists("schoolmain") == false)
+            if (PublicFunction.GlobalWindowIsExists("SchoolMain") == false)
                 return;
-            SchoolMain sm = (SchoolMain)PublicProperty.GlobalWindows["schoolmain"];
+            SchoolMain sm = (SchoolMain)PublicProperty.GlobalWindows["SchoolMain"];
             sm.Dispatcher.Invoke(new System.Threading.ThreadStart(delegate
                 {
                     var us = OAuthUserInfo.CurrentSchool.User.Where(r => r.UserID == u.UserID).FirstOrDefault();
@@ -143,28 +143,28 @@ namespace TelroNor.Net
             // Group messages sent by the current user are skipped, as the server echoes them back.
             if (sgm.FromUserID.Equals(OAuthUserInfo.MyUser.UserID))
                 return;
-            if (PublicFunction.GlobalWindowIsExists("schoolmain") == false)
+            if (PublicFunction.GlobalWindowIsExists("SchoolMain") == false)
                 return;
-            SchoolMain sm = (SchoolMain)PublicProperty.GlobalWindows["schoolmain"];
+            SchoolMain sm = (SchoolMain)PublicProperty.GlobalWindows["SchoolMain"];
 
             var lmc = JsonConvert.DeserializeObject<List<ChatRichTextBox.MessageContent>>(sgm.MessageContent);
 
             sm.Dispatcher.Invoke(new System.Threading.ThreadStart(delegate
              {
                  ChatRichTextBox.MessageContent mc = new ChatRichTextBox.MessageContent();
-                 mc.contentType = ChatRichTextBox.MessageType.text;
+                 mc.msgType = ChatRichTextBox.MessageType.Text;
                  // The header line of a group message shows the school name, not the sender.
-                 mc.content = sm.txtSchoolName.Text;
-                 sm.txtpaper.AppendText(mc, ChatRichTextBox.SelfDefineRun.SelfDefineRunType.time, ChatRichTextBox.SelfDefineRun.SelfDefineRunAlignment.Left);
+                 mc.messageContent = sm.txtSchoolName.Text;
+                 sm.txtGroupMessageList.AppendText(mc, ChatRichTextBox.SelfDefineRun.SelfDefineRunType.time, ChatRichTextBox.SelfDefineRun.SelfDefineRunAlignment.Left);
 
-                 sm.txtpaper.AppendText("\r\n", ChatRichTextBox.SelfDefineRun.SelfDefineRunType.time, ChatRichTextBox.SelfDefineRun.SelfDefineRunAlignment.Left, 2);
+                 sm.txtGroupMessageList.AppendText("\r\n", ChatRichTextBox.SelfDefineRun.SelfDefineRunType.time, ChatRichTextBox.SelfDefineRun.SelfDefineRunAlignment.Left, 2);
 
                  foreach (var r in lmc)
                  {
-                     sm.txtpaper.AppendText(r);
+                     sm.txtGroupMessageList.AppendText(r);
                  }
-                 sm.txtpaper.AppendText("\r\n", ChatRichTextBox.SelfDefineRun.SelfDefineRunType.other, ChatRichTextBox.SelfDefineRun.SelfDefineRunAlignment.Left);
-                 sm.txtpaper.ScrollToEnd();
+                 sm.txtGroupMessageList.AppendText("\r\n", ChatRichTextBox.SelfDefineRun.SelfDefineRunType.other, ChatRichTextBox.SelfDefineRun.SelfDefineRunAlignment.Left);
+                 sm.txtGroupMessageList.ScrollToEnd();
              }));
         }
 
@@ -175,7 +175,7 @@ namespace TelroNor.Net
         {
             // JoinGroupResult and GetSchoolUsers expect the chat_list window to be registered; the
             // lookup throws if it is not.
-            Window gWin = PublicProperty.GlobalWindows["chat_list"];
+            Window gWin = PublicProperty.GlobalWindows["ChatListWindow"];
             gWin.Dispatcher.Invoke(new System.Threading.ThreadStart(delegate
             {
                 ChatListWindow chat_list = (ChatListWindow)gWin;
@@ -198,9 +198,9 @@ namespace TelroNor.Net
             var c = NetPublicFuncation.Proto_BytesToObject<Course>(DataBytes);
             if (c != null)
             {
-                if (PublicFunction.GlobalWindowIsExists("schoolmain") == false)
+                if (PublicFunction.GlobalWindowIsExists("SchoolMain") == false)
                     return;
-                SchoolMain schoolMain = (SchoolMain)PublicProperty.GlobalWindows["schoolmain"];
+                SchoolMain schoolMain = (SchoolMain)PublicProperty.GlobalWindows["SchoolMain"];
 
                 // Round-tripping through JSON copies the shared fields of Course into O_Course;
                 // exam is not filled by that copy, so it starts as an empty collection.
@@ -211,9 +211,9 @@ namespace TelroNor.Net
 
                 // The add-course window gets the O_Course copy and the raw Course before the main
                 // window is changed.
-                if (PublicFunction.GlobalWindowIsExists("addcoursewindow"))
+                if (PublicFunction.GlobalWindowIsExists("AddCourseWindow"))
                 {
-                    AddCourseWindow winCourse = (AddCourseWindow)PublicProperty.GlobalWindows["addcoursewindow"];
+                    AddCourseWindow winCourse = (AddCourseWindow)PublicProperty.GlobalWindows["AddCourseWindow"];
                     winCourse.Dispatcher.Invoke(new System.Threading.ThreadStart(delegate
                     {
                         winCourse.AddCourseResultUpdate(oc, c);
@@ -224,11 +224,10 @@ namespace TelroNor.Net
                 {
                     schoolMain.Activate();
 
-                    // The Course is serialized as one object but read back as a list, so this only
-                    // works if JSON.NET accepts a single object as a one-element list; ocl2[0] is
-                    // then the new course.
+                    // The Course is serialized as a one-element array and read back as a list;
+                    // ocl2[0] is then the new course.
                     var ocl2 = JsonConvert.DeserializeObject<List<O_Course>>(
-                         JsonConvert.SerializeObject(c));
+                         JsonConvert.SerializeObject(new[] { c }));
                     ocl2[0].exam = new System.Collections.ObjectModel.ObservableCollection<O_Examination>();
                     // Inserting at index 0 keeps the newest course first in O_Course, matching the
                     // menu and flyout inserted at position 1 below.
@@ -256,9 +255,9 @@ namespace TelroNor.Net
             {
                 // The add-exam window is told first, if open, so it can show the result even when
                 // the school main window is closed.
-                if (PublicFunction.GlobalWindowIsExists("addexamwindow"))
+                if (PublicFunction.GlobalWindowIsExists("AddExamWindow"))
                 {
-                    AddExamWindow winExam = (AddExamWindow)PublicProperty.GlobalWindows["addexamwindow"];
+                    AddExamWindow winExam = (AddExamWindow)PublicProperty.GlobalWindows["AddExamWindow"];
                     if(winExam != null)
                     winExam.Dispatcher.Invoke(new System.Threading.ThreadStart(delegate
                     {
@@ -266,9 +265,9 @@ namespace TelroNor.Net
                     }));
                 }
 
-                if (PublicFunction.GlobalWindowIsExists("schoolmain") == false)
+                if (PublicFunction.GlobalWindowIsExists("SchoolMain") == false)
                     return;
-                SchoolMain schoolMain = (SchoolMain)PublicProperty.GlobalWindows["schoolmain"];
+                SchoolMain schoolMain = (SchoolMain)PublicProperty.GlobalWindows["SchoolMain"];
 
                 schoolMain.Dispatcher.Invoke(new System.Threading.ThreadStart(delegate
                 {
@@ -338,7 +337,7 @@ namespace TelroNor.Net
         /// </summary>
         public static void GetSchoolUsers(Byte[] DataBytes, WebSocket4Net.WebSocket ws)
         {
-            Window gWin = PublicProperty.GlobalWindows["chat_list"];
+            Window gWin = PublicProperty.GlobalWindows["ChatListWindow"];
             gWin.Dispatcher.Invoke(new System.Threading.ThreadStart(delegate
             {
                 gWin.Activate();
@@ -385,9 +384,9 @@ namespace TelroNor.Net
         public static void UserJoinSchool(Byte[] DataBytes, WebSocket4Net.WebSocket ws)
         {
             var u = NetPublicFuncation.Proto_BytesToObject<User>(DataBytes);
-            if (PublicFunction.GlobalWindowIsExists("schoolmain") == false)
+            if (PublicFunction.GlobalWindowIsExists("SchoolMain") == false)
                 return;
-            SchoolMain sm = (SchoolMain)PublicProperty.GlobalWindows["schoolmain"];
+            SchoolMain sm = (SchoolMain)PublicProperty.GlobalWindows["SchoolMain"];
             sm.Dispatcher.Invoke(new System.Threading.ThreadStart(delegate
             {
                 // A known user is marked online; an unknown user is added to the school with a new

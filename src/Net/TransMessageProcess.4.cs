@@ -47,8 +47,8 @@ namespace TelroNor.Net
                 // that the catch below does not handle.
                 bi.UriSource = new Uri(ImgName, UriKind.Relative);
                 bi.EndInit();
-                System.Drawing.Image image = TelroNor.ExamBaoApp.Image_Process.ImageControlHelper.BitmapFromSource(bi);
-                Byte[] User_ByteSingleChatPicture = TelroNor.ExamBaoApp.Image_Process.ImageControlHelper.ImageToBytes(image);
+                System.Drawing.Image image = TelroNor.ChatRichTextBox.ImageCovertHelper.ToBitmap(bi);
+                Byte[] User_ByteSingleChatPicture = TelroNor.Other.ImageHelper.ImageToBytes(image);
 
                 TransCommand.SingleChatPicture m_SingleMessage = new TransCommand.SingleChatPicture();
                 m_SingleMessage.FromUserID = OAuthUserInfo.LocalUser.UserID;
@@ -95,8 +95,8 @@ namespace TelroNor.Net
 
                 bi.UriSource = new Uri(ImgName, UriKind.Relative);
                 bi.EndInit();
-                System.Drawing.Image image = TelroNor.ExamBaoApp.Image_Process.ImageControlHelper.BitmapFromSource(bi);
-                Byte[] User_ByteGroupChatPicture = TelroNor.ExamBaoApp.Image_Process.ImageControlHelper.ImageToBytes(image);
+                System.Drawing.Image image = TelroNor.ChatRichTextBox.ImageCovertHelper.ToBitmap(bi);
+                Byte[] User_ByteGroupChatPicture = TelroNor.Other.ImageHelper.ImageToBytes(image);
 
                 TransCommand.GroupChatPicture m_SingleMessage = new TransCommand.GroupChatPicture();
                 m_SingleMessage.FromUserID = OAuthUserInfo.LocalUser.UserID;
@@ -133,7 +133,7 @@ namespace TelroNor.Net
 		{
 			try
 			{
-				School school = OAuthUserInfo.CurrentSchool;
+				School school = Newtonsoft.Json.JsonConvert.DeserializeObject<School>(Newtonsoft.Json.JsonConvert.SerializeObject(OAuthUserInfo.CurrentSchool));
 				byte[] ObjData = NetPublicFuncation.Proto_ObjectToBytes<School>(school);
 				TransHeader transHeader = new TransHeader();
 				transHeader.MajorCmd = NetCmd.Cmd_SetSchool;
@@ -275,7 +275,7 @@ namespace TelroNor.Net
                     // download finishes.
                     new System.Threading.Thread(delegate()
                     {
-                        TelroNor.ExamBaoApp.FileUpDown.FileDownLoader.DownLoadFile(ExamBaoApp.Net.APIConstants.ServerBaseAddress, photoUrl, rootPath + "\\photo");
+                        TelroNor.ExamBaoApp.FileUpDown.FileDownLoader.DownLoadFile(Other.PublicProperty.Image_URL, photoUrl, rootPath + "\\photo");
                     }).Start();
                 }
                 else{
@@ -297,7 +297,7 @@ namespace TelroNor.Net
                     OAuthUserInfo.lSound[count].Auth = "";
                     new System.Threading.Thread(delegate()
                     {
-                        ExamBaoApp.FileUpDown.FileDownLoader.DownLoadFile(ExamBaoApp.Net.APIConstants.ServerBaseAddress, photoUrl, rootPath + "\\CustomMusic");
+                        ExamBaoApp.FileUpDown.FileDownLoader.DownLoadFile(Other.PublicProperty.Image_URL, photoUrl, rootPath + "\\CustomMusic");
                     }).Start();
                 }
                 else{
@@ -727,7 +727,7 @@ namespace TelroNor.Net
 
                 // The local status is set to finished right after sending, without waiting for a
                 // reply, and is then copied to this user's entry in every loaded exam.
-                OAuthUserInfo.LocalUser.ExamStatus = NetCmd.结束考试;
+                OAuthUserInfo.LocalUser.ExamStatus = ExamStatus.结束考试;
                 User u = OAuthUserInfo.LocalUser;
                 for (int j = 0; j < OAuthUserInfo.O_Course.Count; j++)
                 {
@@ -738,7 +738,7 @@ namespace TelroNor.Net
                         if (school != null)
                         {
                             int index = OAuthUserInfo.O_Course[j].exam[k].user.IndexOf(school);
-                            OAuthUserInfo.O_Course[j].exam[k].user[index].ExamStatus = NetCmd.结束考试;
+                            OAuthUserInfo.O_Course[j].exam[k].user[index].ExamStatus = ExamStatus.结束考试;
                             // The break ends only the inner loop over exams, so later courses are
                             // still searched.
                             break;
@@ -754,11 +754,11 @@ namespace TelroNor.Net
         }
         #endregion
         #region 附属用户组操作
-        public static void MessageProcess_Code_DeleteUserFromGroup(TransCommand.UserGroup ug)
+        public static void MessageProcess_Code_DeleteUserFromGroup(TransCommand.ExamUserGroup ug)
         {
             try
             {
-                byte[] ObjData = NetPublicFuncation.Proto_ObjectToBytes<TransCommand.UserGroup>(ug);
+                byte[] ObjData = NetPublicFuncation.Proto_ObjectToBytes<TransCommand.ExamUserGroup>(ug);
                 TransHeader transHeader = new TransHeader();
                 transHeader.MajorCmd = NetCmd.Cmd_DeleteUser;
                 transHeader.MinorCmd = 0;
@@ -776,7 +776,7 @@ namespace TelroNor.Net
             }
 
         }
-        public static void MessageProcess_Code_AddUserIntoGroup(UserGroup u)
+        public static void MessageProcess_Code_AddUserIntoGroup(ExamUserGroup u)
         {
             try
             {
@@ -866,7 +866,7 @@ namespace TelroNor.Net
             // Only acts when the main window is the logon form; on a worker thread it re-enters
             // itself on the UI thread, where it currently does nothing further.
             var mw = System.Windows.Application.Current.MainWindow;
-            LogonForm Form = mw as LogonForm;
+            UserLogin Form = mw as UserLogin;
             if (Form == null)
                 return;
 
@@ -890,7 +890,7 @@ namespace TelroNor.Net
             #region 界面处理
 
             var mw = System.Windows.Application.Current.MainWindow;
-            LogonForm Form = mw as LogonForm;
+            UserLogin Form = mw as UserLogin;
             if (Form == null)
                 return;
 
@@ -978,7 +978,7 @@ namespace TelroNor.Net
             var a = from p in OAuthUserInfo.O_UserGroup where p.GroupID == result.GroupID select p;
             TransCommand.Group removeITEM = s.SingleOrDefault();
             TransCommand.ExamUserGroup ExamUserGroupremoveITEM = u.SingleOrDefault();
-            TransCommand.UserGroup UserGroupremoveITEM = a.SingleOrDefault();
+            TransCommand.ExamUserGroup UserGroupremoveITEM = a.SingleOrDefault();
             if (removeITEM != null)
             {
                 OAuthUserInfo.O_Group.Remove(removeITEM);
@@ -1152,7 +1152,7 @@ namespace TelroNor.Net
         public static void MessageProcess_Code_SuperSchool(byte[] ObjData)
         {
             List<School> school = NetPublicFuncation.Proto_BytesToObject<List<School>>(ObjData);
-            var mw = System.Windows.Application.Current.MainWindow;
+            var mw = Other.PublicFunction.GlobalWindowIsExists("SchoolMain") ? Other.PublicProperty.GlobalWindows["SchoolMain"] : null;
             SchoolMain Form = mw as SchoolMain;
             if (Form == null)
                 return;
@@ -1203,7 +1203,7 @@ namespace TelroNor.Net
             TransCommand.SchoolAttention sa = NetPublicFuncation.Proto_BytesToObject<TransCommand.SchoolAttention>(ObjData);
             try
             {
-                var mw = System.Windows.Application.Current.MainWindow;
+                var mw = Other.PublicFunction.GlobalWindowIsExists("SchoolMain") ? Other.PublicProperty.GlobalWindows["SchoolMain"] : null;
                 SchoolMain Form = mw as SchoolMain;
                 if (Form == null)
                     return;
@@ -1219,7 +1219,7 @@ namespace TelroNor.Net
                 }
                 else
                 {
-                    var btnFloatAdd = (Button)Form.FindName("btnFloatAdd");
+                    var btnFloatAdd = (Button)Form.FindName("BtnFollow");
                     // IsDelete decides between removing the school by ID and adding it; the add
                     // does not check for duplicates.
                     if (sa.IsDelete)
@@ -1270,7 +1270,7 @@ namespace TelroNor.Net
             OAuthUserInfo.O_Course[0].exam[OAuthUserInfo.O_Course[0].exam.IndexOf(index)].user.Add(uam.user);
             // The data is updated before this check, so it stays current even when the welcome
             // screen is showing and no view refresh happens.
-            if (System.Windows.Application.Current.MainWindow is WelecomBG)
+            if (System.Windows.Application.Current.MainWindow is Welvidex_Main)
             {
                 return;
             }
@@ -1325,7 +1325,7 @@ namespace TelroNor.Net
                     // On a re-entry through Invoke, the score is added again, once before and once
                     // after the marshal.
                     OAuthUserInfo.O_Course[0].exam[index].ExamScoreInfoList.Add(aem.ESI);
-                    if (System.Windows.Application.Current.MainWindow is WelecomBG)
+                    if (System.Windows.Application.Current.MainWindow is Welvidex_Main)
                     {
                         return;
                     }
@@ -1368,7 +1368,7 @@ namespace TelroNor.Net
                 {
                     a.ExamScoreInfoList.Add(aem.ESI);
                 }
-                if (System.Windows.Application.Current.MainWindow is WelecomBG)
+                if (System.Windows.Application.Current.MainWindow is Welvidex_Main)
                 {
                     return;
                 }
@@ -1429,9 +1429,9 @@ namespace TelroNor.Net
             {
                 // The same handling runs for the syllabus view or the welcome screen; only the
                 // owning window differs.
-                if (!(System.Windows.Application.Current.MainWindow is WelecomBG))
+                if (!(System.Windows.Application.Current.MainWindow is Welvidex_Main))
                 {
-                    var mw = System.Windows.Application.Current.MainWindow;
+                    var mw = Other.PublicFunction.GlobalWindowIsExists("CourseViewSyllabusList") ? Other.PublicProperty.GlobalWindows["CourseViewSyllabusList"] : null;
                     CourseViewSyllabusList Form = mw as CourseViewSyllabusList;
                     if (Form == null)
                         return;
@@ -1467,7 +1467,7 @@ namespace TelroNor.Net
                 else
                 {
                     var mw = System.Windows.Application.Current.MainWindow;
-                    WelecomBG Form = mw as WelecomBG;
+                    Welvidex_Main Form = mw as Welvidex_Main;
                     if (Form == null)
                         return;
                     if (!Form.Dispatcher.CheckAccess())

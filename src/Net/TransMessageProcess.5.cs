@@ -5,7 +5,6 @@ using WS_Net;
 using TransCommand;
 using System.Windows;
 using System.Runtime.CompilerServices;
-using TelroNor.RefreshData;
 using TelroNor.OAuth;
 using System.Collections.ObjectModel;
 using Newtonsoft.Json;

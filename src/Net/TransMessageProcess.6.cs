@@ -11,7 +11,6 @@ using TransCommand;
 using TelroNor.ChatRichTextBox;
 using TelroNor.Other;
 using TelroNor.OAuth;
-using TelroNor.WelviDexMVVM;
 using System.Net.Http;
 using System.Windows.Media;
 using Newtonsoft.Json;
@@ -66,7 +65,7 @@ namespace TelroNor.Net
                             sumt);
                     }
                 }
-                else if (tc.TransCommandHead.TransType == TransCommandHead.TransCommandType.SchoolGroupMessage)
+                if (tc.TransCommandHead.TransType == TransCommandHead.TransCommandType.SchoolGroupMessage)
                 {
                     ForwardDGMessage(tc.TransCommandBody.DataBytes);
                 }
@@ -87,7 +86,7 @@ namespace TelroNor.Net
             // SingleOrDefault is not used here, so every open group-chat window bound to this
             // GroupID receives the message.
             var result = (from p in PublicProperty.AtGroupchat
-                          where p.Value.gc.ReGroupInfo.gi.GroupID.Equals(sgm.GroupID)
+                          where p.Key.Equals(sgm.GroupID)
                           select p.Value).ToArray();
             if (result.Count() > 0)
             {
@@ -757,7 +756,7 @@ namespace TelroNor.Net
             // including an empty one, takes the error branch.
             if (rs.IndexOf(mPackageType.LoginResulte) < 0 && !rs.Replace(mPackageType.GrantLogin, "").Equals(""))
             {
-                UserLogin userLogin = (LoginWindow.GlobalLoginWindow.Content as UserLogin);
+                UserLogin userLogin = (PublicProperty.GlobalWindows["UserLogin"] as UserLogin);
                 userLogin.BtnLogin.IsEnabled = true;
                 Welvidex_Main welvidex_main = new Welvidex_Main();
                 Application.Current.MainWindow = welvidex_main;
@@ -788,9 +787,9 @@ namespace TelroNor.Net
                 // Dispatcher.CurrentDispatcher belongs to the calling thread, so this Invoke runs
                 // synchronously on that thread.
                 Dispatcher.CurrentDispatcher.Invoke((ThreadStart)delegate {
-                    // This expects the main window to be registered under GlobalKeys.Main when it
-                    // is constructed above. Without that entry, the cast yields null.
-                    Welvidex_Main qm = (PublicProperty.GlobalWindows[GlobalKeys.Main] as Welvidex_Main);
+                    // The main window registers only when it has loaded, so the one constructed
+                    // above is used directly.
+                    Welvidex_Main qm = welvidex_main;
                     qm.ShowFirendList();
                     // The saved account keeps the auto-login and remember choices as they stand in
                     // the login form at this moment.
@@ -801,7 +800,7 @@ namespace TelroNor.Net
             {
                 // A failed login re-enables the button and shows the error text, leaving the login
                 // window open.
-                UserLogin userLogin = (LoginWindow.GlobalLoginWindow.Content as UserLogin);
+                UserLogin userLogin = (PublicProperty.GlobalWindows["UserLogin"] as UserLogin);
                 userLogin.IsIndeterminatePB.Visibility = Visibility.Collapsed;
                 userLogin.LabErrorInfo.Text = "用户名或密码错误";
                 userLogin.LabErrorInfo.Visibility = Visibility.Visible;
@@ -816,7 +815,7 @@ namespace TelroNor.Net
         {
             SendGroupMessage sgm = NetPublicFuncation.Proto_BytesToObject<SendGroupMessage>(DataBytes);
             var result = (from p in PublicProperty.AtGroupchat
-                          where p.Value.gc.ReGroupInfo.gi.GroupID.Equals(sgm.GroupID)
+                          where p.Key.Equals(sgm.GroupID)
                           select p.Value).ToArray();
             if (result.Count() > 0)
             {
@@ -859,13 +858,13 @@ namespace TelroNor.Net
                     {
                         // The chat window is shown before anything is appended.
                         PublicProperty.UserChatWindows[sum.FromUserID].Show();// 显示聊天窗口
-                        if (sum.MessageType.Equals(MessageTypeStatus.Normal))
+                        if (!sum.MessageType.Equals(MessageTypeStatus.Normal))
                         {
                             // 追加消息
                             WelvidexDebug.Debug("开始接收消息：" + DateTime.Now.ToString());
                             RichTextBox rtb = (RichTextBox)PublicProperty.UserChatWindows[sum.FromUserID].FindName("rtbMessageSend");
                             TextBlock tebDate = (TextBlock)PublicProperty.UserChatWindows[sum.FromUserID].FindName("txtTime");
-                            List<MessageContent> lmc = NetPublicFuncation.Proto_BytesToObject<List<MessageContent>>(sum.MessageContent);
+                            List<MessageContent> lmc = NetPublicFuncation.Proto_OffsetConvert<List<MessageContent>>(sum.MessageContent);
                             rtb.AppendRecvRichTextBoxEx(tebDate.Text, sum.FromUserID, lmc, ShowTime.Server, HeaderColor.Green, sum.SendDateTime);
                         }
                     }

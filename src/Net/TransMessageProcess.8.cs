@@ -25,9 +25,9 @@ namespace TelroNor.Net
         internal static void LoadSchoolExamClient(byte[] DataBytes)
         {
             //关闭登录界面
-            if (PublicFunction.GlobalWindowIsExists("LoginWindow"))
+            if (PublicFunction.GlobalWindowIsExists("UserLogin"))
             {
-                PublicProperty.GlobalWindows["LoginWindow"].Close();
+                PublicProperty.GlobalWindows["UserLogin"].Close();
             }
             //转换网络传输发送过来的字节数组到class对象
             SchoolExamUser suite = NetPublicFuncation.Proto_BytesToObject<SchoolExamUser>(DataBytes);
@@ -98,7 +98,7 @@ namespace TelroNor.Net
             schoolItem.ItemsSource = OAuthUserInfo.CurrentSchool.users;
             schoolItem.ItemTemplateSelector = templateSelector;
             // 第一级的Header
-            schoolItem.SetBinding(HeaderedItemsControl.HeaderProperty, new Binding("name") { Source = OAuthUserInfo.CurrentSchool });
+            schoolItem.Header = OAuthUserInfo.CurrentSchool;
             schoolItem.HeaderTemplateSelector = templateSelector;
             // 保存
             TreeView tvSchool = SchoolWindow.FindName("tvSchool") as TreeView;
@@ -114,9 +114,9 @@ namespace TelroNor.Net
                     Item.DataContext = OAuthUserInfo.O_Course[i];
                     Item.ItemsSource = OAuthUserInfo.O_Course[i].exam;
                     Item.ItemTemplateSelector = templateSelector;
-                    // The header binds to the item itself with path "name", so it depends on the
-                    // template selector and DataContext rather than on the course object directly.
-                    Item.SetBinding(HeaderedItemsControl.HeaderProperty, new Binding("name") { RelativeSource = new RelativeSource(RelativeSourceMode.Self) });
+                    // The header is the course itself, so the template selector picks the course
+                    // template and the handlers read it back as an O_Course.
+                    Item.Header = OAuthUserInfo.O_Course[i];
                     tvSchool.Items.Add(Item);
                 }
             }

@@ -1,20 +1,11 @@
 namespace TelroNor.Net
 {
-    using ClientEngine;
     using MahApps.Metro;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
     using TelroNor;
-    using TelroNor.M_DataCache;
-    using TelroNor.NetModule;
     using TelroNor.OAuth;
     using TelroNor.Other;
-    using TelroNor.ucontrol;
-    using TelroNor.ucontrol.LessonsManagement;
-    using TelroNor.ucontrol.School;
-    using TelroNor.ucontrol.School.ScoreManagement;
-    using TelroNor.user_control.ExamInfo;
-    using TelroNor.user_control.School;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
@@ -225,6 +216,51 @@ namespace TelroNor.Net
 
                     case UserCommand.修改考试题库用户:
                         UpdateExamSelectPaperUser(objData, ws);
+                        return;
+
+                    // Replies to the requests of the same code. Handlers that build windows or
+                    // change bound lists without their own dispatcher call run on the UI thread.
+                    case UserCommand.LOGIN:
+                        Application.Current.Dispatcher.Invoke(new Action(() => UserGrantLogin(objData)));
+                        return;
+
+                    case UserCommand.EnterExam:
+                        Application.Current.Dispatcher.Invoke(new Action(() => LoadSchoolExamClient(objData)));
+                        return;
+
+                    // One message per member of the exam room.
+                    case UserCommand.QueryUserByExamination:
+                    case UserCommand.GET_EXAMINATION_USERS:
+                    case UserCommand.TransferUser:
+                        Application.Current.Dispatcher.Invoke(new Action(() => User(objData)));
+                        return;
+
+                    case UserCommand.POST_USER_EXAMINATION_PERMISSION:
+                        Application.Current.Dispatcher.Invoke(new Action(() => SendUserModify(objData)));
+                        return;
+
+                    case UserCommand.DELETE_USER_EXAMINATION_PERMISSION:
+                        Application.Current.Dispatcher.Invoke(new Action(() => ModifyUser(objData)));
+                        return;
+
+                    case UserCommand.COURSE_SENDTOROOM_REQUEST:
+                        UserEnterClass(objData);
+                        return;
+
+                    case UserCommand.UnSetJob:
+                        Application.Current.Dispatcher.Invoke(new Action(() => UserLeaveClass(objData)));
+                        return;
+
+                    case UserCommand.DeleteUser:
+                        Application.Current.Dispatcher.Invoke(new Action(() => DeletePerson(objData)));
+                        return;
+
+                    case UserCommand.DELETE_USER_NICK:
+                        ModifyUserNickName(objData);
+                        return;
+
+                    case UserCommand.PreviewExaminationPaper:
+                        ReceiveExamMsg(NetPublicFuncation.Proto_BytesToObject<TransCommand.Examination>(objData), PublicProperty.GlobalWindows["SchoolMain"], new WS_Net.ReturnMessageEventArgs());
                         return;
                 }
             }

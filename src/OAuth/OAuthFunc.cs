@@ -30,6 +30,11 @@ namespace TelroNor.OAuth
 
         public static string Password = "";
 
+        /// <summary>
+        /// 当前用户ID（同OAuthUserInfo.UserID）
+        /// </summary>
+        public static string UserID { get { return OAuthUserInfo.UserID; } }
+
         private static string TokenURL = PublicProperty.TokenURL;
 
         private static string Api_URL = PublicProperty.Api_URL;
@@ -216,7 +221,7 @@ namespace TelroNor.OAuth
         {
             var httpContent = new StringContent(jsonString);
             httpContent.Headers.ContentType =
-                new MediaTypeHeaderValue("application/x-www-form-urlencoded; charset=UTF-8");
+                MediaTypeHeaderValue.Parse("application/x-www-form-urlencoded; charset=UTF-8");
             return await TaskEx.Run(() => PostData(requestUri, method, httpContent).Result);
         }
 
@@ -228,6 +233,15 @@ namespace TelroNor.OAuth
             // With obj left null this serializes to the text null, not an empty body.
             var jsonString = JsonConvert.SerializeObject(obj);
             return await TaskEx.Run(() => PostString(requestUri, method, jsonString).Result);
+        }
+
+        /// <summary>
+        ///     消息经WebSocket发给学校服务器（发送单独信息）
+        /// </summary>
+        public static void ProtoSendServer(TransCommand.TransCommandHead.TransCommandType type, TransCommand.SendUserMessage sum)
+        {
+            byte[] buffer = Net.MyClientSocket.CreateCommand(TransCommand.UserCommand.发送单独信息, sum);
+            Net.MyClientSocket.SendData2(buffer);
         }
 
         #endregion

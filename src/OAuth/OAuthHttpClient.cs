@@ -10,9 +10,20 @@ namespace TelroNor.OAuth
 {
     public class OAuthHttpClient : HttpClient
     {
+        public OAuthHttpClient(string accessToken)
+            : base(new OAuthTokenHandler(accessToken, new HttpClientHandler()))
+        {
+        }
+
         private class OAuthTokenHandler : MessageProcessingHandler
         {
             private string _accessToken;
+
+            public OAuthTokenHandler(string accessToken, HttpMessageHandler innerHandler)
+                : base(innerHandler)
+            {
+                this._accessToken = accessToken;
+            }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             protected override HttpRequestMessage ProcessRequest(HttpRequestMessage request, CancellationToken cancellationToken)

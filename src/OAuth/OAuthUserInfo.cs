@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Data;
+using Engine;
 using tyTKN2BYZ5sBj56Hwy;
 
 namespace TelroNor.OAuth
@@ -169,6 +170,68 @@ namespace TelroNor.OAuth
             set { OAuthUserInfo._O_SchoolBlackUser = value; }
         }
 
+        /// <summary>
+        /// 当前登录用户（同MyUser）
+        /// </summary>
+        public static TransCommand.User LocalUser { get { return MyUser; } set { MyUser = value; } }
+
+        public static TransCommand.UserFriend CurrentFriend { get; set; }
+
+        public static TransCommand.GroupChatPicture GroupChat { get; set; }
+
+        public static O_Examination CurrentExam { get; set; }
+
+        public static ObservableCollection<TransCommand.UserFriend> O_Friend { get; set; }
+
+        public static ObservableCollection<TransCommand.Group> O_Group { get; set; }
+
+        public static ObservableCollection<TransCommand.ExamUserGroup> O_UserGroup { get; set; }
+
+        public static ObservableCollection<TransCommand.ExamUserGroup> O_ExamUserGroup { get; set; }
+
+        public static ObservableCollection<TransCommand.Signature> O_Signature { get; set; }
+
+        public static ObservableCollection<TransCommand.AllowedUserMessage> O_AllowedUserMessage { get; set; }
+
+        public static ObservableCollection<TransCommand.MyScore> lScore { get; set; }
+
+        /// <summary>
+        /// 自定义声音
+        /// </summary>
+        public static ObservableCollection<CustomMusic> lSound { get; set; }
+
+        public static TransCommand.School ThisSchool { get; set; }
+
+        public static ObservableCollection<TransCommand.School> allschool { get; set; }
+
+        public static bool fileIsUpLoad { get; set; }
+
+        public static object CurrentGameSetting { get; set; }
+
+        /// <summary>
+        /// 被禁言的在线用户
+        /// </summary>
+        public static System.Collections.IList AllBanUserOnline { get; set; }
+
+        public static DataSet AlldaGroupMemberdt { get; set; }
+
+        public static int CurrentUserCount { get; set; }
+
+        public static OperationSchoolTypeEnum SchoolType { get; set; }
+
+        public static OperationSchool OperationSchool { get; set; }
+
+        public static OperationSchoolType OperationSchoolType { get; set; }
+
+        public static CurrentExamField OperationSchoolCurrentExamField { get; set; }
+    }
+
+    /// <summary>
+    /// 自定义声音，Auth为声音文件路径
+    /// </summary>
+    public class CustomMusic
+    {
+        public string Auth { get; set; }
     }
 
     public class UserFriendList

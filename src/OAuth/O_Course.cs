@@ -23,5 +23,10 @@ namespace TelroNor.OAuth
         public string SchoolID { get; set; }
 
         public ObservableCollection<O_Examination> exam { get; set; }
+
+        /// <summary>
+        /// 同exam
+        /// </summary>
+        public ObservableCollection<O_Examination> exams { get { return exam; } }
     }
 }

@@ -29,6 +29,24 @@ namespace TelroNor.OAuth
         public string ExamProcessID { get; set; }
         public ObservableCollection<User> user { get; set; }
         /// <summary>
+        /// ExamID、ExamId同ID，User、userinfos同user
+        /// </summary>
+        public string ExamID { get { return ID; } }
+        public string ExamId { get { return ID; } }
+        public ObservableCollection<User> User { get { return user; } set { user = value; } }
+        public ObservableCollection<User> userinfos { get { return user; } }
+        /// <summary>
+        /// 可选的出卷老师
+        /// </summary>
+        public System.Collections.Generic.List<User> selectUser { get; set; }
+        public User PaperSelectUser { get; set; }
+        public string SampleFile { get; set; }
+        public System.Collections.Generic.List<string> GroupIDsList { get; set; }
+        /// <summary>
+        /// 考试大纲
+        /// </summary>
+        public System.Collections.Generic.List<Syllabus> syllabus { get; set; }
+        /// <summary>
         /// 更改是否允许学生发送消息
         /// </summary>
         public bool AllowedMessage
@@ -115,5 +133,21 @@ namespace TelroNor.OAuth
         /// O_School.OnlineUserCount.
         /// </summary>
         public int OnlineUserCount { get; set; }
+    }
+
+    /// <summary>
+    /// 考试大纲的一节及其题目
+    /// </summary>
+    public class Syllabus
+    {
+        public string ExamInfo { get; set; }
+        public string SerialNO { get; set; }
+        public string SID { get; set; }
+        public System.Collections.Generic.List<SyllabusTask> task { get; set; }
+    }
+
+    public class SyllabusTask
+    {
+        public double FullScore { get; set; }
     }
 }

@@ -114,6 +114,18 @@ namespace TelroNor.OAuth
         public ObservableCollection<User> users { get; set; }
 
         /// <summary>
+        /// 同users
+        /// </summary>
+        public ObservableCollection<User> User { get { return users; } }
+
+        /// <summary>
+        /// 学校的群组ID（JoinGroup.GID）
+        /// </summary>
+        public string GroupID { get; set; }
+
+        public string SchoolIP { get; set; }
+
+        /// <summary>
         /// 更改是否允许学生发送消息
         /// </summary>
         public bool AllowedMessage

@@ -49,15 +49,16 @@ namespace TelroNor.Other
             SQLiteHelper sql_helper = new SQLiteHelper(PublicProperty.WelvidexDataPathConfig);
             string strsql = "insert into T_LOGIN(ID,Account,AccountPassword,LastLoginDateTime,IsAutoLogin,IsRemember) values (@ID,@Account,@AccountPassword,@LastLoginDateTime,@IsAutoLogin,@IsRemember)";
             SQLiteParameter[] parameters = {
+                        new SQLiteParameter("@ID", UserName),
                         new SQLiteParameter("@Account", UserName),
-                        new SQLiteParameter("@AccountPassword", Password+"<PASSWORD_SALT>"),
+                        new SQLiteParameter("@AccountPassword", Password+"PWD_CHANGED"),
                         new SQLiteParameter("@LastLoginDateTime", DateTime.Now),
                         new SQLiteParameter("@IsAutoLogin", IsAutoLogin),
                         new SQLiteParameter("@IsRemember", IsRemember)
                                    };
             string s= "select count(*) from T_LOGIN where Account=@Account and AccountPassword=@AccountPassword";
             object o = sql_helper.ExecuteScalar(s, CommandType.Text, parameters);
-            if (o == null)
+            if (Convert.ToInt32(o) == 0)
             {
                 int num = sql_helper.ExecuteNonQuery(strsql, CommandType.Text, parameters);
                 if (num <= 0)
@@ -103,7 +104,7 @@ namespace TelroNor.Other
                                    };
             string s = "select count(*) from T_Message where FromUserID=@FromUserID and SendDate=@SendDate";
             object o = sql_helper.ExecuteScalar(s, CommandType.Text, parameters);
-            if (o == null)
+            if (Convert.ToInt32(o) == 0)
             {
                 sql_helper.ExecuteNonQuery(strsql, CommandType.Text, parameters);
             }
@@ -233,7 +234,7 @@ namespace TelroNor.Other
                                    };
             string s = "select count(*) from T_TaskPaper where SendDate=@SendDate";
             object o = sql_helper.ExecuteScalar(s, CommandType.Text, parameters);
-            if (o == null)
+            if (Convert.ToInt32(o) == 0)
             {
                 sql_helper.ExecuteNonQuery(strsql, CommandType.Text, parameters);
             }

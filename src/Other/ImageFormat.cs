@@ -1,4 +1,7 @@
+using System;
+using System.IO;
 using System.Windows.Media.Animation;
+using System.Windows.Media.Imaging;
 
 namespace TelroNor.Other
 {
@@ -35,5 +38,31 @@ namespace TelroNor.Other
         /// WMP格式(.wmp)
         /// </summary>
         Wmp
+    }
+
+    /// <summary>
+    /// 按图片格式保存BitmapSource
+    /// </summary>
+    public static class ImageFormatExtensions
+    {
+        /// <summary>
+        /// Encodes the image with the WPF encoder of that format; Ico has no encoder.
+        /// </summary>
+        public static void Save(this BitmapSource image, Stream stream, ImageFormat format)
+        {
+            BitmapEncoder encoder;
+            switch (format)
+            {
+                case ImageFormat.Bmp: encoder = new BmpBitmapEncoder(); break;
+                case ImageFormat.Gif: encoder = new GifBitmapEncoder(); break;
+                case ImageFormat.Jpeg: encoder = new JpegBitmapEncoder(); break;
+                case ImageFormat.Png: encoder = new PngBitmapEncoder(); break;
+                case ImageFormat.Tiff: encoder = new TiffBitmapEncoder(); break;
+                case ImageFormat.Wmp: encoder = new WmpBitmapEncoder(); break;
+                default: throw new NotSupportedException(format + " has no encoder");
+            }
+            encoder.Frames.Add(BitmapFrame.Create(image));
+            encoder.Save(stream);
+        }
     }
 }

@@ -16,30 +16,30 @@ namespace TelroNor.Other
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static byte[] ImageToBytes(Image image)
         {
-            ImageFormat format = image.RawFormat;
+            System.Drawing.Imaging.ImageFormat format = image.RawFormat;
             using (MemoryStream ms = new MemoryStream())
             {
                 // Re-encodes in the image's own format; any other format writes nothing and
                 // returns an empty array.
-                if (format.Equals(ImageFormat.Jpeg))
+                if (format.Equals(System.Drawing.Imaging.ImageFormat.Jpeg))
                 {
-                    image.Save(ms, ImageFormat.Jpeg);
+                    image.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
                 }
-                else if (format.Equals(ImageFormat.Png))
+                else if (format.Equals(System.Drawing.Imaging.ImageFormat.Png))
                 {
-                    image.Save(ms, ImageFormat.Png);
+                    image.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
                 }
-                else if (format.Equals(ImageFormat.Bmp))
+                else if (format.Equals(System.Drawing.Imaging.ImageFormat.Bmp))
                 {
-                    image.Save(ms, ImageFormat.Bmp);
+                    image.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
                 }
-                else if (format.Equals(ImageFormat.Gif))
+                else if (format.Equals(System.Drawing.Imaging.ImageFormat.Gif))
                 {
-                    image.Save(ms, ImageFormat.Gif);
+                    image.Save(ms, System.Drawing.Imaging.ImageFormat.Gif);
                 }
-                else if (format.Equals(ImageFormat.Icon))
+                else if (format.Equals(System.Drawing.Imaging.ImageFormat.Icon))
                 {
-                    image.Save(ms, ImageFormat.Icon);
+                    image.Save(ms, System.Drawing.Imaging.ImageFormat.Icon);
                 }
                 byte[] buffer = new byte[ms.Length];
                 //Image.Save()会改变MemoryStream的Position，需要重新Seek到Begin
@@ -84,25 +84,25 @@ namespace TelroNor.Other
             //根据图片流创建图片
             Image image = BytesToImage(buffer);
 
-            ImageFormat format = image.RawFormat;
+            System.Drawing.Imaging.ImageFormat format = image.RawFormat;
             //根据图片类型保存到指定路径
-            if (format.Equals(ImageFormat.Jpeg))
+            if (format.Equals(System.Drawing.Imaging.ImageFormat.Jpeg))
             {
                 path += ".jpg";
             }
-            else if (format.Equals(ImageFormat.Png))
+            else if (format.Equals(System.Drawing.Imaging.ImageFormat.Png))
             {
                 path += ".png";
             }
-            else if (format.Equals(ImageFormat.Bmp))
+            else if (format.Equals(System.Drawing.Imaging.ImageFormat.Bmp))
             {
                 path += ".bmp";
             }
-            else if (format.Equals(ImageFormat.Gif))
+            else if (format.Equals(System.Drawing.Imaging.ImageFormat.Gif))
             {
                 path += ".gif";
             }
-            else if (format.Equals(ImageFormat.Icon))
+            else if (format.Equals(System.Drawing.Imaging.ImageFormat.Icon))
             {
                 // Icon files get ".icon", not ".ico".
                 path += ".icon";

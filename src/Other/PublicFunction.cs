@@ -129,6 +129,61 @@ namespace TelroNor.Other
             sm.Title = TempTitle;
         }
 
+        /// <summary>
+        /// 成员上下线后，刷新课程下各考试名单的在线标记
+        /// </summary>
+        public static void CourseListLocalStatusHandle(SchoolMain sm, System.Collections.ObjectModel.ObservableCollection<OAuth.O_Course> courses)
+        {
+            // The exam lists hold their own User objects; each takes the online mark of the same
+            // user in the school's list, and the views showing the list are redrawn.
+            foreach (OAuth.O_Course course in courses)
+            {
+                if (course.exam == null)
+                    continue;
+                foreach (OAuth.O_Examination exam in course.exam)
+                {
+                    if (exam.user == null)
+                        continue;
+                    foreach (TransCommand.User u in exam.user)
+                    {
+                        TransCommand.User su = OAuth.OAuthUserInfo.CurrentSchool.users.Where(p => p.UserID == u.UserID).FirstOrDefault();
+                        if (su != null)
+                        {
+                            u.UserLocalStatus = su.UserLocalStatus;
+                            u.UserStatus = su.UserStatus;
+                        }
+                    }
+                    System.Windows.Data.CollectionViewSource.GetDefaultView(exam.user).Refresh();
+                }
+            }
+        }
+
+        /// <summary>
+        /// 表格右键菜单中标记用户所选的课程
+        /// </summary>
+        public static void GridMarkChangeByUserSelect(SchoolMain sm, MenuItem menu)
+        {
+            // Picking a course entry checks it and clears the mark on the other entries.
+            menu.IsCheckable = true;
+            menu.Click += delegate
+            {
+                foreach (object item in sm.grid.ContextMenu.Items)
+                {
+                    MenuItem other = item as MenuItem;
+                    if (other != null && other.IsCheckable)
+                        other.IsChecked = other == menu;
+                }
+            };
+        }
+
+        /// <summary>
+        /// 好友列表
+        /// </summary>
+        public static System.Collections.ObjectModel.ObservableCollection<TransCommand.UserFriend> GetFriends()
+        {
+            return new System.Collections.ObjectModel.ObservableCollection<TransCommand.UserFriend>(OAuth.OAuthUserInfo.lFirend);
+        }
+
         public static void DeleteUserTreeViewItem(string UserID)
         {
             if (OAuth.OAuthUserInfo.CurrentSchool.users != null)

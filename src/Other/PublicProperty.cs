@@ -2,6 +2,7 @@ using Newtonsoft.Json.Linq;
 using TelroNor.BrowserCommon.Pipe;
 using TelroNor.Model;
 using TelroNor.OAuth;
+using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -19,12 +20,19 @@ namespace TelroNor.Other
 
         public static ListPrompt prompt = new ListPrompt();
 
+        static Dictionary<string, Window> _userChatWindows = new Dictionary<string, Window>();
+        static Dictionary<string, Window> globalWindows = new Dictionary<string, Window>();//存放全局窗口
+        static Dictionary<string, Window> userInfoWindows = new Dictionary<string, Window>();//存放用户窗口
+
         /// <summary>
-        /// The registries start null and stay null until a caller assigns them.
+        /// 群聊窗口，按GroupID
         /// </summary>
-        static Dictionary<string, Window> _userChatWindows = null;
-        static Dictionary<string, Window> globalWindows = null;//存放全局窗口
-        static Dictionary<string, Window> userInfoWindows = null;//存放用户窗口
+        public static Dictionary<string, SchoolMain> AtGroupchat = new Dictionary<string, SchoolMain>();
+
+        /// <summary>
+        /// 好友列表上的标记，按UserID
+        /// </summary>
+        public static Dictionary<string, UIElement> UserPoints = new Dictionary<string, UIElement>();
         #region 构造函数
         /// <summary>
         /// 构造函数
@@ -105,6 +113,13 @@ namespace TelroNor.Other
             }
         }
         /// <summary>
+        /// 头像图片的URL
+        /// </summary>
+        public static string SystemImageUriPath
+        {
+            get { return Image_URL; }
+        }
+        /// <summary>
         /// 获取用户注册的URL
         /// </summary>
         public static string UserRegister
@@ -153,8 +168,9 @@ namespace TelroNor.Other
             get
             {
                 // This is the directory of the running executable, which can differ from the
-                // working directory.
-                return Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
+                // working directory. Tests point it at a folder of their own through the
+                // AppDomain's data under this name.
+                return (AppDomain.CurrentDomain.GetData("WelvidexStartupPath") as string) ?? Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
             }
         }
         /// <summary>

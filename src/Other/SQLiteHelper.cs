@@ -41,7 +41,7 @@ namespace TelroNor.Other
 						directoryInfo.Create();
 					}
 					FileStream fileStream = new FileStream(DbPath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
-					bool flag3 = fileInfo.Name.Equals("LQDftCfg.sqlite");
+					bool flag3 = fileInfo.Name.Equals("config.db");
 					if (flag3)
 					{
 						fileStream.Write(Properties.Resources.Config, 0, Properties.Resources.Config.Length);

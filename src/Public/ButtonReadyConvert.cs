@@ -7,8 +7,6 @@ using TelroNor.Model;
 using System.Net.Http;
 using TelroNor.Public;
 using TelroNor.Common;
-using TelroNor.ViewModels;
-using TelroNor.Views;
 using System.Windows.Controls.Primitives;
 using System.Windows.Controls;
 using TransCommand;

@@ -23,11 +23,9 @@ namespace TelroNor.Public
             // made.
             var id = System.Convert.ToInt32(value);
             //查询地区的关联
-            var County = SourceDataAreas.Where(p => System.Convert.ToInt32(p["Area_ID"]) == id).Select(p => new Model.Areas { Area_ID = System.Convert.ToInt32(p["Area_ID"]), Area_Name = p["Area_Name"].ToString() }).SingleOrDefault();
-            // City and Province are matched on the same Area_ID as County, so all three resolve to
-            // the same row and its name is repeated three times.
-            var City = SourceDataAreas.Where(p => System.Convert.ToInt32(p["Area_ID"]) == System.Convert.ToInt32(County.Area_ID)).Select(p => new Model.Areas { Area_ID = System.Convert.ToInt32(p["Area_ID"]), Area_Name = p["Area_Name"].ToString() }).SingleOrDefault();
-            var Province = SourceDataAreas.Where(p => System.Convert.ToInt32(p["Area_ID"]) == System.Convert.ToInt32(City.Area_ID)).Select(p => new Model.Areas { Area_ID = System.Convert.ToInt32(p["Area_ID"]), Area_Name = p["Area_Name"].ToString() }).SingleOrDefault();
+            var County = SourceDataAreas.Where(p => System.Convert.ToInt32(p["Area_ID"]) == id).Select(p => new Model.Areas { Area_ID = System.Convert.ToInt32(p["Area_ID"]), Parent_ID = System.Convert.ToInt32(p["Parent_ID"]), Area_Name = p["Area_Name"].ToString() }).SingleOrDefault();
+            var City = SourceDataAreas.Where(p => System.Convert.ToInt32(p["Area_ID"]) == System.Convert.ToInt32(County.Parent_ID)).Select(p => new Model.Areas { Area_ID = System.Convert.ToInt32(p["Area_ID"]), Parent_ID = System.Convert.ToInt32(p["Parent_ID"]), Area_Name = p["Area_Name"].ToString() }).SingleOrDefault();
+            var Province = SourceDataAreas.Where(p => System.Convert.ToInt32(p["Area_ID"]) == System.Convert.ToInt32(City.Parent_ID)).Select(p => new Model.Areas { Area_ID = System.Convert.ToInt32(p["Area_ID"]), Area_Name = p["Area_Name"].ToString() }).SingleOrDefault();
 
             //返回结果
             var result = string.Format(" {0} {1} {2} ", Province.Area_Name, City.Area_Name, County.Area_Name);

@@ -6,7 +6,6 @@ using TransCommand;
 using TelroNor.Other;
 using System.Windows;
 using Newtonsoft.Json;
-using TelroNor.DataAccess;
 using TelroNor.OAuth;
 
 namespace TelroNor.Public

@@ -1,9 +1,7 @@
 using TelroNor.Net;
-using TelroNor.Pages.ViewModel.Exam;
 using System;
 using System.Windows.Data;
 using TransCommand;
-using TransCommand.Exam;
 
 namespace TelroNor.Public
 {

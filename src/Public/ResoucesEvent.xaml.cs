@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using TransCommand;
 using TelroNor.OAuth;
 using TelroNor.Net;
-using WS_Net.MSocket;
 
 namespace TelroNor.Public
 {

@@ -1,0 +1,60 @@
+using System;
+using System.Windows.Media;
+using System.Windows.Documents;
+
+namespace TelroNor.ChatRichTextBox
+{
+    /// <summary>
+    /// A Run of the chat box: either the header line of a message (name and current time, styled
+    /// as RichTextBoxRealization.AddHeader styles a received header) or plain body text, with the
+    /// alignment of the paragraph it goes into.
+    /// </summary>
+    public class SelfDefineRun : Run
+    {
+        /// <summary>
+        /// time: the header line; other: body text.
+        /// </summary>
+        public enum SelfDefineRunType
+        {
+            time,
+            other
+        }
+
+        /// <summary>
+        /// Alignment of the paragraph holding the run; the names are those of TextAlignment.
+        /// </summary>
+        public enum SelfDefineRunAlignment
+        {
+            Left
+        }
+
+        private SelfDefineRunType runType;
+        private SelfDefineRunAlignment runAlignment;
+
+        public SelfDefineRunType RunType
+        {
+            get { return runType; }
+        }
+
+        public SelfDefineRunAlignment RunAlignment
+        {
+            get { return runAlignment; }
+        }
+
+        public SelfDefineRun(string text, SelfDefineRunType type, SelfDefineRunAlignment alignment)
+        {
+            runType = type;
+            runAlignment = alignment;
+            if (type == SelfDefineRunType.time)
+            {
+                this.Text = text + " " + DateTime.Now.ToString();
+                this.FontSize = 13;
+                this.Foreground = Brushes.Green;
+            }
+            else
+            {
+                this.Text = text;
+            }
+        }
+    }
+}

@@ -1,0 +1,62 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using Qianji_Update;
+using TelroNor.Model;
+using TelroNor.OAuth;
+using Xunit;
+
+namespace TelroNor.Tests
+{
+    // OAuthFunc against the school-server stand-in, with the shipped config.xml.
+    [Collection("server")]
+    public class ModelOAuthTests : IDisposable
+    {
+        // A blank 1x1 PNG.
+        private static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
+        private readonly ModelFolder folder = new ModelFolder();
+
+        public ModelOAuthTests(ServerFixture server)
+        {
+            OAuthFunc.UserName = "admin";
+            OAuthFunc.Password = new Encrypt().GetEncryptPassword("admin123");
+            OAuthFunc.Authorization = null;
+        }
+
+        public void Dispose()
+        {
+            folder.Dispose();
+        }
+
+        // SchoolSetting's logo upload: a token first, then the bearer POST of the image.
+        [WpfFact]
+        public void The_token_request_precedes_an_upload_the_server_accepts()
+        {
+            string reply = OAuthFunc.PostObject(URLConfig.Dic_URL["unhandler"], "POST", Png).Result;
+
+            Assert.False(string.IsNullOrEmpty(OAuthFunc.Authorization.AccessToken));
+            Assert.EndsWith(".png", reply);
+        }
+
+        [WpfFact]
+        public void A_token_server_that_is_down_gives_the_error_envelope()
+        {
+            FieldInfo tokenUrl = typeof(OAuthFunc).GetField("TokenURL", BindingFlags.Static | BindingFlags.NonPublic);
+            object saved = tokenUrl.GetValue(null);
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int closedPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            tokenUrl.SetValue(null, "http://127.0.0.1:" + closedPort + "/token");
+            try
+            {
+                Assert.Equal(OAuthFunc.GetMessage("OAuth服务器异常，请检查域名是否正确，或联系管理员！"), OAuthFunc.Get("user").Result);
+            }
+            finally
+            {
+                tokenUrl.SetValue(null, saved);
+            }
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System.Linq;
+using TelroNor.Model;
+using TransCommand;
+using Xunit;
+
+namespace TelroNor.Tests
+{
+    public class ModelPermissionTests
+    {
+        // SchoolMain's menus are built from this list on every right click.
+        [Fact]
+        public void The_permission_list_parses_into_the_menus_SchoolMain_builds()
+        {
+            var list = PerList.PermissionList;
+            Assert.Equal(new[] { UserGroup.校管理员 }, list.Single(p => p.ID == 1001).UG);
+
+            // The tree menu of every node kind relabels exactly one Expand and one Expanded entry.
+            foreach (AllowedType type in new[] { AllowedType.学校, AllowedType.课程, AllowedType.考试 })
+            {
+                var node = list.Where(p => p.Type == type).ToList();
+                Assert.Single(node, p => p.OpName == "Expand");
+                Assert.Single(node, p => p.OpName == "Expanded");
+            }
+
+            // The member list takes the entries not flagged ALL and without a group.
+            var members = list.Where(p => p.PID.HasFlag(PermissionEnum.ALL) == false && p.Group == null).Select(p => p.ID).ToList();
+            Assert.Contains(61, members);
+            Assert.DoesNotContain(1101, members);
+        }
+    }
+}
