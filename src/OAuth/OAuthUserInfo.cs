@@ -211,7 +211,7 @@ namespace TelroNor.OAuth
         /// <summary>
         /// 被禁言的在线用户
         /// </summary>
-        public static System.Collections.IList AllBanUserOnline { get; set; }
+        public static System.Collections.IList AllBanUserOnline { get; set; } = new System.Collections.Generic.List<TransCommand.User>();
 
         public static DataSet AlldaGroupMemberdt { get; set; }
 

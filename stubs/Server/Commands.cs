@@ -79,19 +79,14 @@ namespace SchoolServer
             handlers[UserCommand.ExamWindowClosed] = c => { };
             handlers[UserCommand.TransferUser] = Transfer;
 
-            // The browser-bridge requests have no code in UserCommand yet; each is served as soon
-            // as a code of that name is there.
-            Bridge("SetExamPaper", SetExamPaper);
-            Bridge("UpdateExamScore", UpdateExamScore);
-            Bridge("GetExamInfo", GetExamInfo);
-            Bridge("PostShare", PostShare);
-        }
+            handlers[UserCommand.发布班级详情] = NewCourse;
 
-        private void Bridge(string name, Action<Ctx> handler)
-        {
-            var field = typeof(UserCommand).GetField(name);
-            if (field != null && field.IsLiteral && field.FieldType == typeof(int))
-                handlers[(int)field.GetRawConstantValue()] = handler;
+            // The browser-bridge requests, sent by the app's pipe server under the code of their
+            // reply with the page's text in UserCommand.ID.
+            handlers[UserCommand.设置指定试卷之后返回] = SetExamPaper;
+            handlers[UserCommand.用戶修改成绩] = UpdateExamScore;
+            handlers[UserCommand.获取考试信息] = GetExamInfo;
+            handlers[UserCommand.分享功能] = PostShare;
         }
 
         /// <summary>
@@ -458,6 +453,20 @@ namespace SchoolServer
                 return;
             DropExams(new List<ExamRec> { e });
             ToSchool(c.Out, s.ID, UserCommand.删除试卷, e.ID);
+        }
+
+        /// <summary>
+        /// A new course of the school, named by the request; the school gets it back.
+        /// </summary>
+        private void NewCourse(Ctx c)
+        {
+            var s = MySchool(c);
+            var req = c.Read<Course>();
+            if (s == null || string.IsNullOrWhiteSpace(req?.ClassName))
+                return;
+            var course = new CourseRec { ID = Guid.NewGuid().ToString("N"), ClassID = Guid.NewGuid().ToString("N"), ClassName = req.ClassName, SchoolID = s.ID };
+            store.Data.Courses.Add(course);
+            ToSchool(c.Out, s.ID, UserCommand.发布班级详情, store.ToCourse(course));
         }
 
         private void DeleteCourse(Ctx c)
@@ -899,7 +908,7 @@ namespace SchoolServer
         private void SetExamPaper(Ctx c)
         {
             var s = MySchool(c);
-            var parts = (c.Read<string>() ?? "").Split(',');
+            var parts = (c.Read<UserCommand>()?.ID ?? "").Split(',');
             var e = s == null ? null : CurrentExam(c, s);
             var paper = store.PaperById(parts[0].Trim());
             if (e == null || paper == null)
@@ -912,7 +921,7 @@ namespace SchoolServer
         private void UpdateExamScore(Ctx c)
         {
             var s = MySchool(c);
-            string progressId = c.Read<string>();
+            string progressId = c.Read<UserCommand>()?.ID;
             var p = store.Progress.FirstOrDefault(x => x.ProgressID == progressId);
             if (s == null || p == null)
                 return;
@@ -921,7 +930,7 @@ namespace SchoolServer
 
         private void GetExamInfo(Ctx c)
         {
-            string courseId = c.Read<string>();
+            string courseId = c.Read<UserCommand>()?.ID;
             var list = store.Data.Exams.Where(e => e.SchoolCourseID == courseId).Select(e => new MainExamInfoGroup()).ToList();
             To(c.Out, c.Peer, UserCommand.获取考试信息, list);
         }
