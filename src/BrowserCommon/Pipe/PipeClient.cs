@@ -111,7 +111,7 @@ namespace TelroNor.BrowserCommon.Pipe
         ///   关闭通道，不会影响到服务端的运行，关闭只是断开当前的通讯
         /// </summary>
         /// <param name="channel"></param>
-        private void CloseChannel(ICommunicationObject channel)
+        internal static void CloseChannel(ICommunicationObject channel)
         {
             try
             {

@@ -246,29 +246,13 @@ namespace TelroNor.BrowserCommon.Pipe
                     }
                     finally
                     {
-                        CloseChannel((ICommunicationObject)clientProxy);
+                        PipeClient.CloseChannel((ICommunicationObject)clientProxy);
                     }
                 }
             }
             catch (Exception exp)
             {
                 Console.Write(exp.Message);
-            }
-        }
-
-        private void CloseChannel(ICommunicationObject channel)
-        {
-            try
-            {
-                channel.Close();
-            }
-            catch (Exception exp)
-            {
-                Console.Write(exp.Message);
-            }
-            finally
-            {
-                channel.Abort();
             }
         }
     }
