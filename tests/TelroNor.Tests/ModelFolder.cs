@@ -7,20 +7,6 @@ using Xunit;
 namespace TelroNor.Tests
 {
     /// <summary>
-    /// A test that loads PublicProperty (directly, or through DBOperation's database paths and
-    /// OAuthFunc's settings): its static fields are WPF types, which Mono cannot load, so there the
-    /// test is skipped; it runs on Windows.
-    /// </summary>
-    public sealed class WpfFactAttribute : FactAttribute
-    {
-        public WpfFactAttribute()
-        {
-            if (Type.GetType("Mono.Runtime") != null)
-                Skip = "PublicProperty's static fields are WPF types, which Mono cannot load";
-        }
-    }
-
-    /// <summary>
     /// Points the program's folder (PublicProperty.WelvidexStartupPath) at a new temporary folder
     /// holding the shipped config.xml, for the length of a test class. The program joins paths with
     /// "\", which on this machine is part of a file name, so everything it writes lands as
@@ -42,6 +28,15 @@ namespace TelroNor.Tests
             OsField.SetValue(null, new OperatingSystem(Environment.OSVersion.Platform, new Version(5, 1)));
             AppDomain.CurrentDomain.SetData("WelvidexStartupPath", app);
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config.xml"), app + "\\config.xml");
+            if (Path.DirectorySeparatorChar != '\\')
+            {
+                // XmlDocument.Load reads the "\" of GetAppConfig's path as a folder separator: app/config.xml.
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config.xml"), Path.Combine(app, "config.xml"));
+                // SQLiteHelper picks the login template by the file name "config.db", here "app\config.db": the
+                // login database is made under its own name and moved to where the program looks for it.
+                new TelroNor.Other.SQLiteHelper(Path.Combine(app, "config.db"));
+                File.Move(Path.Combine(app, "config.db"), app + "\\config.db");
+            }
         }
 
         public void Dispose()

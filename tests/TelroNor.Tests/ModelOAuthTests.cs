@@ -19,6 +19,13 @@ namespace TelroNor.Tests
 
         public ModelOAuthTests(ServerFixture server)
         {
+            SignIn();
+        }
+
+        // OAuthFunc reads its addresses from config.xml once, in a type initializer the runtime may run as soon as
+        // a method naming its fields is compiled: kept out of the constructor so that the folder is set first.
+        private static void SignIn()
+        {
             OAuthFunc.UserName = "admin";
             OAuthFunc.Password = new Encrypt().GetEncryptPassword("admin123");
             OAuthFunc.Authorization = null;
@@ -30,7 +37,7 @@ namespace TelroNor.Tests
         }
 
         // SchoolSetting's logo upload: a token first, then the bearer POST of the image.
-        [WpfFact]
+        [Fact]
         public void The_token_request_precedes_an_upload_the_server_accepts()
         {
             string reply = OAuthFunc.PostObject(URLConfig.Dic_URL["unhandler"], "POST", Png).Result;
@@ -39,7 +46,7 @@ namespace TelroNor.Tests
             Assert.EndsWith(".png", reply);
         }
 
-        [WpfFact]
+        [Fact]
         public void A_token_server_that_is_down_gives_the_error_envelope()
         {
             FieldInfo tokenUrl = typeof(OAuthFunc).GetField("TokenURL", BindingFlags.Static | BindingFlags.NonPublic);

@@ -26,7 +26,7 @@ namespace TelroNor.Tests
             folder.Dispose();
         }
 
-        [WpfFact]
+        [Fact]
         public void A_saved_login_is_remembered_and_its_password_signs_in_again()
         {
             string sent = new Encrypt().GetEncryptPassword("admin123");
@@ -45,7 +45,7 @@ namespace TelroNor.Tests
             Assert.False(saved.IsRemember || saved.IsAutoLogin);
         }
 
-        [WpfFact]
+        [Fact]
         public void Chat_history_stores_a_message_once_and_counts_it_unread_until_read()
         {
             var sum = new SendUserMessage { FromUserID = "f1", ToUserID = OAuthUserInfo.MyUser.UserID, MessageContent = "你好", SendDateTime = "2024-05-01 10:00:00" };
@@ -60,7 +60,7 @@ namespace TelroNor.Tests
             Assert.Equal(new[] { "你好", "在吗" }, DBOperation.GetAllMessages("f1").Select(m => m.MessageContent));
         }
 
-        [WpfFact]
+        [Fact]
         public void School_tasks_are_listed_newest_first_read_and_deleted()
         {
             for (int i = 1; i <= 3; i++)

@@ -1,0 +1,8 @@
+// Test-only stand-in holding just the WPF type names that mono needs to load the program's classes in tests;
+// never used on Windows.
+namespace System.Windows
+{
+    public class Window
+    {
+    }
+}
