@@ -46,12 +46,6 @@ namespace TransCommand
         [ProtoMember(9)]
         public ExamPaper Paper { get; set; }
 
-        [ProtoMember(10)]
-        public string ExamProcessID { get; set; }
-
-        [ProtoMember(11)]
-        public List<User> user { get; set; }
-
         [ProtoMember(12)]
         public bool AllowedMessage { get; set; }
 
@@ -61,14 +55,8 @@ namespace TransCommand
         [ProtoMember(14)]
         public List<ExamScoreInfo> ScoreInfo { get; set; }
 
-        [ProtoMember(15)]
-        public List<ExamScoreInfo> ExamScoreInfoList { get; set; }
-
         [ProtoMember(16)]
         public long SID { get; set; }
-
-        [ProtoMember(17)]
-        public int SharedCount { get; set; }
 
         [ProtoMember(18)]
         public string PaperSelectUserID { get; set; }

@@ -33,9 +33,6 @@ namespace TransCommand
         [ProtoMember(8)]
         public int OnlineUserCount { get; set; }
 
-        [ProtoMember(9)]
-        public List<User> users { get; set; }
-
         [ProtoMember(10)]
         public bool AllowedMessage { get; set; }
 

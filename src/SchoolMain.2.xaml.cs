@@ -806,7 +806,7 @@ namespace TelroNor
                 uc.OpUserID = OAuth.OAuthUserInfo.MyUser.UserID;
                 uc.TargetUserID = tvItem.Header.DynamicCast<User>().UserID;
                 // Permission to message is scoped to the examination node directly above the user.
-                uc.ClassID = ((tvItem.Parent as TreeViewItem).Header as OAuth.O_Examination).ID;
+                uc.ClassID = (TreeViewTools.GetParentItem(tvItem).Header as OAuth.O_Examination).ID;
                 uc.SchoolID = OAuth.OAuthUserInfo.MyUser.SchoolID;
                 MyClientSocket.SendData2(MyClientSocket.CreateCommand<UserCommand>(UserCommand.AllowedMessage, uc));
             }

@@ -805,9 +805,7 @@ namespace TelroNor
                                 if (OAuthUserInfo.AlldaGroupMemberdt != null && OAuthUserInfo.AlldaGroupMemberdt.Tables.Count > 0)
                                 {
                                     DataView dv = OAuthUserInfo.AlldaGroupMemberdt.Tables[0].DefaultView;
-                                    // The row filter is built by joining strings, so the GroupID
-                                    // and UserID values go straight into the filter expression.
-                                    dv.RowFilter = "GID=" + AccountHelper.SelectedSchool.GroupID + " and UserID=" + OAuthUserInfo.MyUser.UserID;
+                                    dv.RowFilter = "GID='" + AccountHelper.SelectedSchool.GroupID + "' and UserID='" + OAuthUserInfo.MyUser.UserID + "'";
                                     if (dv.Count > 0)
                                     {
                                         DataTable itemTab = dv.ToTable();

@@ -228,10 +228,13 @@ namespace TelroNor
 
         /// <summary>
         /// Moves the user's role in the group from one group role to another (adds it when he had
-        /// none) and redraws the member list.
+        /// none) and redraws the member list. After 转让班主任 has rebuilt the list nothing is
+        /// selected any more, and there is no user to change.
         /// </summary>
         private void ChangePermission(User user, string groupID, int classIndex, UserGroup from, UserGroup to)
         {
+            if (user == null)
+                return;
             if (user.PID == null)
                 user.PID = new List<SchoolGroupPermission>();
             List<SchoolGroupPermission> roles = user.PID.Where(p => p.JGID != null && p.JGID.GID == groupID && p.UserGroup == from).ToList();
@@ -243,7 +246,7 @@ namespace TelroNor
 
         /// <summary>
         /// Fills the 更多 menu with one entry per main-function permission ID (entry ID - 1), each
-        /// off until Main_Permi finds the user holds it; an entry runs like the member list menu.
+        /// off until Main_Permi finds the user holds it.
         /// </summary>
         private void FillMoreMenu()
         {
@@ -252,7 +255,7 @@ namespace TelroNor
             for (int id = 1; id <= last; id++)
             {
                 Model.Permission permission = permissions.FirstOrDefault(p => p.ID == id);
-                button_gd.ContextMenu.Items.Add(new MenuItem { Header = permission == null ? id.ToString() : permission.PermissionName, DataContext = permission, IsEnabled = false });
+                button_gd.ContextMenu.Items.Add(new MenuItem { Header = permission == null ? id.ToString() : permission.PermissionName, IsEnabled = false });
             }
         }
 

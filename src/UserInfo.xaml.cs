@@ -25,7 +25,9 @@ namespace TelroNor
             if (userId == null)
                 this.DataContext = OAuthUserInfo.MyUser;
             else
-                this.DataContext = OAuthUserInfo.lFirend.Where(p => p.ToUser.UserID == userId).SingleOrDefault().ToUser;
+                // 查看资料 is offered on the whole friend tree: friends, followed users and fans.
+                this.DataContext = OAuthUserInfo.lFirend.Concat(OAuthUserInfo.lAttention).Concat(OAuthUserInfo.lFans)
+                    .Where(p => p.ToUser.UserID == userId).FirstOrDefault().ToUser;
             this.Loaded += UserInfo_Loaded;
             this.Closed += UserInfo_Closed;
         }

@@ -238,6 +238,10 @@ namespace TelroNor {
 
         //单击头像显示个人资料
         private void HeadPic_MouseUp(object sender, MouseButtonEventArgs e) {
+            if (PublicFunction.UserInfoWindowIsExists(OAuthUserInfo.MyUser.UserID)) {
+                PublicProperty.UserInfoWindows[OAuthUserInfo.MyUser.UserID].Activate();
+                return;
+            }
             // A null ID is passed here, while the friend path passes the friend's user ID.
             var userInfo = new UserInfo(null);
             userInfo.Show();
@@ -689,7 +693,9 @@ namespace TelroNor {
             switch (header) {
                 case "切换账号":
                     // Makes the login window the application's main window before this one closes.
-                    // Entering a school closes the login window, so then a new one is opened.
+                    // Entering a school closes the login window, so then a new one is opened on a new
+                    // connection, and the signed-in one is closed (the server signs that user off).
+                    if (!PublicFunction.GlobalWindowIsExists("UserLogin")) { MyClientSocket.ws.Close(); }
                     var this_ = PublicFunction.GlobalWindowIsExists("UserLogin") ? (UserLogin)PublicProperty.GlobalWindows["UserLogin"] : new UserLogin();
                     Application.Current.MainWindow = this_;
                     this_.Show();

@@ -149,7 +149,7 @@ namespace TelroNor.ChatRichTextBox
                 Document.Blocks.Add(new Paragraph());
                 return;
             }
-            para.Inlines.Add(new SelfDefineRun(text, runType, alignment));
+            para.Inlines.Add(new SelfDefineRun(text, runType));
         }
 
         /// <summary>

@@ -6,8 +6,7 @@ namespace TelroNor.ChatRichTextBox
 {
     /// <summary>
     /// A Run of the chat box: either the header line of a message (name and current time, styled
-    /// as RichTextBoxRealization.AddHeader styles a received header) or plain body text, with the
-    /// alignment of the paragraph it goes into.
+    /// as RichTextBoxRealization.AddHeader styles a received header) or plain body text.
     /// </summary>
     public class SelfDefineRun : Run
     {
@@ -21,30 +20,15 @@ namespace TelroNor.ChatRichTextBox
         }
 
         /// <summary>
-        /// Alignment of the paragraph holding the run; the names are those of TextAlignment.
+        /// Alignment of the paragraph the run goes into; the names are those of TextAlignment.
         /// </summary>
         public enum SelfDefineRunAlignment
         {
             Left
         }
 
-        private SelfDefineRunType runType;
-        private SelfDefineRunAlignment runAlignment;
-
-        public SelfDefineRunType RunType
+        public SelfDefineRun(string text, SelfDefineRunType type)
         {
-            get { return runType; }
-        }
-
-        public SelfDefineRunAlignment RunAlignment
-        {
-            get { return runAlignment; }
-        }
-
-        public SelfDefineRun(string text, SelfDefineRunType type, SelfDefineRunAlignment alignment)
-        {
-            runType = type;
-            runAlignment = alignment;
             if (type == SelfDefineRunType.time)
             {
                 this.Text = text + " " + DateTime.Now.ToString();

@@ -74,6 +74,6 @@ namespace TelroNor.Controls
 			ImageQueue.OnComplate += ImageDecoder.ImageQueue_OnComplate;
 		}
 
-		private static readonly DependencyProperty SourceProperty = DependencyProperty.RegisterAttached("Source", typeof(string), typeof(ImageDecoder), new PropertyMetadata(new PropertyChangedCallback(ImageDecoder.OnSourceWithSourceChanged)));
+		private static readonly DependencyProperty SourceProperty = DependencyProperty.RegisterAttached("SourcePropertyPlaceholder", typeof(string), typeof(ImageDecoder), new PropertyMetadata(new PropertyChangedCallback(ImageDecoder.OnSourceWithSourceChanged)));
 	}
 }

@@ -7,6 +7,5 @@ namespace TelroNor.WelviDexClass
     {
         public static string SchoolMain = "SchoolMain";
         public static string SchoolSetting = "SchoolSetting";
-        public static string Main = "Welvidex_Main";
     }
 }

@@ -173,7 +173,7 @@ namespace TelroNor.Net
         /// </summary>
         public static void JoinGroupResult(Byte[] DataBytes, WebSocket4Net.WebSocket ws)
         {
-            // JoinGroupResult and GetSchoolUsers expect the chat_list window to be registered; the
+            // JoinGroupResult and GetSchoolUsers expect ChatListWindow to be registered; the
             // lookup throws if it is not.
             Window gWin = PublicProperty.GlobalWindows["ChatListWindow"];
             gWin.Dispatcher.Invoke(new System.Threading.ThreadStart(delegate

@@ -108,8 +108,7 @@ namespace TelroNor.Net
             {
                 foreach (O_Course course in OAuthUserInfo.O_Course)
                 {
-                    // Only an exam whose score list is shown (ReceiveExamMsg made it) has one.
-                    foreach (O_Examination e in course.exam.Where(p => p.ID == esi.ExamID && p.ExamScoreInfoList != null))
+                    foreach (O_Examination e in course.exam.Where(p => p.ID == esi.ExamID))
                     {
                         ExamScoreInfo old = e.ExamScoreInfoList.Where(p => p.UserID == esi.UserID).FirstOrDefault();
                         if (old != null)

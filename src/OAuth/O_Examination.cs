@@ -41,7 +41,7 @@ namespace TelroNor.OAuth
         public System.Collections.Generic.List<User> selectUser { get; set; }
         public User PaperSelectUser { get; set; }
         public string SampleFile { get; set; }
-        public System.Collections.Generic.List<string> GroupIDsList { get; set; }
+        public System.Collections.Generic.List<string> GroupIDsList { get; set; } = new System.Collections.Generic.List<string>();
         /// <summary>
         /// 考试大纲
         /// </summary>

@@ -97,16 +97,11 @@ namespace TelroNor.OAuth
     public class TcpFile
     {
         /// <summary>
-        /// 上传完成后服务器上的文件
-        /// </summary>
-        public ServerFullPath FullPath { get; private set; }
-
-        /// <summary>
         /// 上传完成
         /// </summary>
         public void fe_Finish(ServerFullPath path)
         {
-            FullPath = path;
+            // Nothing in the program starts an upload, so no upload is left to finish here.
         }
     }
 }

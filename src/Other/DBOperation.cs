@@ -356,10 +356,10 @@ namespace TelroNor.Other
         {
             SQLiteHelper sql_helper = new SQLiteHelper(PublicProperty.UserDataPathConfig);
             SQLiteParameter[] parameters = {
-                        new SQLiteParameter("@SchoolID", SchoolID),//不等于选择的学校ID
+                        new SQLiteParameter("@SchoolID", SchoolID),//选择的学校ID
                         new SQLiteParameter("@IsReader", true)//已经阅读过的删除
                                    };
-            string strsql = "Delete From T_TaskPaper Where SchoolID<>@SchoolID and IsReader=@IsReader";
+            string strsql = "Delete From T_TaskPaper Where SchoolID=@SchoolID and IsReader=@IsReader";
             int num = sql_helper.ExecuteNonQuery(strsql, CommandType.Text, parameters);
             if (num <= 0)
             {

@@ -12,14 +12,12 @@ using TransCommand;
 
 namespace TelroNor.ServerWCF
 {
-    /// <summary>One ban on a user in an exam; IsHistory once it has been lifted.</summary>
+    /// <summary>One ban on a user; IsHistory once it has been lifted.</summary>
     public class BanRecord
     {
         public string UserID { get; set; }
-        public string ExamID { get; set; }
         public DateTime StartTime { get; set; }
         public bool IsHistory { get; set; }
-        public string Reason { get; set; }
     }
 
     /// <summary>The result of making a user class leader; ErrorMessage is true when it was stored.</summary>
@@ -37,15 +35,15 @@ namespace TelroNor.ServerWCF
     }
 
     /// <summary>
-    /// The console's member administration: bans (sent to the server as Muted/Unmute and kept as
-    /// records for this session) and class leaders (sent as a role grant and kept in the user's
-    /// local group-member table).
+    /// The console's member administration: bans (sent to the server as Muted/Unmute, which bar
+    /// the user in the whole school, and kept as records for this session) and class leaders (sent
+    /// as a role grant and kept in the user's local group-member table).
     /// </summary>
     public static class AccountHelper
     {
         private static readonly List<BanRecord> bans = new List<BanRecord>();
 
-        /// <summary>The current school's own group; bans apply in the user's current exam.</summary>
+        /// <summary>The current school's own group, in the user's current exam.</summary>
         public static SelectedSchoolInfo SelectedSchool
         {
             get { return new SelectedSchoolInfo { GroupType = GroupType.SCHOOL, ClassID = OAuthUserInfo.MyUser.ExamID, GroupID = OAuthUserInfo.CurrentSchool.GroupID }; }
@@ -57,28 +55,30 @@ namespace TelroNor.ServerWCF
             get { return new SQLiteHelper(PublicProperty.UserDataPathConfig); }
         }
 
-        /// <summary>Every ban of the user in the exam, oldest first.</summary>
+        /// <summary>
+        /// Every ban of the user, oldest first. A ban bars him in the whole school, so the exam
+        /// does not narrow it (the menu bans under the operator's exam and asks under the user's).
+        /// </summary>
         public static Task<BanRecord[]> QueryUserBanMessage(string userID, string examID)
         {
             lock (bans)
-                return Task.FromResult(bans.Where(b => b.UserID == userID && b.ExamID == examID).ToArray());
+                return Task.FromResult(bans.Where(b => b.UserID == userID).ToArray());
         }
 
         public static Task<BanRecord> BanSpeak(bool ban, string userID, string examID, List<string> reasons)
         {
-            return BanSpeak(ban, userID, examID, string.Join(",", reasons));
+            return BanSpeak(ban, userID);
         }
 
         public static Task<BanRecord> BanSpeak(bool ban, string userID, string examID, SChatMessageContentPacket packet)
         {
-            return BanSpeak(ban, userID, examID, string.Join(",", packet.DetailsMessagePacket));
+            return BanSpeak(ban, userID);
         }
 
         /// <summary>
-        /// Bans the user in the exam, or lifts his open bans there; null when the command could
-        /// not be sent.
+        /// Bans the user, or lifts his open bans; null when the command could not be sent.
         /// </summary>
-        private static Task<BanRecord> BanSpeak(bool ban, string userID, string examID, string reason)
+        private static Task<BanRecord> BanSpeak(bool ban, string userID)
         {
             return Task.Run(() =>
             {
@@ -91,13 +91,13 @@ namespace TelroNor.ServerWCF
                 {
                     return null;
                 }
-                BanRecord record = new BanRecord { UserID = userID, ExamID = examID, StartTime = DateTime.Now, IsHistory = !ban, Reason = reason };
+                BanRecord record = new BanRecord { UserID = userID, StartTime = DateTime.Now, IsHistory = !ban };
                 lock (bans)
                 {
                     if (ban)
                         bans.Add(record);
                     else
-                        bans.Where(b => b.UserID == userID && b.ExamID == examID).ToList().ForEach(b => b.IsHistory = true);
+                        bans.Where(b => b.UserID == userID).ToList().ForEach(b => b.IsHistory = true);
                 }
                 return record;
             });

@@ -17,7 +17,6 @@ namespace EIMClient
     /// </summary>
     public enum ShareInfoType
     {
-        USER,
         ADMINSYSTEM
     }
 
@@ -31,7 +30,7 @@ namespace EIMClient
     }
 
     /// <summary>
-    /// A chat notice: its kind, its lines, and the plain texts that detail it (e.g. a ban reason).
+    /// A chat notice: its kind, its lines, and the plain texts that detail it.
     /// </summary>
     public class SChatMessageContentPacket
     {

@@ -7,11 +7,10 @@ using TelroNor.OAuth;
 
 namespace TelroNor
 {
-    /// <summary>One question of a paper and its answer key.</summary>
+    /// <summary>One question of a paper.</summary>
     public class ExamQuestion
     {
         public string Content { get; set; }
-        public string Answer { get; set; }
     }
 
     /// <summary>A question paper: the exam it belongs to, its title and its questions.</summary>
@@ -33,7 +32,6 @@ namespace TelroNor
 
     public enum BuildModel
     {
-        New,
         Edit
     }
 
@@ -56,7 +54,8 @@ namespace TelroNor
 
         /// <summary>
         /// The exam's published paper (the retake paper for a 补考 exam); an exam with no paper
-        /// yet gets an empty one named after it.
+        /// yet gets an empty one named after it. Apart from GetExamQuestions because PublicParam
+        /// holds WPF panels, which the tests cannot load.
         /// </summary>
         public static ExamQuestionSet LoadPaper(O_Examination exam, O_School school)
         {

@@ -69,7 +69,7 @@ namespace TelroNor
             {
                 questions.Children.Add(new TextBlock { Text = (i + 1) + ". " + set.Questions[i].Content, TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 6, 0, 0) });
                 answers.Children.Add(new TextBlock { Text = (i + 1) + ".", Margin = new Thickness(0, 6, 0, 0) });
-                answers.Children.Add(new TextBox { Tag = set.Questions[i] });
+                answers.Children.Add(new TextBox());
             }
             List<Grid> grids = new List<Grid>();
             grids.Add(new Grid { DataContext = new ExamParamDataContext { examination = exam }, Children = { new ScrollViewer { Content = questions } } });
@@ -155,8 +155,8 @@ namespace TelroNor
     }
 
     /// <summary>
-    /// Edits a question paper kept in the document's file: questions with their answer keys.
-    /// 保存 writes the file and closes with true; examQuestionSet is the paper.
+    /// Edits a question paper kept in the document's file. 保存 writes the file and closes with
+    /// true; examQuestionSet is the paper.
     /// </summary>
     public class BuildExamination : Window
     {
@@ -164,7 +164,6 @@ namespace TelroNor
         private readonly DoucmentModel document;
         private readonly ListBox list = new ListBox { DisplayMemberPath = "Content", Height = 200 };
         private readonly TextBox content = new TextBox { AcceptsReturn = true, Height = 60, TextWrapping = TextWrapping.Wrap };
-        private readonly TextBox answer = new TextBox();
 
         public BuildExamination(DoucmentModel document, ExamQuestionSet set, BuildModel mode)
         {
@@ -184,9 +183,9 @@ namespace TelroNor
             Button cancel = new Button { Content = "取消", Margin = new Thickness(5), Padding = new Thickness(10, 2, 10, 2), IsCancel = true };
             add.Click += (s, e) =>
             {
-                examQuestionSet.Questions.Add(new ExamQuestion { Content = content.Text, Answer = answer.Text });
+                examQuestionSet.Questions.Add(new ExamQuestion { Content = content.Text });
                 list.Items.Refresh();
-                content.Text = answer.Text = "";
+                content.Text = "";
             };
             remove.Click += (s, e) =>
             {
@@ -203,7 +202,7 @@ namespace TelroNor
                 Margin = new Thickness(10),
                 Children =
                 {
-                    list, new TextBlock { Text = "试题" }, content, new TextBlock { Text = "答案" }, answer,
+                    list, new TextBlock { Text = "试题" }, content,
                     new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right, Children = { add, remove, save, cancel } }
                 }
             };

@@ -37,10 +37,7 @@ namespace TelroNor
                 return (T)value;
             if (typeof(T) == typeof(string))
                 return (T)(object)value.ToString();
-            TypeConverter converter = TypeDescriptor.GetConverter(typeof(T));
-            if (converter.CanConvertFrom(value.GetType()))
-                return (T)converter.ConvertFrom(value);
-            return (T)Convert.ChangeType(value, typeof(T));
+            return (T)TypeDescriptor.GetConverter(typeof(T)).ConvertFrom(value);
         }
 
         public static Guid ToGuid(this string value)

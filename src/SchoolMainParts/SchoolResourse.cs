@@ -13,8 +13,8 @@ namespace TelroNor.Classes
     public static class QStrings
     {
         public const string FriendsPage_Dialog_Okz = "确定";
-        public const string SchoolMain_ReLogin = "重复登录";
-        public const string SchoolMain_ReLogin_Msg = "您的账号已在其他地方登录，本窗口将关闭。";
+        public const string SchoolMain_ReLogin = "重新登录";
+        public const string SchoolMain_ReLogin_Msg = "您已被强制下线，本窗口将关闭，请重新登录。";
         public const string SchoolMain_SendMsg = "发送消息";
         public const string SchoolMain_AddClass = "添加班级";
         public const string SchoolMain_ClassManage_ExportToExcle = "导出到Excel";

@@ -68,16 +68,6 @@ namespace TelroNor.TeacherExamControl
             get { return result.Task; }
         }
 
-        public TimeValue BanTime
-        {
-            get { return TimeModel.GetTimes()[(string)time.SelectedItem]; }
-        }
-
-        public string Reason
-        {
-            get { return reason.Text; }
-        }
-
         private void Finish(bool confirmed)
         {
             result.TrySetResult(confirmed);
@@ -167,35 +157,18 @@ namespace TelroNor.TeacherExamControl
     }
 
     /// <summary>
-    /// 课程班管理: the groups of the course class (left) and the school's groups (right);
-    /// 加入 and 移出 move a group in or out of the course class.
+    /// 课程班管理: the groups of the course class and the school's groups.
     /// </summary>
     public class ManagerLXTeacher : UserControl
     {
-        public ManagerLXTeacher(IList group, IEnumerable groupsList)
+        public ManagerLXTeacher(IEnumerable group, IEnumerable groupsList)
         {
-            ListBox mine = new ListBox { ItemsSource = group, Height = 200 };
-            ListBox all = new ListBox { ItemsSource = groupsList, Height = 200 };
-            Button join = new Button { Content = "加入", Margin = new Thickness(5) };
-            Button leave = new Button { Content = "移出", Margin = new Thickness(5) };
-            join.Click += (s, e) =>
-            {
-                if (all.SelectedItem != null && !group.Contains(all.SelectedItem))
-                    group.Add(all.SelectedItem);
-                mine.Items.Refresh();
-            };
-            leave.Click += (s, e) =>
-            {
-                group.Remove(mine.SelectedItem);
-                mine.Items.Refresh();
-            };
             Content = new StackPanel
             {
                 Children =
                 {
-                    new TextBlock { Text = "本班群组" }, mine,
-                    new StackPanel { Orientation = Orientation.Horizontal, Children = { join, leave } },
-                    new TextBlock { Text = "学校群组" }, all
+                    new TextBlock { Text = "本班群组" }, new ListBox { ItemsSource = group, Height = 200 },
+                    new TextBlock { Text = "学校群组" }, new ListBox { ItemsSource = groupsList, Height = 200 }
                 }
             };
         }

@@ -55,9 +55,9 @@ namespace SchoolServer
             handlers[UserCommand.COURSE_SENDTOROOM_REQUEST] = AutoPlace;
             handlers[UserCommand.OPEN_ARRANGEMENTPLAN] = c => { };
             handlers[UserCommand.AllowedGetDataInfo] = c => { };
-            handlers[UserCommand.SubmitLockLoginDeviceType] = LockDevice;
-            handlers[UserCommand.SubmitUnLockLoginDeviceType] = UnlockDevice;
-            handlers[UserCommand.RunState] = c => { var uc = c.Read<UserCommand>(); store.Likes[uc.ID ?? ""] = store.Likes.GetValueOrDefault(uc.ID ?? "") + 1; };
+            handlers[UserCommand.SubmitLockLoginDeviceType] = c => { };
+            handlers[UserCommand.SubmitUnLockLoginDeviceType] = c => { };
+            handlers[UserCommand.RunState] = c => { };
             handlers[UserCommand.KillUser] = KillUser;
             handlers[UserCommand.AllowedMessage] = AllowedMessage;
             handlers[UserCommand.Muted] = c => Mute(c, true);
@@ -68,7 +68,7 @@ namespace SchoolServer
             handlers[UserCommand.ReadyForExamination] = Ready;
             handlers[UserCommand.PreviewExaminationPaper] = Preview;
             handlers[UserCommand.ForceStartExamination] = ForceStart;
-            handlers[UserCommand.AllowedUserCreateTeam] = AllowTeam;
+            handlers[UserCommand.AllowedUserCreateTeam] = c => { };
             handlers[UserCommand.DeleteUser] = DeleteUser;
             handlers[UserCommand.UnSetJob] = UnSetJob;
             handlers[UserCommand.GetSchoolBlackList] = BlackList;
@@ -545,17 +545,6 @@ namespace SchoolServer
             ToSchool(c.Out, s.ID, UserCommand.GET_EXAMINATION_USERS, user);
         }
 
-        private void LockDevice(Ctx c)
-        {
-            store.DeviceLocks.Add(c.Read<UserCommand>());
-        }
-
-        private void UnlockDevice(Ctx c)
-        {
-            var uc = c.Read<UserCommand>();
-            store.DeviceLocks.RemoveAll(l => l.TargetUserID == uc.TargetUserID && l.ID == uc.ID);
-        }
-
         private void KillUser(Ctx c)
         {
             var s = MySchool(c);
@@ -754,13 +743,6 @@ namespace SchoolServer
             }
         }
 
-        private void AllowTeam(Ctx c)
-        {
-            var utd = c.Read<UserDateTime>();
-            if (utd?.user?.UserID != null)
-                store.TeamCreateUntil[utd.user.UserID] = DateTime.Now.AddHours((int)utd.timeValue);
-        }
-
         /// <summary>
         /// 删除: the member leaves the school and goes on its black list.
         /// </summary>
@@ -792,11 +774,14 @@ namespace SchoolServer
             ToSchool(c.Out, s.ID, c.Code, store.ToUser(target, s.ID));
         }
 
+        /// <summary>
+        /// The member the request names goes to the room with its SSID (0: the school list).
+        /// </summary>
         private void Transfer(Ctx c)
         {
             var sent = c.Read<User>();
             var s = store.SchoolBySid(sent.SID) ?? MySchool(c);
-            var m = s == null ? null : store.Member(s.ID, c.Peer.UserID);
+            var m = s == null ? null : store.Member(s.ID, sent.UserID);
             if (m == null)
                 return;
             var room = sent.SSID == 0 ? null : store.ExamBySsid(s.ID, sent.SSID);
@@ -805,7 +790,7 @@ namespace SchoolServer
             m.SSID = sent.SSID;
             m.ExamID = room?.ID;
             m.ExamStatus = room == null ? ExamStatus.None : ExamStatus.待开考;
-            ToSchool(c.Out, s.ID, UserCommand.TransferUser, store.ToUser(Me(c), s.ID));
+            ToSchool(c.Out, s.ID, UserCommand.TransferUser, store.ToUser(store.UserById(m.UserID), s.ID));
         }
 
         #endregion
@@ -915,6 +900,7 @@ namespace SchoolServer
                 return;
             e.PaperID = paper.ID;
             e.PaperSelectUserID = c.Peer.UserID;
+            ToSchool(c.Out, s.ID, UserCommand.修改考试题库用户, store.ToExam(e));
             ToSchool(c.Out, s.ID, UserCommand.设置指定试卷之后返回, store.ToExam(e));
         }
 

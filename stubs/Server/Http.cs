@@ -1,6 +1,6 @@
 // Stand-in for the school server's HTTP side: the password-grant token endpoint (a plain sign-in stand-in), the
-// bearer-token API calls with their {Status, Code, Message, Data} envelope, the exam-paper handlers, the update
-// check, the logo upload and images, and the plain pages the browser windows open.
+// bearer-token calls with their {Status, Code, Message, Data} envelope (the exam-paper handlers, the user-info
+// form), the update check, the logo upload and images, and the plain pages the browser windows open.
 using System.Net;
 using System.Text;
 using System.Text.Json;
@@ -22,7 +22,6 @@ namespace SchoolServer
             app.MapGet("/EA/PaperCollection.ashx", (HttpContext ctx) => PaperCollection(ctx, store));
             app.MapPost("/EA/ExamPaper.ashx", Handler(ctx => ExamPaper(ctx, store)));
 
-            app.MapGet("/", () => Hall(store));
             app.MapGet("/hall/indexnew", () => Hall(store));
             app.MapGet("/Pages/CoursewareDownload.aspx", (string action) => Courseware(action));
             app.MapGet("/View/ExamCourse_password.aspx", () => SelectPaper(store));
@@ -30,9 +29,6 @@ namespace SchoolServer
             app.MapGet("/api/ExamPlateform/_Content{action}", (string action) => Content(store, action));
             app.MapGet("/register", () => Page("注册", "<p>请向学校管理员申请账号。</p>"));
             app.MapGet("/password", () => Page("找回密码", "<p>请联系学校管理员重置密码。</p>"));
-            app.MapGet("/signup/signup", () => Page("申请学校", "<p>请联系平台管理员开通学校。</p>"));
-
-            app.Map("/api/{**path}", (HttpContext ctx, string path) => Api(ctx, store, path));
         }
 
         #region helpers
@@ -119,21 +115,6 @@ namespace SchoolServer
                 Console.WriteLine("[http] token for " + user.UserName);
                 return Results.Json(new { access_token = token, token_type = "bearer", expires_in = 3600, scope = form["scope"].ToString() });
             }
-        }
-
-        private static IResult Api(HttpContext ctx, Store store, string path)
-        {
-            var user = Bearer(ctx, store);
-            if (user == null)
-                return EnvelopeResult(401, 0, "Unauthorized");
-            if (string.Equals(path, "user", StringComparison.OrdinalIgnoreCase))
-            {
-                lock (store.Lock)
-                {
-                    return EnvelopeResult(200, 1, "OK", store.ToUser(user));
-                }
-            }
-            return EnvelopeResult(404, 0, "NotFound");
         }
 
         /// <summary>

@@ -157,17 +157,11 @@ namespace SchoolServer
 
         public readonly List<ProgressRec> Progress = new List<ProgressRec>();
         public readonly List<AllowedUserMessage> Muted = new List<AllowedUserMessage>();
-        public readonly List<Signature> Signatures = new List<Signature>();
-        public readonly Dictionary<string, List<string>> Groups = new Dictionary<string, List<string>>();
         public readonly Dictionary<string, (string UserID, DateTime Expires)> Tokens = new Dictionary<string, (string, DateTime)>();
         public readonly Dictionary<string, byte[]> Images = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
-        public readonly List<UserCommand> DeviceLocks = new List<UserCommand>();
-        public readonly Dictionary<string, DateTime> TeamCreateUntil = new Dictionary<string, DateTime>();
-        public readonly Dictionary<string, int> Likes = new Dictionary<string, int>();
 
         /// <summary>
-        /// Who is online where: filled by the socket sides (user ID to the school IDs of his open
-        /// school windows, "" for none).
+        /// Whether a user is signed in (with a school: has its window open); set to the hub's test.
         /// </summary>
         public Func<string, string, bool> IsOnline = (u, s) => false;
 

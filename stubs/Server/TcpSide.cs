@@ -221,9 +221,6 @@ namespace SchoolServer
                         sig.UserID ??= user;
                         if (cmd == NetCmd.Cmd_UploadOneSignature)
                             sig.ID = string.IsNullOrEmpty(sig.ID) ? Guid.NewGuid().ToString() : sig.ID;
-                        store.Signatures.RemoveAll(x => x.ID == sig.ID);
-                        if (cmd != NetCmd.Cmd_DeleteOneSignature)
-                            store.Signatures.Add(sig);
                         Reply(o, peer, cmd, sig);
                         return;
                     }
@@ -231,14 +228,9 @@ namespace SchoolServer
                 case NetCmd.Cmd_DeleteGroup:
                     {
                         var g = Hub.Read<Group>(body);
-                        string user = UserOf(peer) ?? "";
-                        if (!store.Groups.TryGetValue(user, out var groups))
-                            store.Groups[user] = groups = new List<string>();
+                        UserOf(peer);
                         if (string.IsNullOrEmpty(g.GroupID))
                             g.GroupID = Guid.NewGuid().ToString();
-                        groups.Remove(g.GroupID);
-                        if (cmd == NetCmd.Cmd_UpdateGroup)
-                            groups.Add(g.GroupID);
                         Reply(o, peer, cmd, g);
                         return;
                     }

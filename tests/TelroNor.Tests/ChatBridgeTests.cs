@@ -1,14 +1,59 @@
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Threading;
 using Newtonsoft.Json;
 using TelroNor.BrowserCommon.MemoryShare;
 using TelroNor.BrowserCommon.Pipe;
+using TelroNor.Net;
+using TransCommand;
 using tyTKN2BYZ5sBj56Hwy;
+using WebSocket4Net;
 using Xunit;
 
 namespace TelroNor.Tests
 {
+    [Collection("server")]
     public class ChatBridgeTests
     {
+        public ChatBridgeTests(ServerFixture server)
+        {
+        }
+
+        [Fact]
+        public void Page_request_is_forwarded_to_the_school_server_and_answered_under_its_reply_code()
+        {
+            var frames = new BlockingCollection<CommandData>();
+            var opened = new ManualResetEventSlim();
+            MyClientSocket.ws = new WebSocket("ws://127.0.0.1:8090/ws");
+            MyClientSocket.ws.Opened += (s, e) => opened.Set();
+            MyClientSocket.ws.DataReceived += (s, e) => frames.Add(NetPublicFuncation.Proto_BytesToObject<CommandData>(e.Data));
+            MyClientSocket.ws.Open();
+            Assert.True(opened.Wait(10000), "the socket did not open");
+            try
+            {
+                var user = new User { UserName = "admin", UserPassword = new Qianji_Update.Encrypt().GetEncryptPassword("admin123"), OS = "test" };
+                MyClientSocket.SendData2(MyClientSocket.CreateCommand(UserCommand.LOGIN, user));
+                // What JsEvent.GetExamInfo sends for a course that has one exam.
+                new PipeServer().DisplayCommandOnServer(JsonConvert.SerializeObject(new PipeCommandData
+                {
+                    ClientID = Guid.NewGuid(),
+                    CommmdText = "GetExamInfo",
+                    md = new MemoryData { AttachInfo = "98c7ccee-74a7-46bf-82f5-6ab1eaabc76d" }
+                }));
+
+                CommandData reply;
+                do
+                {
+                    Assert.True(frames.TryTake(out reply, 10000), "no reply to GetExamInfo");
+                } while (reply.CMD != UserCommand.获取考试信息);
+                Assert.Single(NetPublicFuncation.Proto_BytesToObject<List<MainExamInfoGroup>>(reply.Data));
+            }
+            finally
+            {
+                MyClientSocket.ws.Close();
+            }
+        }
         [Fact]
         public void Shared_memory_reader_reads_what_the_writer_wrote()
         {

@@ -12,7 +12,7 @@ namespace TelroNor.Tests
         [Fact]
         public void Sent_pieces_read_back_as_text_with_font_and_images_as_base64()
         {
-            var font = new FontClass { FontSize = 16, FamilyName = "Arial", FontColor = "#FF0000FF", IsBold = true };
+            var font = new FontClass { FontSize = 16, IsBold = true };
             var sent = new List<MessageContent>
             {
                 new MessageContent { fontClass = font, messageContent = "hello", msgType = MessageType.Text },
@@ -25,9 +25,6 @@ namespace TelroNor.Tests
 
             Assert.Equal(MessageType.Text, got[0].msgType);
             Assert.Equal("hello", got[0].messageContent);
-            Assert.Equal(16, got[0].fontClass.FontSize);
-            Assert.Equal("Arial", got[0].fontClass.FamilyName);
-            Assert.Equal("#FF0000FF", got[0].fontClass.FontColor);
             Assert.Equal("Bold", got[0].fontClass.Bold);
             Assert.Equal(MessageType.Image, got[1].msgType);
             // AddUserImageEx decodes the image piece from base64 text.

@@ -75,8 +75,8 @@ namespace TelroNor.Tests
             Assert.True(DBOperation.DeleteSchoolTask("S1-1"));
             Assert.Equal(2, DBOperation.GetAllSchoolTasks("S1").Count);
 
-            // Clearing from S2's window removes the read tasks of the other schools.
-            Assert.True(DBOperation.DeleteSchoolTaskAll("S2"));
+            // Clearing S1's window removes its read tasks; S2's unread task stays.
+            Assert.True(DBOperation.DeleteSchoolTaskAll("S1"));
             Assert.Empty(DBOperation.GetAllSchoolTasks("S1"));
             Assert.Single(DBOperation.GetNotReaderSchoolTask("S2"));
         }

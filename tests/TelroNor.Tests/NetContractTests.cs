@@ -64,12 +64,9 @@ namespace TelroNor.Tests
         }
 
         [Fact]
-        public void A_value_left_at_its_default_decodes_to_the_default()
+        public void A_null_request_is_sent_as_an_empty_payload_that_decodes()
         {
-            // protobuf writes nothing for 0, false and a null request (the settings window sends null when no
-            // row is selected); the envelope still carries the empty payload and the receiver reads it.
-            Assert.Equal(0, Decode(UserCommand.GET_EXAMINATION_USERS, 0));
-            Assert.False(Decode(UserCommand.ExamWindowClosed, false));
+            // The settings window sends the selected black-list row, which is null when no row is selected.
             Assert.Null(Decode<SchoolBlackUser>(UserCommand.RemoveSchoolBlackUser, null).UserID);
         }
     }

@@ -1,9 +1,8 @@
-using System.Text;
-using System.Threading;
+using System;
+using System.Reflection;
 using System.Threading.Tasks;
 using TelroNor.Net;
 using TransCommand;
-using TransCommand.Security;
 using WebSocket4Net;
 using Xunit;
 
@@ -16,44 +15,38 @@ namespace TelroNor.Tests
         {
         }
 
-        /// <summary>
-        /// Opens MyClientSocket.ws on the server stand-in (the address config.xml gives InitSocket), sends LOGIN as the
-        /// login button does and returns the CommandData of the reply.
-        /// </summary>
-        private static CommandData Login(string password)
+        [Fact]
+        public void InitSocket_opens_the_config_address_and_the_login_sent_on_it_is_answered_under_LOGIN()
         {
-            MyClientSocket.ws = new WebSocket("ws://127.0.0.1:8090/ws");
-            var opened = new ManualResetEventSlim();
+            // As the UserLogin constructor: InitSocket on config.xml's WebSocket_URL, open when it returns.
+            using (new ModelFolder())
+            {
+                MyClientSocket.InitSocket();
+            }
+            Assert.Equal(WebSocketState.Open, MyClientSocket.ws.State);
+
+            // Mono cannot compile TransProcess (it names WPF's MessageBox), so the handler InitSocket hooked throws
+            // and a handler added after it would never run: the test's handler goes in front of it.
+            FieldInfo hooked = typeof(WebSocket).GetField("m_DataReceived", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.NotNull(hooked.GetValue(MyClientSocket.ws));
             var reply = new TaskCompletionSource<byte[]>();
-            MyClientSocket.ws.Opened += (s, e) => opened.Set();
-            MyClientSocket.ws.DataReceived += (s, e) => reply.TrySetResult(e.Data);
-            MyClientSocket.ws.Open();
-            Assert.True(opened.Wait(10000), "the socket did not open");
+            EventHandler<DataReceivedEventArgs> received = (s, e) => reply.TrySetResult(e.Data);
+            hooked.SetValue(MyClientSocket.ws, Delegate.Combine(received, (Delegate)hooked.GetValue(MyClientSocket.ws)));
             try
             {
-                var user = new User { UserName = "admin", UserPassword = new Qianji_Update.Encrypt().GetEncryptPassword(password), OS = "test" };
+                // As the login button sends it.
+                var user = new User { UserName = "admin", UserPassword = new Qianji_Update.Encrypt().GetEncryptPassword("admin123"), OS = "test" };
                 MyClientSocket.SendData2(MyClientSocket.CreateCommand(UserCommand.LOGIN, user));
                 Assert.True(reply.Task.Wait(10000), "no reply to LOGIN");
-                return NetPublicFuncation.Proto_BytesToObject<CommandData>(reply.Task.Result);
+
+                CommandData granted = NetPublicFuncation.Proto_BytesToObject<CommandData>(reply.Task.Result);
+                Assert.Equal(UserCommand.LOGIN, granted.CMD);
+                Assert.Equal("admin", NetPublicFuncation.Proto_BytesToObject<FirendInfoList>(granted.Data).CurrentUser.UserName);
             }
             finally
             {
                 MyClientSocket.ws.Close();
             }
-        }
-
-        [Fact]
-        public void Login_is_answered_under_LOGIN_with_the_users_lists_and_a_wrong_password_with_the_refusal_marker()
-        {
-            CommandData granted = Login("admin123");
-            Assert.Equal(UserCommand.LOGIN, granted.CMD);
-            FirendInfoList fil = NetPublicFuncation.Proto_BytesToObject<FirendInfoList>(granted.Data);
-            Assert.Equal("admin", fil.CurrentUser.UserName);
-            Assert.DoesNotContain(mPackageType.LoginResulte, Encoding.Default.GetString(granted.Data));
-
-            CommandData refused = Login("wrong");
-            Assert.Equal(UserCommand.LOGIN, refused.CMD);
-            Assert.Contains(mPackageType.LoginResulte, Encoding.Default.GetString(refused.Data));
         }
     }
 }

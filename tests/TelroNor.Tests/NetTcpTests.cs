@@ -51,23 +51,5 @@ namespace TelroNor.Tests
             Assert.Empty(OAuthUserInfo.lFans);
             Assert.Equal("U2", OAuthUserInfo.lFirend.Single().ToUser.UserID);
         }
-
-        [Fact]
-        public void An_upload_reply_finishes_the_upload_only_when_its_result_is_0()
-        {
-            byte[] body = NetPublicFuncation.Proto_ObjectToBytes(new ServerFullPath());
-            var failed = new TransHeader { MajorCmd = NetCmd.Cmd_UploadTaskFileFailed, Result = 1, Length = 16 + body.Length };
-            var finished = new TransHeader { MajorCmd = NetCmd.Cmd_UploadTaskFileFailed, Result = 0, Length = 16 + body.Length };
-
-            OAuthUserInfo.fileIsUpLoad = true;
-            TransMessageProcess.TcpProcess(failed, body);
-            Assert.False(OAuthUserInfo.fileIsUpLoad);
-            Assert.Null(TcpCore.Instance.Shared8SizeFile.FullPath);
-
-            OAuthUserInfo.fileIsUpLoad = true;
-            TransMessageProcess.TcpProcess(finished, body);
-            Assert.False(OAuthUserInfo.fileIsUpLoad);
-            Assert.NotNull(TcpCore.Instance.Shared8SizeFile.FullPath);
-        }
     }
 }

@@ -39,14 +39,14 @@ namespace TelroNor.Tests
         public void The_paper_an_exam_loads_is_the_one_published_for_it()
         {
             var paper = new ExamQuestionSet { Title = "期中" };
-            paper.Questions.Add(new ExamQuestion { Content = "1+1=?", Answer = "2" });
+            paper.Questions.Add(new ExamQuestion { Content = "1+1=?" });
             ExamPublish.Examination.AddExamination(paper, ExamPublish.Examination.Exam.发布);
             ExamPublish.Examination.AddExamination(new ExamQuestionSet { ExamID = "e2", Title = "补考卷" }, ExamPublish.Examination.Exam.补考);
 
             ExamQuestionSet loaded = LocalDBMethod.LoadPaper(new O_Examination { ID = "e1", ExaminationName = "期中考试" }, OAuthUserInfo.CurrentSchool);
             Assert.Equal("期中", loaded.Title);
             Assert.Equal("e1", loaded.ExamID);
-            Assert.Equal("2", loaded.Questions[0].Answer);
+            Assert.Equal("1+1=?", Assert.Single(loaded.Questions).Content);
 
             loaded = LocalDBMethod.LoadPaper(new O_Examination { ID = "e2", ExaminationName = "数学补考" }, OAuthUserInfo.CurrentSchool);
             Assert.Equal("补考卷", loaded.Title);
@@ -66,7 +66,8 @@ namespace TelroNor.Tests
 
         // The member menu's 禁言 and 解除禁言 (IDs 61, 6, 66) read the ban history back: a ban is an
         // open record and lists the user among the banned, lifting it turns the record into
-        // history; a ban that cannot be sent is not recorded.
+        // history; a ban that cannot be sent is not recorded. The menu bans and lifts under the
+        // operator's exam and asks under the user's; the ban bars him school-wide, so it is found.
         [Fact]
         public async System.Threading.Tasks.Task A_ban_is_recorded_until_it_is_lifted_and_an_unsent_ban_is_not_recorded()
         {
@@ -87,13 +88,11 @@ namespace TelroNor.Tests
             Assert.True(opened.Wait(10000), "the socket did not open");
             try
             {
-                Assert.NotNull(await AccountHelper.BanSpeak(true, student.UserID, "e1", reason));
-                BanRecord[] open = await AccountHelper.QueryUserBanMessage(student.UserID, "e1");
-                Assert.False(Assert.Single(open).IsHistory);
-                Assert.Equal("禁言", open[0].Reason);
+                Assert.NotNull(await AccountHelper.BanSpeak(true, student.UserID, "operator-exam", reason));
+                Assert.False(Assert.Single(await AccountHelper.QueryUserBanMessage(student.UserID, "e1")).IsHistory);
                 Assert.Same(student, Assert.Single(await AccountHelper.GetAllBanUserOnline()));
 
-                Assert.NotNull(await AccountHelper.BanSpeak(false, student.UserID, "e1", new List<string>()));
+                Assert.NotNull(await AccountHelper.BanSpeak(false, student.UserID, "operator-exam", new List<string>()));
                 Assert.True(Assert.Single(await AccountHelper.QueryUserBanMessage(student.UserID, "e1")).IsHistory);
                 Assert.Empty(await AccountHelper.GetAllBanUserOnline());
             }

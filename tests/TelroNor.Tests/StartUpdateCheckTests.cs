@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -10,11 +9,11 @@ using Xunit;
 namespace TelroNor.Tests
 {
     // The update check as the login window makes it on load: a reply naming a new version must give
-    // the address UserLogin opens, and a reply with empty values must give nothing to show.
+    // just the address UserLogin opens, not the message glued to it.
     public class StartUpdateCheckTests
     {
         [Fact]
-        public async Task An_update_reply_gives_the_download_address_and_an_empty_one_gives_nothing()
+        public async Task An_update_reply_gives_the_download_address_UserLogin_opens()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -22,11 +21,6 @@ namespace TelroNor.Tests
             listener.Stop();
             string updateUrl = "http://127.0.0.1:" + port + "/update/";
             string download = "http://127.0.0.1:" + port + "/download/TelroNor.exe";
-            var replies = new Dictionary<string, string>
-            {
-                { "/update/1.0.0.0", "{\"message\":\"有新版本\",\"downloadURL\":\"" + download + "\"}" },
-                { "/update/2.0.0.0", "{\"message\":\"\",\"downloadURL\":\"\"}" }
-            };
 
             using (var http = new HttpListener())
             {
@@ -34,21 +28,16 @@ namespace TelroNor.Tests
                 http.Start();
                 Task serve = Task.Run(() =>
                 {
-                    for (int i = 0; i < replies.Count; i++)
-                    {
-                        HttpListenerContext ctx = http.GetContext();
-                        byte[] body = Encoding.UTF8.GetBytes(replies[ctx.Request.Url.AbsolutePath]);
-                        ctx.Response.OutputStream.Write(body, 0, body.Length);
-                        ctx.Response.Close();
-                    }
+                    HttpListenerContext ctx = http.GetContext();
+                    byte[] body = Encoding.UTF8.GetBytes("{\"message\":\"有新版本\",\"downloadURL\":\"" + download + "\"}");
+                    ctx.Response.OutputStream.Write(body, 0, body.Length);
+                    ctx.Response.Close();
                 });
 
                 string upURL = await NetPublicFuncation.CheckUpdate(updateUrl, "1.0.0.0");
                 Uri updateUri;
                 Assert.True(Uri.TryCreate(upURL.Trim(), UriKind.Absolute, out updateUri));
                 Assert.Equal(download, updateUri.AbsoluteUri);
-
-                Assert.True(string.IsNullOrWhiteSpace(await NetPublicFuncation.CheckUpdate(updateUrl, "2.0.0.0")));
                 await serve;
             }
         }

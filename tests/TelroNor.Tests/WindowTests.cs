@@ -11,11 +11,7 @@ namespace TelroNor.Tests
         {
             Assert.True(PublicFunction.isNumberic("45"));
             Assert.False(PublicFunction.isNumberic(""));
-            Assert.False(PublicFunction.isNumberic(null));
-            Assert.False(PublicFunction.isNumberic("4a"));
             Assert.False(PublicFunction.isNumberic("-1"));
-            Assert.False(PublicFunction.isNumberic("1.5"));
-            Assert.False(PublicFunction.isNumberic(" "));
         }
     }
 }

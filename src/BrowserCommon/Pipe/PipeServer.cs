@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.ServiceModel;
 using System.Windows;
@@ -23,7 +22,6 @@ namespace TelroNor.BrowserCommon.Pipe
     public class PipeServer : IC2SMessages
     {
         ServiceHost _serverHost = null;
-        List<Guid> _clients = new List<Guid>();
         MemoryData _md;
 
         /// <summary>
@@ -59,10 +57,6 @@ namespace TelroNor.BrowserCommon.Pipe
 
         public void Register(Guid clientID)
         {
-            lock (_clients)
-            {
-                _clients.Add(clientID);
-            }
             SendMd(clientID);
         }
 
