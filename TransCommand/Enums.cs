@@ -87,8 +87,7 @@ namespace TransCommand
 
     public enum MessageTypeStatus
     {
-        Normal,
-        Other
+        Normal
     }
 
     /// <summary>

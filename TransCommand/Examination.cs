@@ -19,9 +19,6 @@ namespace TransCommand
         [ProtoMember(3)]
         public string ClassID { get; set; }
 
-        [ProtoMember(4)]
-        public string CreateUserID { get; set; }
-
         [ProtoMember(5)]
         public string SchoolID { get; set; }
 
@@ -60,12 +57,6 @@ namespace TransCommand
 
         [ProtoMember(18)]
         public string PaperSelectUserID { get; set; }
-
-        [ProtoMember(19)]
-        public string SchoolLogo { get; set; }
-
-        [ProtoMember(20)]
-        public int OnlineUserCount { get; set; }
 
         [ProtoMember(21)]
         public string SampleFile { get; set; }

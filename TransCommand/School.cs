@@ -18,17 +18,11 @@ namespace TransCommand
         [ProtoMember(3)]
         public long SID { get; set; }
 
-        [ProtoMember(4)]
-        public string CreateUserID { get; set; }
-
         [ProtoMember(5)]
         public string LogoPath { get; set; }
 
         [ProtoMember(6)]
         public string Announcement { get; set; }
-
-        [ProtoMember(7)]
-        public string AddDateTime { get; set; }
 
         [ProtoMember(8)]
         public int OnlineUserCount { get; set; }

@@ -874,8 +874,7 @@ namespace SchoolServer
                 SchoolCourseID = course.ID,
                 SchoolID = s.ID,
                 SSID = sent.SSID,
-                PaperSelectUserID = "",
-                CreateUserID = c.Peer.UserID
+                PaperSelectUserID = ""
             };
             store.Data.Exams.Add(e);
             ToSchool(c.Out, s.ID, UserCommand.添加试卷返回, store.ToExam(e));

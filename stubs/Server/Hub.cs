@@ -90,11 +90,6 @@ namespace SchoolServer
         /// <summary>
         /// The WebSocket envelope: CommandData{CMD, Data = protobuf of the payload}.
         /// </summary>
-        public static byte[] Frame<T>(int code, T payload)
-        {
-            return Frame(code, Proto(payload));
-        }
-
         public static byte[] Frame(int code, byte[] data)
         {
             return Proto(new CommandData { CMD = code, Data = data ?? new byte[0] });

@@ -32,10 +32,8 @@ namespace SchoolServer
         public string ID { get; set; }
         public long SID { get; set; }
         public string SchoolName { get; set; }
-        public string CreateUserID { get; set; }
         public string LogoPath { get; set; }
         public string Announcement { get; set; }
-        public string AddDateTime { get; set; }
         public bool AllowedMessage { get; set; }
         public int SendTimeInterval { get; set; }
         public int SharedCount { get; set; }
@@ -82,7 +80,6 @@ namespace SchoolServer
         public int SSID { get; set; }
         public string PaperID { get; set; }
         public string PaperSelectUserID { get; set; }
-        public string CreateUserID { get; set; }
     }
 
     public class PaperRec
@@ -332,10 +329,8 @@ namespace SchoolServer
                 ID = s.ID,
                 SchoolName = s.SchoolName,
                 SID = s.SID,
-                CreateUserID = s.CreateUserID,
                 LogoPath = s.LogoPath ?? "",
                 Announcement = s.Announcement ?? "",
-                AddDateTime = s.AddDateTime,
                 OnlineUserCount = Members(s.ID).Count(m => IsOnline(m.UserID, s.ID)),
                 AllowedMessage = s.AllowedMessage,
                 SendTimeInterval = s.SendTimeInterval,
@@ -360,7 +355,6 @@ namespace SchoolServer
                 ID = e.ID,
                 ExaminationName = e.ExaminationName,
                 ClassID = e.ClassID,
-                CreateUserID = e.CreateUserID,
                 SchoolID = e.SchoolID,
                 SSID = e.SSID,
                 SchoolCourseID = e.SchoolCourseID,
@@ -368,9 +362,7 @@ namespace SchoolServer
                 Paper = ToPaper(PaperById(e.PaperID)),
                 PaperSelectUserID = e.PaperSelectUserID ?? "",
                 AllowedMessageList = Muted.Where(a => a.ExamID == e.ID).ToList(),
-                SID = s?.SID ?? 0,
-                SchoolLogo = s?.LogoPath,
-                OnlineUserCount = Members(e.SchoolID).Count(m => m.SSID == e.SSID && IsOnline(m.UserID, e.SchoolID))
+                SID = s?.SID ?? 0
             };
         }
 

@@ -7,9 +7,6 @@ namespace Xilium.CefGlue
     /// </summary>
     public sealed class CefCommandLine
     {
-        internal CefCommandLine()
-        {
-        }
     }
 
     public abstract class CefApp

@@ -6,8 +6,7 @@ namespace Xilium.CefGlue
 {
     public enum CefProcessId
     {
-        Browser,
-        Renderer
+        Browser
     }
 
     /// <summary>

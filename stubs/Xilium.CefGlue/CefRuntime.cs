@@ -11,10 +11,7 @@ namespace Xilium.CefGlue
     {
         public CefMainArgs(string[] args)
         {
-            Args = args;
         }
-
-        public string[] Args { get; private set; }
     }
 
     /// <summary>

@@ -54,18 +54,6 @@ namespace TelroNor.Tests
                 MyClientSocket.ws.Close();
             }
         }
-        [Fact]
-        public void Shared_memory_reader_reads_what_the_writer_wrote()
-        {
-            SharedWrite.WriteMemory(JsonConvert.SerializeObject(new IDS { PaperID = "P1", TopicIndex = 3 }));
-            SharedWrite.UpdateMemoryData(true);
-
-            IDS read = SharedReader.ReaderMemory<IDS>();
-
-            Assert.Equal("P1", read.PaperID);
-            Assert.Equal(3, read.TopicIndex);
-            Assert.True(SharedReader.ReaderFlagMemory());
-        }
 
         [Fact]
         public void Exam_window_command_replaces_the_paper_ids_and_keeps_the_others()

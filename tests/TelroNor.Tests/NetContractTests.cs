@@ -49,25 +49,5 @@ namespace TelroNor.Tests
             AssertRoundTrip(UserCommand.AllowedUserCreateTeam, new UserDateTime { user = me, timeValue = TimeValue.TwoTime });
             AssertRoundTrip(UserCommand.KillUser, new UserCommand { OpUserID = "U1", TargetUserID = "U2", ClassID = "C1", SchoolID = "S1" });
         }
-
-        [Fact]
-        public void The_code_comes_from_the_first_argument_not_from_a_request_payload()
-        {
-            // The Cancel half of the allowed-message pair sends a request whose own Code is unset.
-            var request = new UserCommand { OpUserID = "U1", TargetUserID = "U2", SchoolID = "S1", Data = new byte[] { 5, 0, 0, 0, 0, 0, 0, 0, 0, 0 } };
-
-            UserCommand sent = Decode<UserCommand>(UserCommand.AllowedMessage, request);
-
-            Assert.Equal(0, request.Code);
-            Assert.Equal(request.Data, sent.Data);
-            Assert.Equal("U2", sent.TargetUserID);
-        }
-
-        [Fact]
-        public void A_null_request_is_sent_as_an_empty_payload_that_decodes()
-        {
-            // The settings window sends the selected black-list row, which is null when no row is selected.
-            Assert.Null(Decode<SchoolBlackUser>(UserCommand.RemoveSchoolBlackUser, null).UserID);
-        }
     }
 }

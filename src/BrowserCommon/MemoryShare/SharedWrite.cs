@@ -5,7 +5,6 @@ using System.Windows;
 
 using System.IO.MemoryMappedFiles;
 using System.IO;
-using tyTKN2BYZ5sBj56Hwy;
 
 namespace TelroNor.BrowserCommon.MemoryShare
 {
@@ -14,7 +13,7 @@ namespace TelroNor.BrowserCommon.MemoryShare
     /// </summary>
     public class SharedWrite
     {
-        private static string SharedName = q3uifC6dT931xg0UY6.KYJngMCOCJNSf8T7gH.Ushn1vyok(17466);
+        private static string SharedName = "SharedMemory";
         private static MemoryMappedFile mmf { get; set; }
 
         private static MemoryMappedFile mmfFlag { get; set; }
@@ -43,7 +42,7 @@ namespace TelroNor.BrowserCommon.MemoryShare
         {
             // A one-byte flag block that tells the reader whether to pick up the data; a bool is
             // written as a single byte.
-            mmfFlag = MemoryMappedFile.CreateOrOpen(q3uifC6dT931xg0UY6.KYJngMCOCJNSf8T7gH.Ushn1vyok(17442), 1, MemoryMappedFileAccess.ReadWrite);
+            mmfFlag = MemoryMappedFile.CreateOrOpen("UpdateMemory", 1, MemoryMappedFileAccess.ReadWrite);
             using (MemoryMappedViewStream viewStream = mmfFlag.CreateViewStream())
             {
                 BinaryWriter writer = new BinaryWriter(viewStream);

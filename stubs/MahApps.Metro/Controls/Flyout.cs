@@ -88,14 +88,6 @@ namespace MahApps.Metro.Controls
                     HorizontalAlignment = HorizontalAlignment.Right;
                     VerticalAlignment = VerticalAlignment.Stretch;
                     break;
-                case Position.Top:
-                    HorizontalAlignment = HorizontalAlignment.Stretch;
-                    VerticalAlignment = VerticalAlignment.Top;
-                    break;
-                case Position.Bottom:
-                    HorizontalAlignment = HorizontalAlignment.Stretch;
-                    VerticalAlignment = VerticalAlignment.Bottom;
-                    break;
             }
         }
     }

@@ -5,8 +5,6 @@ namespace MahApps.Metro.Controls
     public enum Position
     {
         Left,
-        Right,
-        Top,
-        Bottom
+        Right
     }
 }

@@ -3,7 +3,6 @@ namespace MahApps.Metro.Controls.Dialogs
 {
     public enum MetroDialogColorScheme
     {
-        Theme,
-        Accented
+        Theme
     }
 }
