@@ -99,6 +99,17 @@ namespace TelroNor.Tests
             Assert.Single(helper.SelectPaging("T_TaskPaper", "ID", "", "SendDate desc", 2, 3, out total).Rows.Cast<DataRow>());
         }
 
+        // 查看资料's AreasConvert reads the area of the server's users (AreasID 1 in data.json), its city and its
+        // province from the config.db template.
+        [Fact]
+        public void The_config_template_holds_the_area_chain_of_the_server_users()
+        {
+            var areas = new SQLiteHelper(Path.Combine(folder.Root, "config.db")).ExecuteDataSet(SQlLText.GetAllAreas, CommandType.Text).Tables[0].Rows.Cast<DataRow>().ToList();
+            Func<object, DataRow> area = id => areas.Single(r => Convert.ToInt32(r["Area_ID"]) == Convert.ToInt32(id));
+            DataRow county = area(1), city = area(county["Parent_ID"]), province = area(city["Parent_ID"]);
+            Assert.Equal(new[] { 2, 1, 0 }, new[] { county, city, province }.Select(r => Convert.ToInt32(r["Area_Type"])));
+        }
+
         private static TaskPaper Task(string schoolId, int n)
         {
             return new TaskPaper { ID = schoolId + "-" + n, SchoolID = schoolId, PaperID = "p" + n, ToUserID = OAuthUserInfo.MyUser.UserID, PaperTitle = "试卷" + n, DescriptionContent = "", SendDateTime = "2024-05-0" + n + " 08:00:00" };

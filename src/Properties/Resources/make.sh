@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Makes the files Properties.Resources embeds: the blank placeholder pictures and the two SQLite
-# templates SQLiteHelper writes when a database file is missing (Config for config.db, msg for
+# templates SQLiteHelper writes when a database file is missing (Config for config.db, with the area
+# chain that AreasConvert shows for AreasID 1, the area of the server's users; msg for
 # data\<UserID>_user.db). Run it in this folder; needs python3 and the sqlite3 CLI.
 set -e
 python3 - <<'PY'
@@ -14,6 +15,7 @@ png(48, 48, 'logo_48.png'); png(45, 45, 'defalutHead_man45.png'); png(45, 45, 'd
 PY
 rm -f Config.db msg.db
 sqlite3 Config.db "CREATE TABLE T_LOGIN(ID TEXT, Account TEXT, AccountPassword TEXT, LastLoginDateTime DATETIME, IsAutoLogin BOOL, IsRemember BOOL);
-CREATE TABLE T_Areas(Area_ID INTEGER, Parent_ID INTEGER, Area_Name TEXT, Area_Type INTEGER, Special INTEGER);"
+CREATE TABLE T_Areas(Area_ID INTEGER, Parent_ID INTEGER, Area_Name TEXT, Area_Type INTEGER, Special INTEGER);
+INSERT INTO T_Areas VALUES(1, 2, '西湖区', 2, 0), (2, 3, '杭州市', 1, 0), (3, 0, '浙江省', 0, 0);"
 sqlite3 msg.db "CREATE TABLE T_Message(ID TEXT, FromUserID TEXT, ToUserID TEXT, MessageContent TEXT, IsReader BOOL, SendDate DATETIME);
 CREATE TABLE T_TaskPaper(ID TEXT, SchoolID TEXT, PaperID TEXT, ToUserID TEXT, PaperTitle TEXT, Description TEXT, IsReader BOOL, SendDate DATETIME);"
