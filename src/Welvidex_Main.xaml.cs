@@ -435,6 +435,12 @@ namespace TelroNor {
         /// 单击菜单进入学校考试
         /// </summary>
         private void miEnterExam_Click(object sender, RoutedEventArgs e) {
+            // An open school console is brought to the front; a second EnterExam reply would
+            // build a second one.
+            if (PublicFunction.GlobalWindowIsExists("SchoolMain")) {
+                PublicProperty.GlobalWindows["SchoolMain"].Activate();
+                return;
+            }
             var school = (School)tvAttention.SelectedValue;
             var user = OAuthUserInfo.MyUser;
             // This sets SID on the shared MyUser object, not on a copy, so the last school entered
@@ -452,6 +458,10 @@ namespace TelroNor {
         private void miHistoryEnterExam_Click(object sender, RoutedEventArgs e) {
             var school = tvHistoryList.SelectedValue as School;
             if (school != null) {
+                if (PublicFunction.GlobalWindowIsExists("SchoolMain")) {
+                    PublicProperty.GlobalWindows["SchoolMain"].Activate();
+                    return;
+                }
                 var user = OAuthUserInfo.MyUser;
                 user.SID = Convert.ToInt64(school.SID);
                 var buffer = MyClientSocket.CreateCommand(UserCommand.EnterExam, user);
@@ -581,6 +591,10 @@ namespace TelroNor {
                     var st = new SchoolTask(school.ID, school.SchoolName);
                     st.Show();
                 } else {
+                    if (PublicFunction.GlobalWindowIsExists("SchoolMain")) {
+                        PublicProperty.GlobalWindows["SchoolMain"].Activate();
+                        return;
+                    }
                     var user = OAuthUserInfo.MyUser;
                     user.SID = Convert.ToInt64(school.SID);
                     var buffer = MyClientSocket.CreateCommand(UserCommand.EnterExam, user);
@@ -632,6 +646,10 @@ namespace TelroNor {
                 return;
             }
             if (e.Key == Key.Enter) {
+                if (PublicFunction.GlobalWindowIsExists("SchoolMain")) {
+                    PublicProperty.GlobalWindows["SchoolMain"].Activate();
+                    return;
+                }
                 var user = OAuthUserInfo.MyUser;
                 // Convert.ToInt64 relies on the box holding only digits. A value too long for a
                 // long still throws here.

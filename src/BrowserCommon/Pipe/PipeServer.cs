@@ -177,16 +177,26 @@ namespace TelroNor.BrowserCommon.Pipe
         }
 
         /// <summary>
-        /// "SID,SSID": enters the school exam as Welvidex_Main's menu does.
+        /// "SID,SSID": enters the school exam as Welvidex_Main's menu does, or brings the open
+        /// school console to the front. On the UI thread; Invoke hands a failure back to
+        /// DisplayCommandOnServer.
         /// </summary>
         private void EnterExam(string attachInfo)
         {
-            string[] values = attachInfo.Split(',');
-            var user = OAuthUserInfo.MyUser;
-            user.SID = Convert.ToInt64(values[0]);
-            user.SSID = Convert.ToInt32(values[1]);
-            var buffer = MyClientSocket.CreateCommand(UserCommand.EnterExam, user);
-            MyClientSocket.ws.Send(buffer, 0, buffer.Length);
+            Application.Current.Dispatcher.Invoke(new Action(() =>
+            {
+                if (PublicFunction.GlobalWindowIsExists("SchoolMain"))
+                {
+                    PublicProperty.GlobalWindows["SchoolMain"].Activate();
+                    return;
+                }
+                string[] values = attachInfo.Split(',');
+                var user = OAuthUserInfo.MyUser;
+                user.SID = Convert.ToInt64(values[0]);
+                user.SSID = Convert.ToInt32(values[1]);
+                var buffer = MyClientSocket.CreateCommand(UserCommand.EnterExam, user);
+                MyClientSocket.ws.Send(buffer, 0, buffer.Length);
+            }));
         }
 
         /// <summary>
