@@ -713,6 +713,8 @@ namespace TelroNor {
                     // Makes the login window the application's main window before this one closes.
                     // Entering a school closes the login window, so then a new one is opened on a new
                     // connection, and the signed-in one is closed (the server signs that user off).
+                    // An open school console is closed first, so that its OutForm goes on the old connection.
+                    if (PublicFunction.GlobalWindowIsExists("SchoolMain")) { PublicProperty.GlobalWindows["SchoolMain"].Close(); }
                     if (!PublicFunction.GlobalWindowIsExists("UserLogin")) { MyClientSocket.ws.Close(); }
                     var this_ = PublicFunction.GlobalWindowIsExists("UserLogin") ? (UserLogin)PublicProperty.GlobalWindows["UserLogin"] : new UserLogin();
                     Application.Current.MainWindow = this_;
