@@ -722,6 +722,8 @@ namespace TelroNor {
                     Close();
                     break;
                 case "关闭考试觉习":
+                    // The main window's close signs off, and closing the main window ends the program.
+                    Close();
                     break;
             }
         }
