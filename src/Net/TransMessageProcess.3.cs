@@ -39,8 +39,9 @@ namespace TelroNor.Net
 
                         ChatRichTextBox.MessageContent mc = new ChatRichTextBox.MessageContent();
                         mc.msgType = ChatRichTextBox.MessageType.Text;
-                        // The header line shows the current user's nickname, styled as a time run.
-                        mc.messageContent = OAuth.OAuthUserInfo.MyUser.NickName;
+                        // The header line shows the sender's name as the chat's title shows it for
+                        // that friend, styled as a time run.
+                        mc.messageContent = cWin.Title;
                         cWin.txt.AppendText(mc, ChatRichTextBox.SelfDefineRun.SelfDefineRunType.time, ChatRichTextBox.SelfDefineRun.SelfDefineRunAlignment.Left);
                         cWin.txt.AppendText("\r\n", ChatRichTextBox.SelfDefineRun.SelfDefineRunType.time, ChatRichTextBox.SelfDefineRun.SelfDefineRunAlignment.Left, 2);
                         cWin.txt.AppendText(sum.MessageContent.FromByteString(), ChatRichTextBox.SelfDefineRun.SelfDefineRunType.other, ChatRichTextBox.SelfDefineRun.SelfDefineRunAlignment.Left);
