@@ -184,12 +184,12 @@ namespace TelroNor
         }
 
         /// <summary>
-        /// 服务器通知考试已添加: shows the result and lets Save be used again.
+        /// 服务器未能添加考试: shows the server's reason as a failure and lets Save be used again.
         /// </summary>
         public void NetCallback(TelroNor.NetCallback callback)
         {
-            this.txtMsg.Foreground = new SolidColorBrush(Colors.Green);
-            this.txtMsg.Text = "考试已添加！";
+            this.txtMsg.Foreground = new SolidColorBrush(Colors.Red);
+            this.txtMsg.Text = callback.Info;
             this.btnSave.Content = "保存";
             this.btnSave.IsEnabled = true;
         }
