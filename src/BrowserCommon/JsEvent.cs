@@ -21,9 +21,9 @@ namespace TelroNor.BrowserCommon
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static string GetToken(string Call, string Method)
     { 
-         // The reply is read from client.Md after sending, so this depends on the request having
-         // updated Md by the time SendtoServer returns. If Md is still null, Token and AttachInfo
-         // come back as empty strings instead of failing.
+         // The send is one-way, so client.Md is read before this request's reply may have come:
+         // it holds the last push, at the least the one Register gets, which carries the token.
+         // If Md is still null, Token and AttachInfo come back as empty strings instead of failing.
          client.SendtoServer(JsonConvert.SerializeObject((new MemoryShare.PipeCommandData
         {
             ClientID = client.ClientID,

@@ -55,6 +55,19 @@ namespace TelroNor.Tests
             }
         }
 
+        // A page's browser registers: the push it keeps for the page's first GetToken already holds a token.
+        [Fact]
+        public void A_registering_page_is_pushed_a_token()
+        {
+            using (new ModelFolder())
+            {
+                ModelOAuthTests.SignIn();
+                var server = new PipeServer();
+                server.Register(Guid.NewGuid());
+                Assert.False(string.IsNullOrEmpty(server.Md.Token));
+            }
+        }
+
         [Fact]
         public void Exam_window_command_replaces_the_paper_ids_and_keeps_the_others()
         {

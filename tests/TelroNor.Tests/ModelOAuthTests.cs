@@ -24,7 +24,7 @@ namespace TelroNor.Tests
 
         // OAuthFunc reads its addresses from config.xml once, in a type initializer the runtime may run as soon as
         // a method naming its fields is compiled: kept out of the constructor so that the folder is set first.
-        private static void SignIn()
+        internal static void SignIn()
         {
             OAuthFunc.UserName = "admin";
             OAuthFunc.Password = new Encrypt().GetEncryptPassword("admin123");

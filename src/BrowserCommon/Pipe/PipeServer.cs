@@ -57,6 +57,8 @@ namespace TelroNor.BrowserCommon.Pipe
 
         public void Register(Guid clientID)
         {
+            // The page's first GetToken reads what this push leaves, so the token is set first.
+            SetToken();
             SendMd(clientID);
         }
 
