@@ -200,8 +200,9 @@ namespace SchoolServer
         #region logo and images
 
         /// <summary>
-        /// The body is the JSON of the image bytes (one base64 string); the reply is the new
-        /// relative path, or UploadError.
+        /// The body is the JSON of the image bytes (one base64 string); the reply is the
+        /// ImagePathInfo JSON whose HeadPic_32 (what SchoolIconConvert reads) is the new path
+        /// under /images/, or UploadError.
         /// </summary>
         private static async Task<IResult> UploadLogo(HttpContext ctx, Store store)
         {
@@ -227,7 +228,7 @@ namespace SchoolServer
             {
                 store.Images[path] = bytes;
             }
-            return Results.Text(path);
+            return Results.Text(JsonSerializer.Serialize(new { HeadPic_32 = path }, Json));
         }
 
         private static string ImageExtension(byte[] b)

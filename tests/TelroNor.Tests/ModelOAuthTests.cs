@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using Newtonsoft.Json;
 using Qianji_Update;
 using TelroNor.Model;
 using TelroNor.OAuth;
@@ -36,14 +37,16 @@ namespace TelroNor.Tests
             folder.Dispose();
         }
 
-        // SchoolSetting's logo upload: a token first, then the bearer POST of the image.
+        // SchoolSetting's logo upload: a token first, then the bearer POST of the image; the reply becomes LogoPath,
+        // which SchoolIconConvert reads as ImagePathInfo and downloads from its HeadPic_32.
         [Fact]
-        public void The_token_request_precedes_an_upload_the_server_accepts()
+        public void The_token_request_precedes_an_upload_whose_logo_the_server_serves()
         {
             string reply = OAuthFunc.PostObject(URLConfig.Dic_URL["unhandler"], "POST", Png).Result;
 
             Assert.False(string.IsNullOrEmpty(OAuthFunc.Authorization.AccessToken));
-            Assert.EndsWith(".png", reply);
+            ImagePathInfo logo = JsonConvert.DeserializeObject<ImagePathInfo>(reply);
+            Assert.Equal(Png, new WebClient().DownloadData(logo.HeadPic_32));
         }
 
         [Fact]
