@@ -21,6 +21,11 @@ namespace SchoolServer
         public string UserDesc { get; set; }
 
         /// <summary>
+        /// The head picture's path under /images/: a .jpg, whose .gif KillUserDialog shows.
+        /// </summary>
+        public string IMG { get; set; }
+
+        /// <summary>
         /// Encrypt.GetEncryptPassword of Password: what the client sends and what is compared.
         /// </summary>
         [JsonIgnore]
@@ -140,6 +145,7 @@ namespace SchoolServer
         public List<SchoolBlackRec> SchoolBlackUsers { get; set; } = new List<SchoolBlackRec>();
         public List<TaskPaper> Tasks { get; set; } = new List<TaskPaper>();
         public List<SendUserMessage> Messages { get; set; } = new List<SendUserMessage>();
+        public Dictionary<string, byte[]> Images { get; set; } = new Dictionary<string, byte[]>();
     }
 
     /// <summary>
@@ -178,6 +184,8 @@ namespace SchoolServer
             {
                 u.EncryptedPassword = encrypt.GetEncryptPassword(u.Password ?? "");
             }
+            foreach (var image in store.Data.Images)
+                store.Images[image.Key] = image.Value;
             return store;
         }
 
@@ -304,6 +312,7 @@ namespace SchoolServer
                 NickName = u.NickName,
                 Sex = u.Sex,
                 HeadPic = u.HeadPic ?? "",
+                IMG = u.IMG,
                 Birthday = u.Birthday,
                 AreasID = u.AreasID,
                 UserDesc = u.UserDesc,
