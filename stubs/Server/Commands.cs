@@ -337,8 +337,9 @@ namespace SchoolServer
             if (other == null)
                 return;
             string mineBefore = store.Relation(u.UserID, other.UserID), theirsBefore = store.Relation(other.UserID, u.UserID);
-            // 1 取消好友 and 3 取消关注 stop my following him; 2 屏蔽 stops his following me.
-            if (df.Flag == 2)
+            // 1 取消好友 (on one I follow) stops my following him; 2 屏蔽 and 3 取消关注 (on a fan)
+            // stop his following me.
+            if (df.Flag == 2 || df.Flag == 3)
                 store.Data.Follows.RemoveAll(f => f.UserID == other.UserID && f.ToUserID == u.UserID);
             else
                 store.Data.Follows.RemoveAll(f => f.UserID == u.UserID && f.ToUserID == other.UserID);
