@@ -76,7 +76,7 @@ namespace SchoolServer
             handlers[UserCommand.UpdateSchool] = UpdateSchool;
             handlers[UserCommand.RemoveSchoolBlackUser] = RemoveBlackUser;
             handlers[UserCommand.NEW_EXAM] = NewExam;
-            handlers[UserCommand.ExamWindowClosed] = c => { };
+            handlers[UserCommand.ExamWindowClosed] = ExamWindowClosed;
             handlers[UserCommand.TransferUser] = Transfer;
 
             handlers[UserCommand.发布班级详情] = NewCourse;
@@ -740,8 +740,29 @@ namespace SchoolServer
             foreach (var m in store.Members(s.ID).Where(m => m.SSID == e.SSID).ToList())
             {
                 var u = store.UserById(m.UserID);
-                Start(c.Out, s, e, u, hub.OfUser(u.UserID).Where(p => p.SchoolID == s.ID));
+                // The paper chooser sits no paper: for him the exam is under way (查看详情). Of the
+                // others, those still waiting start.
+                if (u.UserID == e.PaperSelectUserID)
+                {
+                    m.ExamStatus = ExamStatus.已开考;
+                    ToSchool(c.Out, s.ID, UserCommand.用户状态改变, store.ToUser(u, s.ID));
+                }
+                else if (m.ExamStatus == ExamStatus.待开考)
+                    Start(c.Out, s, e, u, hub.OfUser(u.UserID).Where(p => p.SchoolID == s.ID));
             }
+        }
+
+        /// <summary>
+        /// The exam window closed: a member sitting the paper has finished it.
+        /// </summary>
+        private void ExamWindowClosed(Ctx c)
+        {
+            var s = MySchool(c);
+            var m = s == null ? null : store.Member(s.ID, c.Peer.UserID);
+            if (m == null || m.ExamStatus != ExamStatus.作答中)
+                return;
+            m.ExamStatus = ExamStatus.结束考试;
+            ToSchool(c.Out, s.ID, UserCommand.用户状态改变, store.ToUser(Me(c), s.ID));
         }
 
         /// <summary>
