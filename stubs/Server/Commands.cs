@@ -846,7 +846,7 @@ namespace SchoolServer
                 {
                     user = user,
                     school = store.ToSchool(s),
-                    sgp = new SchoolGroupPermission { SchoolID = s.ID, ClassID = p.ClassID, UserGroup = p.UserGroup, JGID = new JoinGroup { GID = s.GroupID } }
+                    sgp = new SchoolGroupPermission { SchoolID = s.ID, ClassID = p.ClassID, UserGroup = p.UserGroup, JGID = Store.Group(p.ClassID, s.GroupID) }
                 });
             }
             To(c.Out, c.Peer, UserCommand.查询所有权限, list);

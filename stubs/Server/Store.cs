@@ -292,8 +292,17 @@ namespace SchoolServer
                 SchoolID = p.SchoolID,
                 ClassID = p.ClassID,
                 UserGroup = p.UserGroup,
-                JGID = new JoinGroup { GID = SchoolById(p.SchoolID)?.GroupID }
+                JGID = Group(p.ClassID, SchoolById(p.SchoolID)?.GroupID)
             }).ToList();
+        }
+
+        /// <summary>
+        /// The group a row of this class joins: a school-wide row the school's group, a course or exam row
+        /// its class's own, so that a user holds one row in the school's group (the member list's lookup).
+        /// </summary>
+        public static JoinGroup Group(string classId, string schoolGroupId)
+        {
+            return new JoinGroup { GID = classId == AllSchool ? schoolGroupId : classId };
         }
 
         /// <summary>
