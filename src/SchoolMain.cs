@@ -91,7 +91,7 @@ namespace TelroNor
                     {
                         var exam = tvSchool.SelectedValue as OAuth.O_Examination;
 
-                        if (MahApps.Metro.Controls.Dialogs.MessageDialogResult.Affirmative == await MahApps.Metro.Controls.Dialogs.DialogManager.ShowMessageAsync(this, "确认", "确认要打印 " + exam.ExaminationName + " 的准考证吗？", MahApps.Metro.Controls.Dialogs.MessageDialogStyle.AffirmativeAndNegative, dialogSettings))
+                        if (MahApps.Metro.Controls.Dialogs.MessageDialogResult.Affirmative == await MahApps.Metro.Controls.Dialogs.DialogManager.ShowMessageAsync(this, "确认", "确认要删除 " + exam.ExaminationName + " 吗？", MahApps.Metro.Controls.Dialogs.MessageDialogStyle.AffirmativeAndNegative, dialogSettings))
                         {
                             var data = Net.MyClientSocket.CreateCommand(TransCommand.UserCommand.DOWN_EXAMID, exam.ID);
                             Net.MyClientSocket.ws.Send(data, 0, data.Length);

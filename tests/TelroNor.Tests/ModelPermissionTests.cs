@@ -27,5 +27,14 @@ namespace TelroNor.Tests
             Assert.Contains(61, members);
             Assert.DoesNotContain(1101, members);
         }
+
+        // The tree menu shows OpName and runs the case of SchoolMain.AddCorudOrExam_Click that
+        // PermissionName names: the exam's DOWN_EXAMID case deletes the exam.
+        [Fact]
+        public void Each_tree_menu_entry_is_labelled_by_what_its_case_sends()
+        {
+            var list = PerList.PermissionList;
+            Assert.Equal("删除考试", list.Single(p => p.Type == AllowedType.考试 && p.PermissionName == "打印准考证").OpName);
+        }
     }
 }
