@@ -150,8 +150,8 @@ namespace TelroNor
                     else
                         Other.PublicProperty.GlobalWindows["SchoolSetting"].Activate();
                     break;
-                // This entry currently does nothing when clicked.
                 case "更新学校信息":
+                    Net.TransMessageProcess.MessageProcess_Code_SetSchool();
                     break;
                 default:
                     break;

@@ -20,7 +20,18 @@ namespace TelroNor.OAuth
         /// <summary>
         /// 当前连接，用时创建
         /// </summary>
-        public TcpCore cc { get; set; }
+        public TcpCore cc
+        {
+            get
+            {
+                if (current == null)
+                    current = new TcpCore();
+                return current;
+            }
+            set { current = value; }
+        }
+
+        private TcpCore current;
 
         /// <summary>
         /// 答题卡文件上传
