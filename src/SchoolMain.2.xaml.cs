@@ -150,38 +150,38 @@ namespace TelroNor
                 #region 获取当前操作用户与目标用户关系的权限
 
                 // The target is counted in both the attention and friend lists; any match at all
-                // counts as already related.
+                // counts as already followed, so only "取注" is offered.
                 int F = OAuth.OAuthUserInfo.lAttention.Where((p) => { return p.UserID.ToString() == user.UserID; }).Count();
                 F += OAuth.OAuthUserInfo.lFirend.Where((p) => { return p.UserID.ToString() == user.UserID; }).Count();
                 if (F > 0)
                 {
-                    Model.Permission PF = lP.Where((pp) => { return string.Compare(pp.OpName, "取注") == 0; }).SingleOrDefault();
+                    Model.Permission PF = lP.Where((pp) => { return string.Compare(pp.OpName, "关注") == 0; }).SingleOrDefault();
                     lP.Remove(PF);
                 }
                 else
                 {
-                    Model.Permission PF = lP.Where((pp) => { return string.Compare(pp.OpName, "关注") == 0; }).SingleOrDefault();
+                    Model.Permission PF = lP.Where((pp) => { return string.Compare(pp.OpName, "取注") == 0; }).SingleOrDefault();
                     lP.Remove(PF);
                 }
                 #endregion
 
                 #region 获取目标用户的权限
 
-                // A null school list is handled the same way as the target not being on it: "禁言"
-                // is removed.
+                // The school's list holds the school-wide bans: a banned target is offered "允许",
+                // any other (a null list included) "禁言".
                 if (OAuth.OAuthUserInfo.CurrentSchool.AllowedMessageList == null)
-                {
-                    Model.Permission UN = lP.Where((pp) => { return string.Compare(pp.OpName, "禁言") == 0; }).SingleOrDefault();
-                    lP.Remove(UN);
-                }
-                else if (OAuth.OAuthUserInfo.CurrentSchool.AllowedMessageList.Where(p=>p.UserID.ToString()==user.UserID).Count() > 0)
                 {
                     Model.Permission UN = lP.Where((pp) => { return string.Compare(pp.OpName, "允许") == 0; }).SingleOrDefault();
                     lP.Remove(UN);
                 }
-                else
+                else if (OAuth.OAuthUserInfo.CurrentSchool.AllowedMessageList.Where(p=>p.UserID.ToString()==user.UserID).Count() > 0)
                 {
                     Model.Permission UN = lP.Where((pp) => { return string.Compare(pp.OpName, "禁言") == 0; }).SingleOrDefault();
+                    lP.Remove(UN);
+                }
+                else
+                {
+                    Model.Permission UN = lP.Where((pp) => { return string.Compare(pp.OpName, "允许") == 0; }).SingleOrDefault();
                     lP.Remove(UN);
                 }
 

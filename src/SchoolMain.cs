@@ -240,6 +240,36 @@ namespace TelroNor
                             Other.PublicProperty.GlobalWindows[typeof(PaperSetingWindow).Name].Activate();
                         break;
                     }
+                // 关注 sends what the main window's friend menu sends for a user, 禁言 and 允许发言 the
+                // school-wide ban and its lifting, as the member list sends them.
+                case "关注":
+                case "禁言":
+                case "允许发言":
+                    {
+                        var user = tvSchool.SelectedValue as TransCommand.User;
+                        int command = ee.PermissionName == "关注" ? TransCommand.UserCommand.NewAttention : ee.PermissionName == "禁言" ? TransCommand.UserCommand.Muted : TransCommand.UserCommand.Unmute;
+                        var data = Net.MyClientSocket.CreateCommand(command, user.UserID);
+                        Net.MyClientSocket.ws.Send(data, 0, data.Length);
+                        break;
+                    }
+                case "取消关注":
+                    {
+                        var user = tvSchool.SelectedValue as TransCommand.User;
+                        var data = Net.MyClientSocket.CreateCommand(TransCommand.UserCommand.DeleteFirend, new TransCommand.DeleteFirend { ToUserID = user.UserID, Flag = 3 });
+                        Net.MyClientSocket.ws.Send(data, 0, data.Length);
+                        break;
+                    }
+                // The ban in the exam above the member: the 考试禁言 and 解除考试禁言 buttons.
+                case "十":
+                    {
+                        btnAllowedOk_Click(sender, e);
+                        break;
+                    }
+                case "解":
+                    {
+                        btnAllowedCancel_Click(sender, e);
+                        break;
+                    }
             }
         }
     }
