@@ -54,7 +54,8 @@ namespace TelroNor.Other
         }
 
         /// <summary>
-        /// 取显示该对象的节点，含各级子节点；未生成时为null
+        /// 取显示该对象的节点，含各级子节点；节点的容器在其上级展开并更新布局后才生成，
+        /// 故沿路径展开查找，未找到的节点恢复原状；找不到时为null
         /// </summary>
         public static TreeViewItem GetItemFromObject(ItemsControl itemsControl, object item)
         {
@@ -68,11 +69,15 @@ namespace TelroNor.Other
                 TreeViewItem childItem = itemsControl.ItemContainerGenerator.ContainerFromItem(child) as TreeViewItem;
                 if (childItem != null)
                 {
+                    bool expanded = childItem.IsExpanded;
+                    childItem.IsExpanded = true;
+                    childItem.UpdateLayout();
                     found = GetItemFromObject(childItem, item);
                     if (found != null)
                     {
                         return found;
                     }
+                    childItem.IsExpanded = expanded;
                 }
             }
             return null;
