@@ -188,12 +188,12 @@ namespace TelroNor
                     }
                 case "全部展开":
                     {
-                        Other.TreeViewTools.ExpandObject(tvSchool, tvSchool.SelectedValue, true);
+                        Other.TreeViewTools.ExpandAll(tvSchool, true);
                         break;
                     }
                 case "全部折叠":
                     {
-                        Other.TreeViewTools.ExpandObject(tvSchool, tvSchool.SelectedValue, false);
+                        Other.TreeViewTools.ExpandAll(tvSchool, false);
                         break;
                     }
                 // Both labels perform the same request.

@@ -84,6 +84,23 @@ namespace TelroNor.Other
         }
 
         /// <summary>
+        /// 展开（或折叠）树中的所有节点
+        /// </summary>
+        public static void ExpandAll(ItemsControl itemsControl, bool expand)
+        {
+            foreach (object child in itemsControl.Items)
+            {
+                TreeViewItem childItem = itemsControl.ItemContainerGenerator.ContainerFromItem(child) as TreeViewItem;
+                if (childItem != null)
+                {
+                    childItem.IsExpanded = expand;
+                    childItem.UpdateLayout();
+                    ExpandAll(childItem, expand);
+                }
+            }
+        }
+
+        /// <summary>
         /// 取上一级节点，顶层节点为null
         /// </summary>
         public static TreeViewItem GetParentItem(TreeViewItem item)
