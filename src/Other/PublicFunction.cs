@@ -135,7 +135,8 @@ namespace TelroNor.Other
         public static void CourseListLocalStatusHandle(SchoolMain sm, System.Collections.ObjectModel.ObservableCollection<OAuth.O_Course> courses)
         {
             // The exam lists hold their own User objects; each takes the online mark of the same
-            // user in the school's list, and the views showing the list are redrawn.
+            // user in the school's list, and the views showing the list are redrawn. The school's
+            // list, whose Users do not notify, is redrawn as well.
             foreach (OAuth.O_Course course in courses)
             {
                 if (course.exam == null)
@@ -156,6 +157,7 @@ namespace TelroNor.Other
                     System.Windows.Data.CollectionViewSource.GetDefaultView(exam.user).Refresh();
                 }
             }
+            System.Windows.Data.CollectionViewSource.GetDefaultView(OAuth.OAuthUserInfo.CurrentSchool.users).Refresh();
         }
 
         /// <summary>
