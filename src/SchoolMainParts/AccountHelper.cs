@@ -58,11 +58,18 @@ namespace TelroNor.ServerWCF
         /// <summary>
         /// Every ban of the user, oldest first. A ban bars him in the whole school, so the exam
         /// does not narrow it (the menu bans under the operator's exam and asks under the user's).
+        /// Without an open ban of this session, the school's ban list from the server
+        /// (CurrentSchool.AllowedMessageList) gives his open bans: those made elsewhere, by another
+        /// admin or before a restart.
         /// </summary>
         public static Task<BanRecord[]> QueryUserBanMessage(string userID, string examID)
         {
+            BanRecord[] records;
             lock (bans)
-                return Task.FromResult(bans.Where(b => b.UserID == userID).ToArray());
+                records = bans.Where(b => b.UserID == userID).ToArray();
+            if (records.Any(b => !b.IsHistory) || OAuthUserInfo.CurrentSchool.AllowedMessageList == null)
+                return Task.FromResult(records);
+            return Task.FromResult(records.Concat(OAuthUserInfo.CurrentSchool.AllowedMessageList.Where(a => a.UserID == userID).Select(a => new BanRecord { UserID = userID })).ToArray());
         }
 
         public static Task<BanRecord> BanSpeak(bool ban, string userID, string examID, List<string> reasons)

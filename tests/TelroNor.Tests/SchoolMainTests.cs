@@ -102,5 +102,17 @@ namespace TelroNor.Tests
                 MyClientSocket.ws = null;
             }
         }
+
+        // 解除禁言 also finds a ban this session did not make (成员操作→禁言, another admin's, one
+        // from before a restart) in the school's ban list from the server.
+        [Fact]
+        public async System.Threading.Tasks.Task A_ban_held_in_the_schools_list_is_an_open_ban()
+        {
+            string userID = "ban-" + Guid.NewGuid().ToString("N");
+            var held = new AllowedUserMessage { Flag = true, UserID = userID, ExamID = Guid.Empty.ToString() };
+            OAuthUserInfo.CurrentSchool = new O_School { ID = "s1", AllowedMessageList = new ObservableCollection<AllowedUserMessage> { held } };
+
+            Assert.False(Assert.Single(await AccountHelper.QueryUserBanMessage(userID, "e1")).IsHistory);
+        }
     }
 }
