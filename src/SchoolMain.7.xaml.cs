@@ -63,9 +63,15 @@ namespace TelroNor
             ShowMessageBox("提示", ReturnMessageInfoList.dic[mil]);
         }
 
-        /// <summary>A role of the user was removed: his exam entries take the server's copy.</summary>
+        /// <summary>
+        /// A role of the user was removed: his entry in the school's list (the 成员 list, where 撤
+        /// is picked) and his exam entries take the server's copy.
+        /// </summary>
         public void DelRoleResult(User user)
         {
+            int index = OAuthUserInfo.CurrentSchool.users.IndexOf(OAuthUserInfo.CurrentSchool.users.FirstOrDefault(u => u.UserID == user.UserID));
+            if (index >= 0)
+                OAuthUserInfo.CurrentSchool.users[index] = user;
             TransMessageProcess.UserBeRemove(NetPublicFuncation.Proto_ObjectToBytes(user));
         }
 

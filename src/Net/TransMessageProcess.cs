@@ -239,16 +239,19 @@ namespace TelroNor.Net
                         Application.Current.Dispatcher.Invoke(new Action(() => SendUserModify(objData)));
                         return;
 
+                    // 关闭考试 drops the member's exam permissions: like 开通考试, his entries take the
+                    // server's copy.
                     case UserCommand.DELETE_USER_EXAMINATION_PERMISSION:
-                        Application.Current.Dispatcher.Invoke(new Action(() => ModifyUser(objData)));
+                        Application.Current.Dispatcher.Invoke(new Action(() => SendUserModify(objData)));
                         return;
 
                     case UserCommand.COURSE_SENDTOROOM_REQUEST:
                         UserEnterClass(objData);
                         return;
 
+                    // 撤 removes the member's school-wide role, as 解除经验绑定 reports a removed role.
                     case UserCommand.UnSetJob:
-                        Application.Current.Dispatcher.Invoke(new Action(() => UserLeaveClass(objData)));
+                        DelRoleResult(objData, ws);
                         return;
 
                     case UserCommand.DeleteUser:
