@@ -44,7 +44,21 @@ namespace TelroNor
             examWindow.Show();
         }
 
-        /// <summary>设置指定试卷之后返回: redraws the paper title and the ready button.</summary>
+        /// <summary>
+        /// 设置指定试卷之后返回: the exam of the reply takes the chosen paper and the user who chose
+        /// it, then the paper title and the ready button are redrawn.
+        /// </summary>
+        public void RefreshTestPaper(TransCommand.Examination exam)
+        {
+            foreach (O_Examination o_Exam in OAuthUserInfo.O_Course.SelectMany(c => c.exam).Where(e => e.ID == exam.ID))
+            {
+                o_Exam.Paper = exam.Paper;
+                o_Exam.PaperSelectUserID = exam.PaperSelectUserID;
+            }
+            RefreshTestPaper();
+        }
+
+        /// <summary>Redraws the paper title and the ready button.</summary>
         public void RefreshTestPaper()
         {
             spPaperTitle.DataContext = null;
