@@ -55,12 +55,6 @@ namespace TelroNor
                 o_Exam.Paper = exam.Paper;
                 o_Exam.PaperSelectUserID = exam.PaperSelectUserID;
             }
-            RefreshTestPaper();
-        }
-
-        /// <summary>Redraws the paper title and the ready button.</summary>
-        public void RefreshTestPaper()
-        {
             spPaperTitle.DataContext = null;
             spPaperTitle.DataContext = OAuthUserInfo.MyUser;
             BtnReady.DataContext = null;

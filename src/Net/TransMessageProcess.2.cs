@@ -345,7 +345,7 @@ namespace TelroNor.Net
             if (PublicFunction.GlobalWindowIsExists(W.SchoolMain))
             {
                 var sm = (SchoolMain)PublicProperty.GlobalWindows[W.SchoolMain];
-                sm.Dispatcher.Invoke((ThreadStart)delegate { sm.RefreshTestPaper(); });
+                sm.Dispatcher.Invoke((ThreadStart)delegate { sm.RefreshTestPaper(exam); });
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
