@@ -69,7 +69,7 @@ namespace TelroNor.Model
 {""ID"":""1306"",""OpName"":""开通考试"",""PermissionName"":""开通考试"",""Type"":""用户"",""PID"":""ALL"",""Group"":""10""},
 {""ID"":""1307"",""OpName"":""关闭考试"",""PermissionName"":""关闭考试"",""Type"":""用户"",""PID"":""ALL"",""Group"":""10""},
 {""ID"":""1308"",""OpName"":""删除考试"",""PermissionName"":""打印准考证"",""Type"":""考试"",""PID"":""ALL"",""Group"":""10""},
-{""ID"":""1309"",""OpName"":""删除考试"",""PermissionName"":""删除考试"",""Type"":""课程"",""PID"":""ALL"",""Group"":""8""},
+{""ID"":""1309"",""OpName"":""删除课程"",""PermissionName"":""删除考试"",""Type"":""课程"",""PID"":""ALL"",""Group"":""8""},
 {""ID"":""1310"",""OpName"":""考卷设置"",""PermissionName"":""考卷设置"",""Type"":""课程"",""PID"":""ALL"",""Group"":""10""},
 {""ID"":""1311"",""OpName"":""自动布局"",""PermissionName"":""自动布局"",""Type"":""用户"",""PID"":""ALL"",""Group"":""10""},
 {""ID"":""1312"",""OpName"":""手工布局"",""PermissionName"":""手工布局"",""Type"":""考试"",""PID"":""ALL"",""Group"":""10""},

@@ -29,13 +29,15 @@ namespace TelroNor.Tests
         }
 
         // The tree menu shows OpName and runs the case of SchoolMain.AddCorudOrExam_Click that
-        // PermissionName names: the exam's DOWN_EXAMID case deletes the exam, and the node-wide
-        // message switches and 发布过关卷, which the program has no send for, are not offered.
+        // PermissionName names: the exam's DOWN_EXAMID case deletes the exam, the course's DELETE_CLASSID
+        // case the course, and the node-wide message switches and 发布过关卷, which the program has no
+        // send for, are not offered.
         [Fact]
         public void Each_tree_menu_entry_is_labelled_by_what_its_case_sends()
         {
             var list = PerList.PermissionList;
             Assert.Equal("删除考试", list.Single(p => p.Type == AllowedType.考试 && p.PermissionName == "打印准考证").OpName);
+            Assert.Equal("删除课程", list.Single(p => p.Type == AllowedType.课程 && p.PermissionName == "删除考试").OpName);
             Assert.DoesNotContain(list, p => p.OpName == "允许消息" || p.OpName == "禁止消息" || p.OpName == "发布过关卷(Admin)");
         }
     }
