@@ -710,11 +710,14 @@ namespace SchoolServer
             ToSchool(o, s.ID, UserCommand.用户状态改变, store.ToUser(u, s.ID));
         }
 
+        /// <summary>
+        /// 未开始考试: a member still waiting starts; one sitting or done with the paper gets nothing.
+        /// </summary>
         private void Ready(Ctx c)
         {
             var s = MySchool(c);
             var e = s == null ? null : CurrentExam(c, s);
-            if (e == null || !c.Read<bool>())
+            if (e == null || store.Member(s.ID, c.Peer.UserID)?.ExamStatus != ExamStatus.待开考 || !c.Read<bool>())
                 return;
             Start(c.Out, s, e, Me(c), new[] { c.Peer });
         }

@@ -115,4 +115,32 @@ namespace TelroNor.Tests
             Assert.False(Assert.Single(await AccountHelper.QueryUserBanMessage(userID, "e1")).IsHistory);
         }
     }
+
+    [Collection("server")]
+    public class SchoolMainReadyTests
+    {
+        public SchoolMainReadyTests(ServerFixture server)
+        {
+        }
+
+        // 未开始考试 sends ReadyForExamination: a member waiting in his exam room gets 开始试卷 once. While he sits
+        // the paper a second click starts nothing, so no second exam window opens.
+        [Fact]
+        public void Ready_starts_a_waiting_member_once()
+        {
+            using (var server = new ServerSocket())
+            {
+                server.Send(UserCommand.LOGIN, new User { UserName = "student1", UserPassword = new Qianji_Update.Encrypt().GetEncryptPassword("student123"), OS = "test" });
+                server.Send(UserCommand.EnterExam, new User { SID = 1001 });
+                server.ReadUntil(UserCommand.EnterExam);
+
+                server.Send(UserCommand.ReadyForExamination, true);
+                server.ReadUntil(UserCommand.开始试卷);
+
+                server.Send(UserCommand.ReadyForExamination, true);
+                server.Send(UserCommand.PreviewExaminationPaper, true);
+                Assert.DoesNotContain(server.ReadUntil(UserCommand.PreviewExaminationPaper), f => f.CMD == UserCommand.开始试卷);
+            }
+        }
+    }
 }

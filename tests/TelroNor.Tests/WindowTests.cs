@@ -1,9 +1,7 @@
-using System.Collections.Concurrent;
-using System.Threading;
+using System.Linq;
 using TelroNor.Net;
 using TelroNor.Other;
 using TransCommand;
-using WebSocket4Net;
 using Xunit;
 
 namespace TelroNor.Tests
@@ -32,31 +30,14 @@ namespace TelroNor.Tests
         [Fact]
         public void A_refused_exam_reaches_the_window_with_the_server_reason()
         {
-            var frames = new BlockingCollection<CommandData>();
-            var ws = new WebSocket("ws://127.0.0.1:8090/ws");
-            var opened = new ManualResetEventSlim();
-            ws.Opened += (s, e) => opened.Set();
-            ws.DataReceived += (s, e) => frames.Add(NetPublicFuncation.Proto_BytesToObject<CommandData>(e.Data));
-            ws.Open();
-            Assert.True(opened.Wait(10000), "the socket did not open");
-            try
+            using (var server = new ServerSocket())
             {
-                byte[] login = MyClientSocket.CreateCommand(UserCommand.LOGIN, new User { UserName = "admin", UserPassword = new Qianji_Update.Encrypt().GetEncryptPassword("admin123"), OS = "test" });
-                ws.Send(login, 0, login.Length);
-                byte[] exam = MyClientSocket.CreateCommand(UserCommand.NEW_EXAM, new Examination { ExaminationName = "期末考试", ClassID = "49d180fd-b5a3-4d99-9738-92dfaed7a34a", SchoolCourseID = "98c7ccee-74a7-46bf-82f5-6ab1eaabc76d", SchoolID = "103fb001-dacc-4893-a3ff-b0a4c9b735e0", SSID = 30 });
-                ws.Send(exam, 0, exam.Length);
+                server.Send(UserCommand.LOGIN, new User { UserName = "admin", UserPassword = new Qianji_Update.Encrypt().GetEncryptPassword("admin123"), OS = "test" });
+                server.Send(UserCommand.NEW_EXAM, new Examination { ExaminationName = "期末考试", ClassID = "49d180fd-b5a3-4d99-9738-92dfaed7a34a", SchoolCourseID = "98c7ccee-74a7-46bf-82f5-6ab1eaabc76d", SchoolID = "103fb001-dacc-4893-a3ff-b0a4c9b735e0", SSID = 30 });
 
-                CommandData reply;
-                do
-                {
-                    Assert.True(frames.TryTake(out reply, 10000), "no reply to NEW_EXAM");
-                } while (reply.CMD != UserCommand.科目变换返回);
+                CommandData reply = server.ReadUntil(UserCommand.科目变换返回).Last();
                 Assert.Equal(MessageInfoList.SERVICE_ADD_EXAM, NetPublicFuncation.Proto_BytesToObject<MessageInfoList>(reply.Data));
                 Assert.StartsWith("考试未能添加", NetPublicFuncation.Proto_BytesToObject<NetCallback>(reply.Data).Info);
-            }
-            finally
-            {
-                ws.Close();
             }
         }
     }
