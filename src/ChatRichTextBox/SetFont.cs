@@ -19,13 +19,13 @@ namespace TelroNor.ChatRichTextBox
             {
                 r.FontSize = (double)_FontClass.FontSize;
                 r.FontFamily = new FontFamily(_FontClass.FamilyName);
-                // Bold and Italic are stored as strings and only the exact lowercase "true"
-                // switches them on; underline is a real bool.
-                if (_FontClass.Bold == "true")
+                // Bold and Italic hold the names IsBold and IsItalic write ("Bold", "Italic" or
+                // "Regular"); underline is a real bool.
+                if (_FontClass.Bold == "Bold")
                 {
                     r.FontWeight = FontWeights.Bold;
                 }
-                if (_FontClass.Italic == "true")
+                if (_FontClass.Italic == "Italic")
                 {
                     r.FontStyle = FontStyles.Italic;
                 }
