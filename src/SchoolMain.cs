@@ -240,8 +240,9 @@ namespace TelroNor
                             Other.PublicProperty.GlobalWindows[typeof(PaperSetingWindow).Name].Activate();
                         break;
                     }
-                // 关注 sends what the main window's friend menu sends for a user, 禁言 and 允许发言 the
-                // school-wide ban and its lifting, as the member list sends them.
+                // 关注 sends what the main window's friend menu sends for a user (取消关注 below ends the
+                // user's own follow, as 取消好友 there), 禁言 and 允许发言 the school-wide ban and its
+                // lifting, as the member list sends them.
                 case "关注":
                 case "禁言":
                 case "允许发言":
@@ -255,7 +256,7 @@ namespace TelroNor
                 case "取消关注":
                     {
                         var user = tvSchool.SelectedValue as TransCommand.User;
-                        var data = Net.MyClientSocket.CreateCommand(TransCommand.UserCommand.DeleteFirend, new TransCommand.DeleteFirend { ToUserID = user.UserID, Flag = 3 });
+                        var data = Net.MyClientSocket.CreateCommand(TransCommand.UserCommand.DeleteFirend, new TransCommand.DeleteFirend { ToUserID = user.UserID, Flag = 1 });
                         Net.MyClientSocket.ws.Send(data, 0, data.Length);
                         break;
                     }
