@@ -98,6 +98,11 @@ namespace TelroNor.Net
                 MemoryMappedFileOperation.NoReadLockDataBySize(mmf);
                 binWriter.Write(json.Length);//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字符。否则会出现很大的空格。
                 binWriter.Write(Encoding.Default.GetBytes(json));
+                // A fan followed back becomes a friend; anyone else goes to 我的关注.
+                if (OAuthUserInfo.lFans.Any(p => p.ToUser.UserID == firend.ToUser.UserID))
+                    MessageProcess_Code_DeleteFriendsAndApplyFinished(ObjData);
+                else
+                    OAuthUserInfo.lAttention.Add(firend);
             });
         }
         /// <summary>
@@ -126,6 +131,11 @@ namespace TelroNor.Net
                 MemoryMappedFileOperation.NoReadLockDataBySize(mmf);
                 binWriter.Write(json.Length);//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字符。否则会出现很大的空格。
                 binWriter.Write(Encoding.Default.GetBytes(json));
+                // One the user follows becomes a friend; anyone else is a new fan.
+                if (OAuthUserInfo.lAttention.Any(p => p.ToUser.UserID == fans.ToUser.UserID))
+                    MessageProcess_Code_DeleteFriendsAndApplyFinished(ObjData);
+                else
+                    MessageProcess_Code_InsertFriendsApply(ObjData);
             });
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
