@@ -19,12 +19,21 @@ namespace TelroNor.BrowserCommon
             switch (name)
             {
                 case "Cef2CsNatively":
-                    string ModuleName = arguments[0].GetStringValue();
-                    string MethodName = arguments[1].GetStringValue();
+                    try
+                    {
+                        string ModuleName = arguments[0].GetStringValue();
+                        string MethodName = arguments[1].GetStringValue();
 
-                    string result = Global.CallMethod(ObjectJs, ModuleName, MethodName);
+                        string result = Global.CallMethod(ObjectJs, ModuleName, MethodName);
 
-                    returnValue = CefV8Value.CreateString(result);
+                        returnValue = CefV8Value.CreateString(result);
+                    }
+                    catch (System.Exception ex)
+                    {
+                        // The page gets a script exception instead of the renderer crashing.
+                        returnValue = null;
+                        exception = ex.Message;
+                    }
                     return true;
                 default:
                     returnValue = null;

@@ -3,12 +3,14 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading;
 using Newtonsoft.Json;
+using TelroNor.BrowserCommon;
 using TelroNor.BrowserCommon.MemoryShare;
 using TelroNor.BrowserCommon.Pipe;
 using TelroNor.Net;
 using TransCommand;
 using tyTKN2BYZ5sBj56Hwy;
 using WebSocket4Net;
+using Xilium.CefGlue;
 using Xunit;
 
 namespace TelroNor.Tests
@@ -95,6 +97,27 @@ namespace TelroNor.Tests
             Assert.Equal("Maths", ids.PaperTitle);
             Assert.Equal("E3", ids.SchoolExaminationID);
             Assert.Equal("G4", ids.ProgressID);
+        }
+
+        // A page script calls the bridge with one argument, or with a number that does not parse.
+        [Fact]
+        public void A_bad_bridge_call_is_reported_to_the_page_as_a_script_exception()
+        {
+            var bridge = CefV8Value.CreateFunction("Cef2CsNatively", new CefJsV8Handler(new PageObject()));
+
+            bridge.ExecuteFunctionWithContext(null, bridge, new[] { CefV8Value.CreateString("Twice") });
+            Assert.True(bridge.HasException);
+
+            bridge.ExecuteFunctionWithContext(null, bridge, new[] { CefV8Value.CreateString("Twice"), CefV8Value.CreateString("two") });
+            Assert.True(bridge.HasException);
+        }
+
+        public class PageObject
+        {
+            public int Twice(int n)
+            {
+                return 2 * n;
+            }
         }
     }
 }
