@@ -1,6 +1,7 @@
 #region NameSpace
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows;
@@ -39,7 +40,7 @@ namespace TelroNor.ChatRichTextBox
             IEnumerable paragraphCollection = LogicalTreeHelper.GetChildren(_rtb.Document);
             string EnterCode = ProtocolFactory.EnterCode;
 
-            foreach (Paragraph child in paragraphCollection)
+            foreach (Paragraph child in paragraphCollection.OfType<Paragraph>())
             {
                 foreach (var inline in child.Inlines)
                 {
@@ -403,7 +404,7 @@ namespace TelroNor.ChatRichTextBox
 
             List<MessageContent> messageContentList = new List<MessageContent>();
 
-            foreach (Paragraph child in paragraphCollection)
+            foreach (Paragraph child in paragraphCollection.OfType<Paragraph>())
             {
                 Paragraph paraInSend = new Paragraph();
                 foreach (var inline in child.Inlines)
@@ -467,7 +468,7 @@ namespace TelroNor.ChatRichTextBox
 
             IEnumerable paragraphCollection = LogicalTreeHelper.GetChildren(_rtbSend.Document);
 
-            foreach (Paragraph child in paragraphCollection)
+            foreach (Paragraph child in paragraphCollection.OfType<Paragraph>())
             {
                 Paragraph paraInSend = new Paragraph();
                 foreach (var inline in child.Inlines)
