@@ -19,7 +19,9 @@ namespace TelroNor.ChatRichTextBox
             if (File.Exists(_Path))
             {
                 FileStream FileToBitmap = new FileStream(_Path, FileMode.Open, FileAccess.Read);
-                Stream stream = FileToBitmap;
+                // The bitmap reads its stream for as long as it lives, so it gets a copy in memory
+                // and the file can be closed.
+                Stream stream = new MemoryStream(new BinaryReader(FileToBitmap).ReadBytes((int)FileToBitmap.Length));
                 System.Drawing.Bitmap returnImage = new System.Drawing.Bitmap(stream);
                 FileToBitmap.Close();
                 return returnImage;
