@@ -121,8 +121,7 @@ namespace TelroNor.ChatRichTextBox
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                // Setting Bold below raises "Bold" itself, so the extra call after it raises
-                // "Bold" a second time, and no "IsBold" notice is ever raised.
+                // Setting Bold below raises "Bold" itself; "IsBold" is raised after it.
                 this._IsBold = value;
                 if (this._IsBold)
                 {
@@ -132,7 +131,7 @@ namespace TelroNor.ChatRichTextBox
                 {
                     this.Bold = "Regular";
                 }
-                this.OnProperty("Bold");
+                this.OnProperty("IsBold");
             }
         }
         public bool IsItalic
@@ -145,8 +144,8 @@ namespace TelroNor.ChatRichTextBox
             [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
-                // Same pattern as IsBold: Italic gets "Italic" or "Regular" and "Italic" is raised
-                // twice, never "IsItalic".
+                // Same pattern as IsBold: Italic gets "Italic" or "Regular", then "IsItalic" is
+                // raised.
                 this._IsItalic = value;
                 if (this._IsItalic)
                 {
@@ -156,7 +155,7 @@ namespace TelroNor.ChatRichTextBox
                 {
                     this.Italic = "Regular";
                 }
-                this.OnProperty("Italic");
+                this.OnProperty("IsItalic");
             }
         }
 
