@@ -126,9 +126,9 @@ namespace TelroNor
                 PublicProperty.PS.Md.AttachInfo = Newtonsoft.Json.JsonConvert.SerializeObject(md);
             }
 
-            // The countdown only runs in view mode, and this constructor's exam object is required
-            // here.
-            if (Action.Equals("view"))
+            // The countdown only runs in view mode for a window given its exam; the AttachInfo
+            // constructor has no exam, so it shows no countdown.
+            if (Action.Equals("view") && exam != null)
             {
 
 
@@ -167,8 +167,10 @@ namespace TelroNor
         {
             // The first close attempt is always cancelled because flag starts false; the dialog
             // then decides, and the Close call below re-enters this handler with flag set, so that
-            // pass is let through.
+            // pass is let through without asking again.
             e.Cancel = !flag;
+            if (flag)
+                return;
             var mySettings = new MetroDialogSettings()
             {
                 AffirmativeButtonText = "确定",
