@@ -45,9 +45,9 @@ namespace TelroNor
                                         from exam in c.exams
                                         from u in exam.userinfos
                                         where u.UserID == OAuth.OAuthUserInfo.MyUser.UserID
-                                        select u).SingleOrDefault();
-            // SingleOrDefault throws if the current user is listed in more than one exam across
-            // all courses, not just returns null.
+                                        select u).FirstOrDefault();
+            // A user added to a further exam (授权添加考生) is listed in more than one; the first
+            // listing is selected.
             if (myUser != null)
             {
                 Other.TreeViewTools.SelectObject(tvSchool, myUser, true);
