@@ -25,6 +25,9 @@ namespace TelroNor
                 NegativeButtonText = "取消",
                 ColorScheme = this.MetroDialogOptions.ColorScheme
             };
+            // Every entry acts on the member selected in the list; with none selected nothing is done.
+            if (this.listViewMain.SelectedValue == null)
+                return;
             switch (x.PermissionName)
             {
                 //解除禁言

@@ -123,6 +123,8 @@ namespace TelroNor
             // The assistant change command is sent with the user's current group and class, which
             // is how this permission is revoked.
             SchoolUserPermission sup = lvPermissionManager.SelectedValue as SchoolUserPermission;
+            if (sup == null)
+                return;
             User u = sup.user;
             PromoteRole pr = new PromoteRole();
             pr.UserID = u.UserID;
