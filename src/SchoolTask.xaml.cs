@@ -112,14 +112,20 @@ namespace TelroNor
             }
 
             // After either action, or after the dialog is declined, the list is rebuilt from page
-            // 1, so the next "load more" fetches page 2 again.
+            // 1, so the next "load more" fetches page 2 again and its button is offered again.
             var data = DBOperation.GetAllSchoolTasks(SchoolID);
             data = GetMany<TaskPaper>(data, 1, pageSize, out totalRecord);
             O_TaskPaperList = new ObservableCollection<TaskPaper>(data);
             lbTask.DataContext = O_TaskPaperList;
             pageIndex = 2;
+            btnLoadTask.Content = "加载更多";
+            btnLoadTask.IsEnabled = true;
+            btnLoadTask.Visibility = Visibility.Visible;
 
+            // A school no longer followed has no entry in the attention list to refresh.
             School single = OAuthUserInfo.SchoolAttentionList.Where(p => p.ID == SchoolID).SingleOrDefault();
+            if (single == null)
+                return;
             int num = OAuthUserInfo.SchoolAttentionList.IndexOf(single);
 
             // Assigning a new string instance to ID and writing the item back into the list is
@@ -145,7 +151,8 @@ namespace TelroNor
             data = this.GetMany<TaskPaper>(data, pageIndex, pageSize, out totalRecord);
             Pager objPage = new Pager(++pageIndex, data.Count, pageSize);
 
-            // An empty page means every paper has been shown, so the button is hidden for good.
+            // An empty page means every paper has been shown, so the button is hidden until the
+            // list is rebuilt.
             if (data.Count < 1)
             {
                 ((Button)sender).Visibility = Visibility.Collapsed;
