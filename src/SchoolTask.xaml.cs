@@ -190,6 +190,12 @@ namespace TelroNor
         /// </summary>
         private void btnStartTask_Click(object sender, RoutedEventArgs e)
         {
+            // One exam window at a time: it registers under its type name when it loads.
+            if (PublicFunction.GlobalWindowIsExists("ExamWindow"))
+            {
+                PublicProperty.GlobalWindows["ExamWindow"].Activate();
+                return;
+            }
             IDS ids = JsonConvert.DeserializeObject<IDS>(PublicProperty.PS.Md.AttachInfo);
             Hyperlink hyperlink = sender as Hyperlink;
             TaskPaper model = hyperlink.Tag as TaskPaper;
