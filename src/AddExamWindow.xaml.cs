@@ -164,6 +164,16 @@ namespace TelroNor
                 return;
             }
 
+            // The typing and paste filters keep the text numeric, yet ten or more digits can still
+            // be too large for an SSID.
+            int ssid;
+            if (!int.TryParse(this.txtExamSSID.Text, out ssid))
+            {
+                this.txtMsg.Text = "SSID过大！";
+                this.txtExamSSID.Focus();
+                return;
+            }
+
             // Save stays disabled after sending; the server's reply turns it back on.
             this.btnSave.IsEnabled = false;
             this.btnSave.Content = "正在保存...";
@@ -174,9 +184,7 @@ namespace TelroNor
             // loaded handler.
             emActivate.SchoolCourseID = (this.cbCourseList.SelectedItem as O_Course).ID;
             emActivate.SchoolID = OAuthUserInfo.MyUser.SchoolID;
-            // The typing and paste filters keep the text numeric, yet ten or more digits can still
-            // overflow Int32 and throw.
-            emActivate.SSID = Convert.ToInt32(this.txtExamSSID.Text);
+            emActivate.SSID = ssid;
 
             byte[] buffer = MyClientSocket.CreateCommand<Examination>(UserCommand.NEW_EXAM, emActivate);
             MyClientSocket.ws.Send(buffer, 0, buffer.Length);
