@@ -755,6 +755,7 @@ namespace TelroNor
                             if (aa == null)
                             {
                                 await this.ShowMessageAsync("操作失败", "更新失败");
+                                return;
                             }
                             else
                             {
@@ -956,9 +957,8 @@ namespace TelroNor
                         return;
                     }
                 }
-                // ChangePermission runs for every path that gets here, including an
-                // UpdateSchoolUserHealthManager call that returned null. Paths that cancel, or
-                // that find existing managers, return before this line.
+                // ChangePermission runs only after UpdateSchoolUserHealthManager returned a result.
+                // Paths that cancel, fail, or find existing managers return before this line.
                 var selectedUser = listViewMain.SelectedValue as User;
                 ChangePermission(selectedUser, OAuthUserInfo.CurrentSchool.GroupID, 0, UserGroup.CLASSLEADER, UserGroup.CLASSLEADER);
                 #endregion
