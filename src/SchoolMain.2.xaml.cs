@@ -602,7 +602,8 @@ namespace TelroNor
                 if (PublicParam.hasGameMaster)
                 {
                     // The first click stores the current game ID. Any click while an ID is stored
-                    // returns at once. The ID is cleared only when PublicParam.Current matches it.
+                    // returns at once. The ID is cleared again whether or not PublicParam.Current
+                    // matches it.
                     if (__BtnReday_ClickID == Guid.Empty)
                     {
                         __BtnReday_ClickID = PublicParam.HasGame.ID.ToGuid();
@@ -644,6 +645,10 @@ namespace TelroNor
                         // Progress is reset after the dialog closes, so the next click starts from
                         // 0.
                         PublicParam.Current.Progress = 0;
+                    }
+                    else
+                    {
+                        __BtnReday_ClickID = Guid.Empty;
                     }
                 }
                 else
