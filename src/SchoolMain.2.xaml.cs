@@ -317,9 +317,9 @@ namespace TelroNor
                     //过滤权限选项，只能添加等于或小于自身权限的权限，无法添加大于自身权限的权限
                     List<Model.Permission> lP_Filter = lP.Where( (pL) => 
                     {
-                        // Matching is on OpName. The relabelling done earlier changes
-                        // PermissionName, so it has no effect on this filter.
-                        return pL.OpName.IndexOf("取消权限为") != -1;
+                        // Matching is on PermissionName, where the relabelling above puts
+                        // the revoke wording.
+                        return pL.PermissionName.IndexOf("取消权限为") != -1;
                     }).ToList();
 
                     // Matches are collected into a separate list first, because removing from lP
