@@ -102,9 +102,9 @@ namespace TelroNor
 
                 if (idarr.Length > 1)
                 {
-                    // The page function is bound by name as a string to the button's click.
+                    // The page function, named without quotes, is bound to the button's click.
                     string st = "$('#"+idarr[1]+"')." + "bind('click'," +
-                    "\"" + jsfuncname + "\");";
+                    jsfuncname + ");";
                     browser.Browser.GetMainFrame().ExecuteJavaScript(st, null, 0);
                 }
                 
