@@ -119,7 +119,7 @@ namespace TelroNor {
         #endregion
 
         private void Button_Click(object sender, RoutedEventArgs e) {
-            browser.NavigateTo("/home/aboutus");
+            browser.NavigateTo(PublicProperty.WelvidexMainHome + "/home/aboutus");
         }
         #region 初始化好友列表
         /// <summary>
