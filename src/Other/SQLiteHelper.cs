@@ -366,7 +366,7 @@ namespace TelroNor.Other
 		public DataTable SelectPaging(string tableName, string strColumns, string strWhere, string strOrder, int pageSize, int currentIndex, out int recordOut)
 		{
 			DataTable dataTable = new DataTable();
-			recordOut = Convert.ToInt32(this.ExecuteScalar("select count(*) from " + tableName, CommandType.Text));
+			recordOut = Convert.ToInt32(this.ExecuteScalar("select count(*) from " + tableName + " where 1 = 1 " + strWhere, CommandType.Text));
 			string format = "select {0} from {1} where 1 = 1 {2} order by {3} limit {4} offset {5}";
 			int num = (currentIndex - 1) * pageSize;
 			string commandText = string.Format(format, new object[]

@@ -91,12 +91,15 @@ namespace TelroNor.Tests
             for (int i = 1; i <= 5; i++)
                 helper.ExecuteNonQuery("insert into T_TaskPaper(ID,SchoolID,SendDate) values(@ID,'S1',@SendDate)", CommandType.Text,
                     new SQLiteParameter("@ID", "t" + i), new SQLiteParameter("@SendDate", new DateTime(2024, 5, i)));
+            helper.ExecuteNonQuery("insert into T_TaskPaper(ID,SchoolID,SendDate) values('s2','S2',@SendDate)", CommandType.Text, new SQLiteParameter("@SendDate", new DateTime(2024, 4, 30)));
 
+            // The total counts the rows the filter keeps, as the page does.
             int total;
             DataTable page = helper.SelectPaging("T_TaskPaper", "ID", "and SchoolID='S1'", "SendDate desc", 2, 2, out total);
             Assert.Equal(5, total);
             Assert.Equal(new[] { "t3", "t2" }, page.Rows.Cast<DataRow>().Select(r => r["ID"]));
-            Assert.Single(helper.SelectPaging("T_TaskPaper", "ID", "", "SendDate desc", 2, 3, out total).Rows.Cast<DataRow>());
+            Assert.Single(helper.SelectPaging("T_TaskPaper", "ID", "", "SendDate desc", 5, 2, out total).Rows.Cast<DataRow>());
+            Assert.Equal(6, total);
         }
 
         // 查看资料's AreasConvert reads the area of the server's users (AreasID 1 in data.json), its city and its
