@@ -83,9 +83,8 @@ namespace TelroNor.OAuth
                 }
                 catch (Exception ex)
                 {
-                    // A failure whose inner exception is not a WebException makes this cast null
-                    // and throws here, so the caller gets an exception instead of a status.
-                    return (ex.InnerException as WebException).Status;
+                    // A failure whose inner exception is not a WebException counts as UnknownError.
+                    return (ex.InnerException as WebException)?.Status ?? WebExceptionStatus.UnknownError;
                 }
             }
             // The offset added is only the millisecond component (0–999) of the expiry time, not
@@ -101,7 +100,7 @@ namespace TelroNor.OAuth
                 }
                 catch (Exception ex)
                 {
-                    return (ex.InnerException as WebException).Status;
+                    return (ex.InnerException as WebException)?.Status ?? WebExceptionStatus.UnknownError;
                 }
             }
             return WebExceptionStatus.Success;
@@ -221,7 +220,7 @@ namespace TelroNor.OAuth
         {
             var httpContent = new StringContent(jsonString);
             httpContent.Headers.ContentType =
-                MediaTypeHeaderValue.Parse("application/x-www-form-urlencoded; charset=UTF-8");
+                MediaTypeHeaderValue.Parse("application/json; charset=UTF-8");
             return await TaskEx.Run(() => PostData(requestUri, method, httpContent).Result);
         }
 
@@ -286,8 +285,9 @@ namespace TelroNor.OAuth
         /// </summary>
         public static string PostFile(HashSet<string> hsfiles, string UrlPath)
         {
-            // Unlike PostData, this does not refresh the token first, so it needs a token already
-            // obtained; with none, Authorization is null and this line throws.
+            // Like PostData, the token is obtained or refreshed first.
+            if (RefreshToken(new[] {Api_URL}) != WebExceptionStatus.Success)
+                return GetMessage("连线失败，请检查网络状态是否正常或关闭防火墙后重试");
             using (var client = new OAuthHttpClient(Authorization.AccessToken))
             {
                 // UrlPath is appended to the base address, and the post goes to the empty relative
