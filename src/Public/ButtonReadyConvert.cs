@@ -21,8 +21,9 @@ namespace TelroNor.Public
     {
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // Fewer than two bound values skip the lookup and yield the default label.
-            if (values != null && values.Length > 1)
+            // Fewer than two bound values, or values not yet resolved, skip the lookup and yield the
+            // default label.
+            if (values != null && values.Length > 1 && values[0] is ExamStatus && values[1] != null)
             {
                 var status = (ExamStatus)values[0];
                 var examID = values[1].ToString();

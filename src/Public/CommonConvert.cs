@@ -24,6 +24,7 @@ namespace TelroNor.Public
             var id = System.Convert.ToInt32(value);
             //查询地区的关联
             var County = SourceDataAreas.Where(p => System.Convert.ToInt32(p["Area_ID"]) == id).Select(p => new Model.Areas { Area_ID = System.Convert.ToInt32(p["Area_ID"]), Parent_ID = System.Convert.ToInt32(p["Parent_ID"]), Area_Name = p["Area_Name"].ToString() }).SingleOrDefault();
+            if (County == null) return string.Empty;
             var City = SourceDataAreas.Where(p => System.Convert.ToInt32(p["Area_ID"]) == System.Convert.ToInt32(County.Parent_ID)).Select(p => new Model.Areas { Area_ID = System.Convert.ToInt32(p["Area_ID"]), Parent_ID = System.Convert.ToInt32(p["Parent_ID"]), Area_Name = p["Area_Name"].ToString() }).SingleOrDefault();
             var Province = SourceDataAreas.Where(p => System.Convert.ToInt32(p["Area_ID"]) == System.Convert.ToInt32(City.Parent_ID)).Select(p => new Model.Areas { Area_ID = System.Convert.ToInt32(p["Area_ID"]), Area_Name = p["Area_Name"].ToString() }).SingleOrDefault();
 

@@ -52,13 +52,11 @@ namespace TelroNor.Public
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            if (values != null)
+            if (values != null && values[0] is ExamStatus && values[1] != null)
             {
 
                 //获取考试状态
                 var regStatus = (ExamStatus)values[0];
-                // values[1] must be non-null, or ToString throws; values[0] must be an ExamStatus,
-                // or the cast throws.
                 var examID = values[1].ToString();
 
                 bool issta = false;
@@ -99,7 +97,7 @@ namespace TelroNor.Public
             }
             else
             {
-                // A null values array leaves the button enabled.
+                // A null values array, or values not yet resolved, leave the button enabled.
                 return true;
             }
         }
@@ -160,9 +158,8 @@ namespace TelroNor.Public
 
                 //获取一个人是否是教师
                 Per = Per.Where(p => p.SchoolID == OAuthUserInfo.MyUser.SchoolID).ToList();
-                // SingleOrDefault throws when the school has more than one Teacher entry, not just
-                // when it has none.
-                var p1 = Per.Where(p => p.UserGroup == UserGroup.Teacher).SingleOrDefault();
+                // One Teacher entry at this school is enough; a teacher may hold several.
+                var p1 = Per.Where(p => p.UserGroup == UserGroup.Teacher).FirstOrDefault();
 
                 if (p1 != null)
                 {
