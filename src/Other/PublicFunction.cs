@@ -429,10 +429,8 @@ namespace TelroNor.Other
             MemoryStream stream = new MemoryStream();
             encoder.Frames.Add(BitmapFrame.Create(bitmapSource));
             encoder.Save(stream);
-            // GetBuffer returns the whole internal buffer, which can be longer than the encoded
-            // JPEG, so the array may end with unused zero bytes; ToArray would return only the
-            // written length.
-            byte[] EncodedArray = stream.GetBuffer();
+            // ToArray returns only the written length, not the unused end of the internal buffer.
+            byte[] EncodedArray = stream.ToArray();
             stream.Close();
             return EncodedArray;
         }
