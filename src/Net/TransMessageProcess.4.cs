@@ -1368,6 +1368,19 @@ namespace TelroNor.Net
                 {
                     a.ExamScoreInfoList.Add(aem.ESI);
                 }
+                // The score is recorded before the view checks, so it is kept whichever window is
+                // the main one.
+                TransCommand.MyScore score = new TransCommand.MyScore();
+                score.FullScore = aem.ESI.FullScore;
+                score.PassMark = aem.ESI.PassMark;
+                score.ExamID = aem.ESI.ExamID;
+                score.SchoolID = aem.ESI.SchoolID;
+                score.SID = aem.ESI.SID;
+                score.SSID = aem.ESI.SSID;
+                score.UserScore = aem.ESI.UserScore;
+                // Marked as a history entry so it appears among past scores.
+                score.IsInHistoryList = true;
+                OAuthUserInfo.lScore.Add(score);
                 if (System.Windows.Application.Current.MainWindow is Welvidex_Main)
                 {
                     return;
@@ -1401,19 +1414,6 @@ namespace TelroNor.Net
                     }
                     Form.List_SYLLABUS = list;
                 }
-                // The score is recorded after the view refresh, so an early return when the main
-                // window is the welcome screen or not the syllabus view skips it.
-                TransCommand.MyScore score = new TransCommand.MyScore();
-                score.FullScore = aem.ESI.FullScore;
-                score.PassMark = aem.ESI.PassMark;
-                score.ExamID = aem.ESI.ExamID;
-                score.SchoolID = aem.ESI.SchoolID;
-                score.SID = aem.ESI.SID;
-                score.SSID = aem.ESI.SSID;
-                score.UserScore = aem.ESI.UserScore;
-                // Marked as a history entry so it appears among past scores.
-                score.IsInHistoryList = true;
-                OAuthUserInfo.lScore.Add(score);
             }
         }
         #endregion
