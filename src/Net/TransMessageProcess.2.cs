@@ -66,9 +66,10 @@ namespace TelroNor.Net
                 // map is set before the new message lands in it.
                 MemoryMappedFileOperation.NoReadLockDataBySize(mmf);
                 // The 4-byte int prefix lets the reader take the length first and then read
-                // exactly that much, instead of the rest of the view. For example, a 120-character
-                // JSON is written as the int 120 followed by its encoded bytes.
-                binWriter.Write(json.Length);//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字符。否则会出现很大的空格。
+                // exactly that much, instead of the rest of the view. The length counts the encoded
+                // bytes: a JSON of 100 ASCII and 10 Chinese characters is 120 bytes in a two-byte
+                // default code page, written as the int 120 followed by those bytes.
+                binWriter.Write(Encoding.Default.GetByteCount(json));//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字节。否则会出现很大的空格。
                 binWriter.Write(Encoding.Default.GetBytes(json));
             });
         }
@@ -96,7 +97,7 @@ namespace TelroNor.Net
                 AutoResetEvent are = new AutoResetEvent(true);
                 are.WaitOne();
                 MemoryMappedFileOperation.NoReadLockDataBySize(mmf);
-                binWriter.Write(json.Length);//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字符。否则会出现很大的空格。
+                binWriter.Write(Encoding.Default.GetByteCount(json));//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字节。否则会出现很大的空格。
                 binWriter.Write(Encoding.Default.GetBytes(json));
                 // A fan followed back becomes a friend; anyone else goes to 我的关注.
                 if (OAuthUserInfo.lFans.Any(p => p.ToUser.UserID == firend.ToUser.UserID))
@@ -129,7 +130,7 @@ namespace TelroNor.Net
                 AutoResetEvent are = new AutoResetEvent(true);
                 are.WaitOne();
                 MemoryMappedFileOperation.NoReadLockDataBySize(mmf);
-                binWriter.Write(json.Length);//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字符。否则会出现很大的空格。
+                binWriter.Write(Encoding.Default.GetByteCount(json));//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字节。否则会出现很大的空格。
                 binWriter.Write(Encoding.Default.GetBytes(json));
                 // One the user follows becomes a friend; anyone else is a new fan.
                 if (OAuthUserInfo.lAttention.Any(p => p.ToUser.UserID == fans.ToUser.UserID))
@@ -167,7 +168,7 @@ namespace TelroNor.Net
                 AutoResetEvent are = new AutoResetEvent(true);
                 are.WaitOne();
                 MemoryMappedFileOperation.NoReadLockDataBySize(mmf);
-                binWriter.Write(json.Length);//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字符。否则会出现很大的空格。
+                binWriter.Write(Encoding.Default.GetByteCount(json));//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字节。否则会出现很大的空格。
                 binWriter.Write(Encoding.Default.GetBytes(json));
             });
         }
@@ -197,7 +198,7 @@ namespace TelroNor.Net
                 AutoResetEvent are = new AutoResetEvent(true);
                 are.WaitOne();
                 MemoryMappedFileOperation.NoReadLockDataBySize(mmf);
-                binWriter.Write(json.Length);//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字符。否则会出现很大的空格。
+                binWriter.Write(Encoding.Default.GetByteCount(json));//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字节。否则会出现很大的空格。
                 binWriter.Write(Encoding.Default.GetBytes(json));
             });
         }
@@ -249,7 +250,7 @@ namespace TelroNor.Net
                     AutoResetEvent are = new AutoResetEvent(true);
                     are.WaitOne();
                     MemoryMappedFileOperation.NoReadLockDataBySize(mmf);
-                    binWriter.Write(json.Length);//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字符。否则会出现很大的空格。
+                    binWriter.Write(Encoding.Default.GetByteCount(json));//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字节。否则会出现很大的空格。
                     binWriter.Write(Encoding.Default.GetBytes(json));
                 });
                 // The user leaves the fans, friend and attention lists, which the trees are bound to.
@@ -287,7 +288,7 @@ namespace TelroNor.Net
                 AutoResetEvent are = new AutoResetEvent(true);
                 are.WaitOne();
                 MemoryMappedFileOperation.NoReadLockDataBySize(mmf);
-                binWriter.Write(json.Length);//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字符。否则会出现很大的空格。
+                binWriter.Write(Encoding.Default.GetByteCount(json));//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字节。否则会出现很大的空格。
                 binWriter.Write(Encoding.Default.GetBytes(json));
             });
             // The DeleteFirend flags move or remove the entry in the bound lists.
