@@ -181,16 +181,16 @@ namespace TelroNor.Net
                     // the change concerns the current user.
                     treeView.ItemsSource = OAuthUserInfo.CurrentSchool.users;
                 }
-                if (item.ExamID.Equals(OAuthUserInfo.MyUser.ExamID))
+                if (item.ExamID.Equals(OAuthUserInfo.MyUser.ExamID) && item.PID.Any(p => p.SchoolID == OAuthUserInfo.CurrentSchool.ID && p.UserGroup == UserGroup.系统管理员))
                 {
                     string name = string.IsNullOrEmpty(item.NickName) ? item.UserName : item.NickName;
                     ChatRichTextBox.RichTextBoxRealization.AddToMySelf(sm.txtGroupMessageList, name + ",等级变更通知，您的权限变为超级管理员。");
                 }
                 if (OAuthUserInfo.MyUser.PID != null)
                 {
-                    // SingleOrDefault throws if the user holds more than one administrator entry,
-                    // and this filter is not limited to the current school.
-                    SchoolGroupPermission SchoolPermission = OAuthUserInfo.MyUser.PID.Where(p => p.UserGroup == UserGroup.系统管理员).SingleOrDefault();
+                    // Only an administrator entry for the current school keeps the settings open;
+                    // one in another school does not.
+                    SchoolGroupPermission SchoolPermission = OAuthUserInfo.MyUser.PID.Where(p => p.SchoolID == OAuthUserInfo.CurrentSchool.ID && p.UserGroup == UserGroup.系统管理员).FirstOrDefault();
                     if (SchoolPermission == null)
                     {
                         sm.btnSchoolSetting.Visibility = System.Windows.Visibility.Hidden;
