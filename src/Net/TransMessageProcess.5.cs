@@ -101,9 +101,9 @@ namespace TelroNor.Net
                     case 2:
                         UserFriend from2 = OAuth.OAuthUserInfo.lFirend.Where(p => p.ToUser.UserID == df.ToUserID).SingleOrDefault();
                         OAuth.OAuthUserInfo.lFirend.Remove(from2);
-                        // For flags 2 and 4, a missing friend entry puts null into the target
-                        // list.
-                        OAuth.OAuthUserInfo.lFans.Add(from2);
+                        // For flags 2 and 4, a missing friend entry moves nothing.
+                        if (from2 != null)
+                            OAuth.OAuthUserInfo.lFans.Add(from2);
                         break;
                     case 3:
                         UserFriend from3 = OAuth.OAuthUserInfo.lFans.Where(p => p.ToUser.UserID == df.ToUserID).SingleOrDefault();
@@ -112,7 +112,8 @@ namespace TelroNor.Net
                     case 4:
                         UserFriend from4 = OAuth.OAuthUserInfo.lFirend.Where(p => p.ToUser.UserID == df.ToUserID).SingleOrDefault();
                         OAuth.OAuthUserInfo.lFirend.Remove(from4);
-                        OAuth.OAuthUserInfo.lAttention.Add(from4);
+                        if (from4 != null)
+                            OAuth.OAuthUserInfo.lAttention.Add(from4);
                         break;
                 }
             }));
@@ -235,7 +236,7 @@ namespace TelroNor.Net
                     sp.browser.ExecuteJavaScript(@"document.getElementById('PaperID').value='" + EscapeJs(p.ID) + "';");
                     sp.browser.ExecuteJavaScript(@"document.getElementById('PaperID').value='" + EscapeJs(p.ID) + @"';document.getElementById('btnStart').disabled='';");
                     sp.browser.ExecuteJavaScript(@"document.getElementById('PaperID').value='" + EscapeJs(p.ID) + @"';document.getElementById('btnHandPaper').disabled='disabled';");
-                    sp.browser.ExecuteJavaScript(@"var pTitle=document.getElementById('lblPaperTitle');pTitle.innerHTML='" + EscapeJs(p.ID) + @"';");
+                    sp.browser.ExecuteJavaScript(@"var pTitle=document.getElementById('lblPaperTitle');pTitle.textContent='" + EscapeJs(p.PaperTitle) + @"';");
                     return;
                 }
                 //如未获取指定试卷，则根据考试ID获取试卷信息
@@ -243,12 +244,14 @@ namespace TelroNor.Net
                     course => course.exam, (course, exam) => new { course, exam })
                     .Where(b => b.course.ID == e.SchoolCourseID && b.exam.ID == e.ID)
                     .Select(b => b.exam.Paper).SingleOrDefault();
-                // This path has no null check: if no course and exam pair matches, or the stored
-                // exam has no paper, reading Paper.ID throws inside the dispatcher call.
+                // With no course and exam pair, or no paper stored for it, there is no paper to
+                // put into the page.
+                if (Paper == null)
+                    return;
                 sp.browser.ExecuteJavaScript(@"document.getElementById('PaperID').value='" + EscapeJs(Paper.ID) + "';");
                 sp.browser.ExecuteJavaScript(@"document.getElementById('PaperID').value='" + EscapeJs(Paper.ID) + @"';document.getElementById('btnStart').disabled='';");
                 sp.browser.ExecuteJavaScript(@"document.getElementById('PaperID').value='" + EscapeJs(Paper.ID) + @"';document.getElementById('btnHandPaper').disabled='disabled';");
-                sp.browser.ExecuteJavaScript(@"var pTitle=document.getElementById('lblPaperTitle');pTitle.innerHTML='" + EscapeJs(Paper.ID) + @"';");
+                sp.browser.ExecuteJavaScript(@"var pTitle=document.getElementById('lblPaperTitle');pTitle.textContent='" + EscapeJs(Paper.PaperTitle) + @"';");
             }));
         }
         /// <summary>
