@@ -35,17 +35,15 @@ namespace TelroNor.Net
             try
             {
                 string ImgFile = OAuthUserInfo.CurrentFriend.friend_Info.chat_Info.PictrueFile;
-                // Only the extension of the chosen file is kept here, so the bitmap is loaded from
-                // a relative URI made of that extension alone, while the full path goes into
+                // The bitmap is loaded from the chosen file's full path, which also goes into
                 // PictrueFile.
-                string ImgName = System.IO.Path.GetExtension(ImgFile);
+                string ImgName = System.IO.Path.GetFullPath(ImgFile);
                 BitmapImage bi = new BitmapImage();
                 bi.BeginInit();
 
-                // A relative URI is resolved against the application base when the image
-                // initializes; if nothing is found there, EndInit throws a non-socket exception
-                // that the catch below does not handle.
-                bi.UriSource = new Uri(ImgName, UriKind.Relative);
+                // If the file cannot be read, EndInit throws a non-socket exception that the catch
+                // below does not handle.
+                bi.UriSource = new Uri(ImgName, UriKind.Absolute);
                 bi.EndInit();
                 System.Drawing.Image image = TelroNor.ChatRichTextBox.ImageCovertHelper.ToBitmap(bi);
                 Byte[] User_ByteSingleChatPicture = TelroNor.Other.ImageHelper.ImageToBytes(image);
@@ -87,13 +85,12 @@ namespace TelroNor.Net
             try
             {
                 string ImgFile = OAuthUserInfo.GroupChat.PictrueFile;
-                // As in the single-chat version, only the extension of the path is used to build
-                // the bitmap URI.
-                string ImgName = System.IO.Path.GetExtension(ImgFile);
+                // As in the single-chat version, the bitmap URI is the file's full path.
+                string ImgName = System.IO.Path.GetFullPath(ImgFile);
                 BitmapImage bi = new BitmapImage();
                 bi.BeginInit();
 
-                bi.UriSource = new Uri(ImgName, UriKind.Relative);
+                bi.UriSource = new Uri(ImgName, UriKind.Absolute);
                 bi.EndInit();
                 System.Drawing.Image image = TelroNor.ChatRichTextBox.ImageCovertHelper.ToBitmap(bi);
                 Byte[] User_ByteGroupChatPicture = TelroNor.Other.ImageHelper.ImageToBytes(image);
