@@ -261,10 +261,10 @@ namespace TelroNor.Net
                     System.IO.FileInfo u = new System.IO.FileInfo(rootPath + "\\保研神器.exe");
                     string strFileName = u.Name;
                     // The download path is the part of the stored path after the executable's file
-                    // name, with backslashes turned into forward slashes. If the name is not
-                    // found, IndexOf returns -1 and the substring starts at the name's length
-                    // minus one.
-                    string photoUrl = photoPath.Substring(photoPath.IndexOf(strFileName) + strFileName.Length).Replace("\\", "/");
+                    // name, or the whole path when it holds no such name, with backslashes turned
+                    // into forward slashes.
+                    int nameAt = photoPath.IndexOf(strFileName);
+                    string photoUrl = (nameAt < 0 ? photoPath : photoPath.Substring(nameAt + strFileName.Length)).Replace("\\", "/");
                     // The placeholder is set before the download thread starts, so the list never
                     // points at a file that is still missing.
                     OAuthUserInfo.lFirend[i].ToUser.UserPhoto.PhotoFile = "/Image/HeadPortrait/HeadBlanks.png";
@@ -289,7 +289,8 @@ namespace TelroNor.Net
                 {
                     System.IO.FileInfo u = new System.IO.FileInfo(rootPath + "\\保研神器.exe");
                     string strFileName = u.Name;
-                    string photoUrl = OAuthUserInfo.lSound[count].Auth.Substring(OAuthUserInfo.lSound[count].Auth.IndexOf(strFileName) + strFileName.Length).Replace("\\", "/");
+                    int nameAt = OAuthUserInfo.lSound[count].Auth.IndexOf(strFileName);
+                    string photoUrl = (nameAt < 0 ? OAuthUserInfo.lSound[count].Auth : OAuthUserInfo.lSound[count].Auth.Substring(nameAt + strFileName.Length)).Replace("\\", "/");
                     // An empty Auth marks the sound as unavailable locally for this session.
                     OAuthUserInfo.lSound[count].Auth = "";
                     new System.Threading.Thread(delegate()
