@@ -303,20 +303,18 @@ namespace TelroNor.Net
             if (PublicFunction.GlobalWindowIsExists(GlobalKeys.SchoolSetting))
             {
                 SchoolSetting schoolSetting = (SchoolSetting)PublicProperty.GlobalWindows[GlobalKeys.SchoolSetting];
+                // 检查用户列表中是否已经有此用户
+                TransCommand.User u = tcBase.TransCommandBody.DataByteArray as TransCommand.User;
                 if (schoolSetting != null)
                 {
                     schoolSetting.Dispatcher.Invoke((ThreadStart)delegate
                     {
-                        // This overload removes the current user's permission entry, not the entry
-                        // for the user in the payload.
-                        var supb = OAuthUserInfo.O_SchoolUserPermission.Where(bu => bu.user.UserID == OAuthUserInfo.MyUser.UserID).SingleOrDefault();
+                        // As in the other overload, the removed user's permission entry goes.
+                        var supb = OAuthUserInfo.O_SchoolUserPermission.Where(bu => bu.user.UserID == u.UserID).SingleOrDefault();
                         OAuthUserInfo.O_SchoolUserPermission.Remove(supb);
 
                     });
                 }
-
-                // 检查用户列表中是否已经有此用户
-                TransCommand.User u = tcBase.TransCommandBody.DataByteArray as TransCommand.User;
 
                 for (int i = 0; i < OAuthUserInfo.O_Course.Count; i++)
                 {
