@@ -232,7 +232,7 @@ namespace TelroNor.Net
 				{
 					httpWebResponse = (HttpWebResponse)ex.Response;
 				}
-				StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream(), NetPublicFuncation.responseEncode);
+				StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream(), responseEn ?? NetPublicFuncation.responseEncode);
 				text = streamReader.ReadToEnd();
 				streamReader.Close();
 				httpWebResponse.Close();
