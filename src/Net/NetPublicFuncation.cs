@@ -73,16 +73,31 @@ namespace TelroNor.Net
 		public static byte[] Object2Bytes(this object obj)
 		{
 			byte[] array = new byte[Marshal.SizeOf(obj)];
-			IntPtr intPtr = Marshal.UnsafeAddrOfPinnedArrayElement(array, 0);
-			Marshal.StructureToPtr(obj, intPtr, true);
+			GCHandle handle = GCHandle.Alloc(array, GCHandleType.Pinned);
+			try
+			{
+				Marshal.StructureToPtr(obj, handle.AddrOfPinnedObject(), true);
+			}
+			finally
+			{
+				handle.Free();
+			}
 			return array;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static T Bytes2Object<T>(this byte[] buff)
 		{
-			IntPtr ptr = Marshal.UnsafeAddrOfPinnedArrayElement(buff, 0);
-			object obj = Marshal.PtrToStructure(ptr, typeof(T));
+			object obj;
+			GCHandle handle = GCHandle.Alloc(buff, GCHandleType.Pinned);
+			try
+			{
+				obj = Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(T));
+			}
+			finally
+			{
+				handle.Free();
+			}
 			return (T)((object)obj);
 		}
 
@@ -94,7 +109,7 @@ namespace TelroNor.Net
 			IntPtr ptr = Marshal.AllocHGlobal(num);
 			try
 			{
-				Marshal.StructureToPtr(structure, ptr, true);
+				Marshal.StructureToPtr(structure, ptr, false);
 				Marshal.Copy(ptr, array, 0, num);
 			}
 			finally
