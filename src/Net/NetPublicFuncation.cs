@@ -145,7 +145,7 @@ namespace TelroNor.Net
 			{
 				IFormatter formatter = new BinaryFormatter();
 				formatter.Serialize(memoryStream, obj);
-				result = memoryStream.GetBuffer();
+				result = memoryStream.ToArray();
 			}
 			return result;
 		}
