@@ -66,7 +66,8 @@ namespace TelroNor.Net
                         var user = OAuthUserInfo.O_Friend.AsParallel().Where(r => r.UserID.Equals(sum.FromUserID)).SingleOrDefault();
                         if (user != null)
                         {
-                            chat_list.friendList.Items.Add(user);
+                            if (!chat_list.friendList.Items.Contains(user))
+                                chat_list.friendList.Items.Add(user);
                             // UserPoints must hold an entry for the sender, or the indexer throws;
                             // the Contains check stops the same element being added twice.
                             if (!chat_list.gridRight.Children.Contains(PublicProperty.UserPoints[sum.FromUserID]))
