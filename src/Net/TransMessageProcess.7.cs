@@ -70,12 +70,12 @@ namespace TelroNor.Net
                                         }
                                         else
                                         {
-                                            var results3 = item.exam[index].user[0].PID.Where(p => p.UserGroup == UserGroup.Administrator).ToList();
+                                            var results3 = item.exam[index].user.TakeWhile(o => o.PID != null && o.PID.Any(p => p.UserGroup == UserGroup.Administrator)).ToList();
                                             if (results3.Count > 0)
                                             {
-                                                // An administrator at the head keeps first place, so
-                                                // the class member goes second.
-                                                item.exam[index].user.Insert(1, u);
+                                                // The administrators at the head keep their places, so
+                                                // the class member goes right after them.
+                                                item.exam[index].user.Insert(results3.Count, u);
                                             }
                                             else
                                             {
