@@ -236,7 +236,7 @@ namespace TelroNor.Net
                     sp.browser.ExecuteJavaScript(@"document.getElementById('PaperID').value='" + EscapeJs(p.ID) + "';");
                     sp.browser.ExecuteJavaScript(@"document.getElementById('PaperID').value='" + EscapeJs(p.ID) + @"';document.getElementById('btnStart').disabled='';");
                     sp.browser.ExecuteJavaScript(@"document.getElementById('PaperID').value='" + EscapeJs(p.ID) + @"';document.getElementById('btnHandPaper').disabled='disabled';");
-                    sp.browser.ExecuteJavaScript(@"var pTitle=document.getElementById('lblPaperTitle');pTitle.textContent='" + EscapeJs(p.PaperTitle) + @"';");
+                    sp.browser.ExecuteJavaScript(@"var pTitle=document.getElementById('lblPaperTitle');pTitle.innerHTML='" + EscapeJs(p.PaperTitle) + @"';");
                     return;
                 }
                 //如未获取指定试卷，则根据考试ID获取试卷信息
@@ -251,7 +251,7 @@ namespace TelroNor.Net
                 sp.browser.ExecuteJavaScript(@"document.getElementById('PaperID').value='" + EscapeJs(Paper.ID) + "';");
                 sp.browser.ExecuteJavaScript(@"document.getElementById('PaperID').value='" + EscapeJs(Paper.ID) + @"';document.getElementById('btnStart').disabled='';");
                 sp.browser.ExecuteJavaScript(@"document.getElementById('PaperID').value='" + EscapeJs(Paper.ID) + @"';document.getElementById('btnHandPaper').disabled='disabled';");
-                sp.browser.ExecuteJavaScript(@"var pTitle=document.getElementById('lblPaperTitle');pTitle.textContent='" + EscapeJs(Paper.PaperTitle) + @"';");
+                sp.browser.ExecuteJavaScript(@"var pTitle=document.getElementById('lblPaperTitle');pTitle.innerHTML='" + EscapeJs(Paper.PaperTitle) + @"';");
             }));
         }
         /// <summary>
