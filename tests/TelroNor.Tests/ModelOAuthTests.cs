@@ -104,7 +104,7 @@ namespace TelroNor.Tests
         }
 
         // A local address whose port nothing listens on yet.
-        private static string FreeAddress()
+        internal static string FreeAddress()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -113,8 +113,8 @@ namespace TelroNor.Tests
             return "http://127.0.0.1:" + port + "/";
         }
 
-        // Answers the first request to the address with a plain page; gives that request.
-        private static Task<HttpListenerRequest> AnswerOnce(string address)
+        // Answers the first request to the address with a plain page, or with the bytes given; gives that request.
+        internal static Task<HttpListenerRequest> AnswerOnce(string address, byte[] page = null)
         {
             var listener = new HttpListener();
             listener.Prefixes.Add(address);
@@ -123,7 +123,7 @@ namespace TelroNor.Tests
             {
                 HttpListenerContext context = listener.GetContext();
                 context.Request.InputStream.CopyTo(Stream.Null);
-                byte[] page = Encoding.UTF8.GetBytes("<html><body>OK</body></html>");
+                page = page ?? Encoding.UTF8.GetBytes("<html><body>OK</body></html>");
                 context.Response.ContentType = "text/html; charset=utf-8";
                 context.Response.ContentLength64 = page.Length;
                 context.Response.OutputStream.Write(page, 0, page.Length);
