@@ -126,6 +126,8 @@ namespace TelroNor.Tests
                 page = page ?? Encoding.UTF8.GetBytes("<html><body>OK</body></html>");
                 context.Response.ContentType = "text/html; charset=utf-8";
                 context.Response.ContentLength64 = page.Length;
+                // The connection ends with the reply, so closing the listener sends nothing more on it.
+                context.Response.KeepAlive = false;
                 context.Response.OutputStream.Write(page, 0, page.Length);
                 context.Response.Close();
                 listener.Close();
