@@ -71,6 +71,7 @@ namespace TelroNor.Net
                 // default code page, written as the int 120 followed by those bytes.
                 binWriter.Write(Encoding.Default.GetByteCount(json));//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字节。否则会出现很大的空格。
                 binWriter.Write(Encoding.Default.GetBytes(json));
+                binWriter.Dispose(); are.Dispose(); mmf.Dispose();//写完成后再释放视图流、事件与映射句柄
             });
         }
         /// <summary>
@@ -99,6 +100,7 @@ namespace TelroNor.Net
                 MemoryMappedFileOperation.NoReadLockDataBySize(mmf);
                 binWriter.Write(Encoding.Default.GetByteCount(json));//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字节。否则会出现很大的空格。
                 binWriter.Write(Encoding.Default.GetBytes(json));
+                binWriter.Dispose(); are.Dispose(); mmf.Dispose();//写完成后再释放视图流、事件与映射句柄
                 // A fan followed back becomes a friend; anyone else goes to 我的关注.
                 if (OAuthUserInfo.lFans.Any(p => p.ToUser.UserID == firend.ToUser.UserID))
                     MessageProcess_Code_DeleteFriendsAndApplyFinished(ObjData);
@@ -132,6 +134,7 @@ namespace TelroNor.Net
                 MemoryMappedFileOperation.NoReadLockDataBySize(mmf);
                 binWriter.Write(Encoding.Default.GetByteCount(json));//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字节。否则会出现很大的空格。
                 binWriter.Write(Encoding.Default.GetBytes(json));
+                binWriter.Dispose(); are.Dispose(); mmf.Dispose();//写完成后再释放视图流、事件与映射句柄
                 // One the user follows becomes a friend; anyone else is a new fan.
                 if (OAuthUserInfo.lAttention.Any(p => p.ToUser.UserID == fans.ToUser.UserID))
                     MessageProcess_Code_DeleteFriendsAndApplyFinished(ObjData);
@@ -170,6 +173,7 @@ namespace TelroNor.Net
                 MemoryMappedFileOperation.NoReadLockDataBySize(mmf);
                 binWriter.Write(Encoding.Default.GetByteCount(json));//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字节。否则会出现很大的空格。
                 binWriter.Write(Encoding.Default.GetBytes(json));
+                binWriter.Dispose(); are.Dispose(); mmf.Dispose();//写完成后再释放视图流、事件与映射句柄
             });
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -200,6 +204,7 @@ namespace TelroNor.Net
                 MemoryMappedFileOperation.NoReadLockDataBySize(mmf);
                 binWriter.Write(Encoding.Default.GetByteCount(json));//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字节。否则会出现很大的空格。
                 binWriter.Write(Encoding.Default.GetBytes(json));
+                binWriter.Dispose(); are.Dispose(); mmf.Dispose();//写完成后再释放视图流、事件与映射句柄
             });
         }
         /// <summary>
@@ -252,6 +257,7 @@ namespace TelroNor.Net
                     MemoryMappedFileOperation.NoReadLockDataBySize(mmf);
                     binWriter.Write(Encoding.Default.GetByteCount(json));//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字节。否则会出现很大的空格。
                     binWriter.Write(Encoding.Default.GetBytes(json));
+                    binWriter.Dispose(); are.Dispose(); mmf.Dispose();//写完成后再释放视图流、事件与映射句柄
                 });
                 // The user leaves the fans, friend and attention lists, which the trees are bound to.
                 AttentionUserOK(null, UserId, delegate { }, mainWindow, new WS_Net.ReturnMessageEventArgs());
@@ -290,6 +296,7 @@ namespace TelroNor.Net
                 MemoryMappedFileOperation.NoReadLockDataBySize(mmf);
                 binWriter.Write(Encoding.Default.GetByteCount(json));//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字节。否则会出现很大的空格。
                 binWriter.Write(Encoding.Default.GetBytes(json));
+                binWriter.Dispose(); are.Dispose(); mmf.Dispose();//写完成后再释放视图流、事件与映射句柄
             });
             // The DeleteFirend flags move or remove the entry in the bound lists.
             RemoveAttentionOK(df, delegate { }, mainWindow, new WS_Net.ReturnMessageEventArgs());
