@@ -1,11 +1,9 @@
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 
 namespace TelroNor.Model
 {
 	public class URLConfig
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public URLConfig()
 		{
 		}

@@ -3,7 +3,6 @@ using TelroNor.Other;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using System.Runtime.CompilerServices;
 using System.Threading;
 
 namespace TelroNor.OAuth
@@ -25,7 +24,6 @@ namespace TelroNor.OAuth
                 this._accessToken = accessToken;
             }
 
-            [MethodImpl(MethodImplOptions.NoInlining)]
             protected override HttpRequestMessage ProcessRequest(HttpRequestMessage request, CancellationToken cancellationToken)
             {
                 // Every request sent through this handler gets the stored token as a bearer
@@ -34,7 +32,6 @@ namespace TelroNor.OAuth
                 return request;
             }
 
-            [MethodImpl(MethodImplOptions.NoInlining)]
             protected override HttpResponseMessage ProcessResponse(HttpResponseMessage response, CancellationToken cancellationToken)
             {
                 // Responses pass through unchanged, so a 401 is returned to the caller as it is.

@@ -13,7 +13,6 @@ namespace TelroNor.Other
         /// </summary>
         /// <param name="image">图片对象</param>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static byte[] ImageToBytes(Image image)
         {
             System.Drawing.Imaging.ImageFormat format = image.RawFormat;
@@ -57,7 +56,6 @@ namespace TelroNor.Other
         /// </summary>
         /// <param name="buffer">Byte[]</param>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static Image BytesToImage(byte[] buffer)
         {
             // The stream stays open because GDI+ needs it for the image's lifetime; disposing it
@@ -75,7 +73,6 @@ namespace TelroNor.Other
         /// <param name="fileName">文件名称</param>
         /// <param name="buffer">Byte[]</param>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string CreateImageFromBytes(string fileName, byte[] buffer)
         {
             // fileName carries no extension; one is appended from the decoded format, e.g. "a/b"

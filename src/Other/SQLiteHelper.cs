@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.Common;
 using System.Data.SQLite;
 using System.IO;
-using System.Runtime.CompilerServices;
 
 namespace TelroNor.Other
 {
@@ -15,9 +14,7 @@ namespace TelroNor.Other
 	{
 		public SQLiteConnection Connection
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get;
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			set;
 		}
 
@@ -25,7 +22,6 @@ namespace TelroNor.Other
 		/// 获取数据库连接
 		/// </summary>
 		/// <param name="DbPath">SQLite数据库的全路径</param>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public SQLiteHelper(string DbPath)
 		{
 			FileInfo fileInfo = new FileInfo(DbPath);
@@ -65,7 +61,6 @@ namespace TelroNor.Other
 			Connection = new SQLiteConnection(connectionString);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public int ExecuteNonQuery(SQLiteCommand cmd)
 		{
 			int result = 0;
@@ -84,7 +79,6 @@ namespace TelroNor.Other
 			return result;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public int ExecuteNonQuery(string commandText, CommandType commandType)
 		{
 			int result = 0;
@@ -109,7 +103,6 @@ namespace TelroNor.Other
 			return result;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public int ExecuteNonQuery(string commandText, CommandType commandType, params SQLiteParameter[] cmdParms)
 		{
 			int result = 0;
@@ -134,7 +127,6 @@ namespace TelroNor.Other
 			return result;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public object ExecuteScalar(SQLiteCommand cmd)
 		{
 			object result = 0;
@@ -153,7 +145,6 @@ namespace TelroNor.Other
 			return result;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public object ExecuteScalar(string commandText, CommandType commandType)
 		{
 			object result = 0;
@@ -178,7 +169,6 @@ namespace TelroNor.Other
 			return result;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public object ExecuteScalar(string commandText, CommandType commandType, params SQLiteParameter[] cmdParms)
 		{
 			object result = 0;
@@ -203,7 +193,6 @@ namespace TelroNor.Other
 			return result;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DbDataReader ExecuteReader(SQLiteCommand cmd)
 		{
 			DbDataReader result = null;
@@ -220,7 +209,6 @@ namespace TelroNor.Other
 			return result;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DbDataReader ExecuteReader(string commandText, CommandType commandType)
 		{
 			DbDataReader result = null;
@@ -243,7 +231,6 @@ namespace TelroNor.Other
 			return result;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DbDataReader ExecuteReader(string commandText, CommandType commandType, params SQLiteParameter[] cmdParms)
 		{
 			DbDataReader result = null;
@@ -266,7 +253,6 @@ namespace TelroNor.Other
 			return result;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DataSet ExecuteDataSet(SQLiteCommand cmd)
 		{
 			DataSet dataSet = new DataSet();
@@ -294,7 +280,6 @@ namespace TelroNor.Other
 			return result;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DataSet ExecuteDataSet(string commandText, CommandType commandType)
 		{
 			bool flag = commandText == null || commandText.Length == 0;
@@ -328,7 +313,6 @@ namespace TelroNor.Other
 			return result;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DataSet ExecuteDataSet(string commandText, CommandType commandType, params SQLiteParameter[] cmdParms)
 		{
 			bool flag = commandText == null || commandText.Length == 0;
@@ -362,7 +346,6 @@ namespace TelroNor.Other
 			return result;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public DataTable SelectPaging(string tableName, string strColumns, string strWhere, string strOrder, int pageSize, int currentIndex, out int recordOut)
 		{
 			DataTable dataTable = new DataTable();
@@ -398,7 +381,6 @@ namespace TelroNor.Other
 			return dataTable;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void PrepareCommand(SQLiteCommand cmd, SQLiteConnection conn, ref SQLiteTransaction trans, bool useTrans, CommandType cmdType, string cmdText, params SQLiteParameter[] cmdParms)
 		{
 			bool flag = conn.State != ConnectionState.Open;

@@ -14,7 +14,6 @@ namespace TelroNor.Public
     public class EnterButtonToolTipConvert : IValueConverter
     {
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             //获取考试状态
@@ -36,7 +35,6 @@ namespace TelroNor.Public
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             throw new NotSupportedException();
@@ -49,7 +47,6 @@ namespace TelroNor.Public
     public class ButtonReadyIsEnabledConvert : IMultiValueConverter
     {
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             if (values != null && values[0] is ExamStatus && values[1] != null)
@@ -102,7 +99,6 @@ namespace TelroNor.Public
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter,
             System.Globalization.CultureInfo culture)
         {
@@ -115,7 +111,6 @@ namespace TelroNor.Public
     //隐藏按钮转换器
     public class ButtonHiddenConvert : IValueConverter
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             if (value != null)
@@ -146,7 +141,6 @@ namespace TelroNor.Public
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public Visibility GetVisibility()
         {
             var myUser = OAuthUserInfo.MyUser;//获取当前用户对象
@@ -201,7 +195,6 @@ namespace TelroNor.Public
             return Visibility.Collapsed;
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             throw new NotSupportedException();

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -11,7 +10,6 @@ namespace TelroNor.Public
     internal class ExamClassTemplateSelector : DataTemplateSelector
     {
         // Methods
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override DataTemplate SelectTemplate(object item, DependencyObject container)
         {
             // Reloads the dictionary on every call; a missing key makes the as cast give null,
@@ -21,7 +19,6 @@ namespace TelroNor.Public
             return (dictionary["MySelectClass"] as DataTemplate);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public ExamClassTemplateSelector()
         {
         }

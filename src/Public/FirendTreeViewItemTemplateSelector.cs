@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -12,7 +11,6 @@ namespace TelroNor.Public
     internal class FirendTreeViewItemTemplateSelector : DataTemplateSelector
     {
         // Methods
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public override DataTemplate SelectTemplate(object item, DependencyObject container)
         {
             // A new ResourceDictionary is loaded from the XAML file on every call, so each item
@@ -28,7 +26,6 @@ namespace TelroNor.Public
             return (dictionary["PublicClass"] as DataTemplate);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public FirendTreeViewItemTemplateSelector()
         {
         }

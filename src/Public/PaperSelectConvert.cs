@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -16,7 +15,6 @@ namespace TelroNor.Public
     public class PaperSelectConvert : IValueConverter
     {
         // Methods
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // No ID means no marker.
@@ -50,7 +48,6 @@ namespace TelroNor.Public
         }
 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             throw new NotSupportedException();

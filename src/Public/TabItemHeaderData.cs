@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using System.Windows.Media;
 using System.Windows.Shapes;
 
@@ -20,12 +19,10 @@ namespace TelroNor.Public
         // Properties
         public Brush RectColor
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this._rectColor;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this._rectColor = value;
@@ -33,12 +30,10 @@ namespace TelroNor.Public
         }
         public string LabelText
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this._labelText;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this._labelText = value;
@@ -46,12 +41,10 @@ namespace TelroNor.Public
         }
         public object Content
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this._content;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this._content = value;
@@ -63,12 +56,10 @@ namespace TelroNor.Public
         /// </summary>
         public Rectangle RectFill
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this._rectFill;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this._rectFill = value;
@@ -76,7 +67,6 @@ namespace TelroNor.Public
         }
 
         // Methods
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public TabItemHeaderData()
         {
         }

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using System;
 using System.Globalization;
 using System.Windows.Data;
@@ -11,7 +10,6 @@ namespace TelroNor.Public
     public class UesrDescConvert : IValueConverter
     {
         // Methods
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Null and the "UserDescNothing" sentinel both give an empty string; e.g. "Student"
@@ -24,7 +22,6 @@ namespace TelroNor.Public
             }
             return "";
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // One-way only; a TwoWay binding throws here.

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Media;
-using System.Runtime.CompilerServices;
 
 namespace TelroNor.Public
 {
@@ -12,7 +11,6 @@ namespace TelroNor.Public
         /// Returns the nearest ancestor of type T, excluding source itself, or null at the root.
         /// Non-visual elements make GetParent throw.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static T GetAncestor<T>(this DependencyObject source) where T : DependencyObject
         {
             while ((source = VisualTreeHelper.GetParent(source)) != null && !(source is T)) ;
