@@ -25,20 +25,17 @@ namespace TelroNor.Other
 		public SQLiteHelper(string DbPath)
 		{
 			FileInfo fileInfo = new FileInfo(DbPath);
-			bool flag = !fileInfo.Exists;
-			if (flag)
+			if (!fileInfo.Exists)
 			{
 				try
 				{
 					DirectoryInfo directoryInfo = new DirectoryInfo(fileInfo.DirectoryName);
-					bool flag2 = !directoryInfo.Exists;
-					if (flag2)
+					if (!directoryInfo.Exists)
 					{
 						directoryInfo.Create();
 					}
 					FileStream fileStream = new FileStream(DbPath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
-					bool flag3 = fileInfo.Name.Equals("config.db");
-					if (flag3)
+					if (fileInfo.Name.Equals("config.db"))
 					{
 						fileStream.Write(Properties.Resources.Config, 0, Properties.Resources.Config.Length);
 						fileStream.Close();
@@ -55,9 +52,7 @@ namespace TelroNor.Other
 					throw;
 				}
 			}
-			string str = "Data Source=";
-			string str2 = DbPath;
-			string connectionString = str + str2;
+			string connectionString = "Data Source=" + DbPath;
 			Connection = new SQLiteConnection(connectionString);
 		}
 
@@ -82,8 +77,7 @@ namespace TelroNor.Other
 		public int ExecuteNonQuery(string commandText, CommandType commandType)
 		{
 			int result = 0;
-			bool flag = commandText == null || commandText.Length == 0;
-			if (flag)
+			if (commandText == null || commandText.Length == 0)
 			{
 				throw new ArgumentNullException("Commandtext is null");
 			}
@@ -106,8 +100,7 @@ namespace TelroNor.Other
 		public int ExecuteNonQuery(string commandText, CommandType commandType, params SQLiteParameter[] cmdParms)
 		{
 			int result = 0;
-			bool flag = commandText == null || commandText.Length == 0;
-			if (flag)
+			if (commandText == null || commandText.Length == 0)
 			{
 				throw new ArgumentNullException("Commandtext is null");
 			}
@@ -148,8 +141,7 @@ namespace TelroNor.Other
 		public object ExecuteScalar(string commandText, CommandType commandType)
 		{
 			object result = 0;
-			bool flag = commandText == null || commandText.Length == 0;
-			if (flag)
+			if (commandText == null || commandText.Length == 0)
 			{
 				throw new ArgumentNullException("Commandtext is null");
 			}
@@ -172,8 +164,7 @@ namespace TelroNor.Other
 		public object ExecuteScalar(string commandText, CommandType commandType, params SQLiteParameter[] cmdParms)
 		{
 			object result = 0;
-			bool flag = commandText == null || commandText.Length == 0;
-			if (flag)
+			if (commandText == null || commandText.Length == 0)
 			{
 				throw new ArgumentNullException("Commandtext is null");
 			}
@@ -212,8 +203,7 @@ namespace TelroNor.Other
 		public DbDataReader ExecuteReader(string commandText, CommandType commandType)
 		{
 			DbDataReader result = null;
-			bool flag = commandText == null || commandText.Length == 0;
-			if (flag)
+			if (commandText == null || commandText.Length == 0)
 			{
 				throw new ArgumentNullException("Commandtext is null");
 			}
@@ -234,8 +224,7 @@ namespace TelroNor.Other
 		public DbDataReader ExecuteReader(string commandText, CommandType commandType, params SQLiteParameter[] cmdParms)
 		{
 			DbDataReader result = null;
-			bool flag = commandText == null || commandText.Length == 0;
-			if (flag)
+			if (commandText == null || commandText.Length == 0)
 			{
 				throw new ArgumentNullException("Commandtext is null");
 			}
@@ -258,7 +247,6 @@ namespace TelroNor.Other
 			DataSet dataSet = new DataSet();
 			SQLiteTransaction sqliteTransaction = null;
 			PrepareCommand(cmd, Connection, ref sqliteTransaction, false, cmd.CommandType, cmd.CommandText, new SQLiteParameter[0]);
-			DataSet result;
 			try
 			{
 				SQLiteDataAdapter sqliteDataAdapter = new SQLiteDataAdapter(cmd);
@@ -270,20 +258,17 @@ namespace TelroNor.Other
 			}
 			finally
 			{
-				bool flag = cmd.Connection != null && cmd.Connection.State == ConnectionState.Open;
-				if (flag)
+				if (cmd.Connection != null && cmd.Connection.State == ConnectionState.Open)
 				{
 					cmd.Connection.Close();
 				}
 			}
-			result = dataSet;
-			return result;
+			return dataSet;
 		}
 
 		public DataSet ExecuteDataSet(string commandText, CommandType commandType)
 		{
-			bool flag = commandText == null || commandText.Length == 0;
-			if (flag)
+			if (commandText == null || commandText.Length == 0)
 			{
 				throw new ArgumentNullException("Commandtext is null");
 			}
@@ -291,7 +276,6 @@ namespace TelroNor.Other
 			SQLiteCommand sqliteCommand = new SQLiteCommand();
 			SQLiteTransaction sqliteTransaction = null;
 			PrepareCommand(sqliteCommand, Connection, ref sqliteTransaction, false, commandType, commandText, new SQLiteParameter[0]);
-			DataSet result;
 			try
 			{
 				SQLiteDataAdapter sqliteDataAdapter = new SQLiteDataAdapter(sqliteCommand);
@@ -303,20 +287,17 @@ namespace TelroNor.Other
 			}
 			finally
 			{
-				bool flag2 = Connection != null && Connection.State == ConnectionState.Open;
-				if (flag2)
+				if (Connection != null && Connection.State == ConnectionState.Open)
 				{
 					Connection.Close();
 				}
 			}
-			result = dataSet;
-			return result;
+			return dataSet;
 		}
 
 		public DataSet ExecuteDataSet(string commandText, CommandType commandType, params SQLiteParameter[] cmdParms)
 		{
-			bool flag = commandText == null || commandText.Length == 0;
-			if (flag)
+			if (commandText == null || commandText.Length == 0)
 			{
 				throw new ArgumentNullException("Commandtext is null");
 			}
@@ -324,7 +305,6 @@ namespace TelroNor.Other
 			SQLiteCommand sqliteCommand = new SQLiteCommand();
 			SQLiteTransaction sqliteTransaction = null;
 			PrepareCommand(sqliteCommand, Connection, ref sqliteTransaction, false, commandType, commandText, cmdParms);
-			DataSet result;
 			try
 			{
 				SQLiteDataAdapter sqliteDataAdapter = new SQLiteDataAdapter(sqliteCommand);
@@ -336,14 +316,12 @@ namespace TelroNor.Other
 			}
 			finally
 			{
-				bool flag2 = Connection != null && Connection.State == ConnectionState.Open;
-				if (flag2)
+				if (Connection != null && Connection.State == ConnectionState.Open)
 				{
 					Connection.Close();
 				}
 			}
-			result = dataSet;
-			return result;
+			return dataSet;
 		}
 
 		public DataTable SelectPaging(string tableName, string strColumns, string strWhere, string strOrder, int pageSize, int currentIndex, out int recordOut)
@@ -351,7 +329,7 @@ namespace TelroNor.Other
 			DataTable dataTable = new DataTable();
 			recordOut = Convert.ToInt32(this.ExecuteScalar("select count(*) from " + tableName + " where 1 = 1 " + strWhere, CommandType.Text));
 			string format = "select {0} from {1} where 1 = 1 {2} order by {3} limit {4} offset {5}";
-			int num = (currentIndex - 1) * pageSize;
+			int offset = (currentIndex - 1) * pageSize;
 			string commandText = string.Format(format, new object[]
 			{
 				strColumns,
@@ -359,23 +337,21 @@ namespace TelroNor.Other
 				strWhere,
 				strOrder,
 				pageSize.ToString(),
-				num.ToString()
+				offset.ToString()
 			});
 			DbDataReader dbDataReader = this.ExecuteReader(commandText, CommandType.Text);
 			try
 			{
-				bool flag = dbDataReader != null;
-				if (flag)
+				if (dbDataReader != null)
 				{
 					dataTable.Load(dbDataReader);
 				}
 			}
 			finally
 			{
-				bool flag2 = dbDataReader != null;
-				if (flag2)
+				if (dbDataReader != null)
 				{
-					((IDisposable)dbDataReader).Dispose();
+					dbDataReader.Dispose();
 				}
 			}
 			return dataTable;
@@ -383,22 +359,19 @@ namespace TelroNor.Other
 
 		private void PrepareCommand(SQLiteCommand cmd, SQLiteConnection conn, ref SQLiteTransaction trans, bool useTrans, CommandType cmdType, string cmdText, params SQLiteParameter[] cmdParms)
 		{
-			bool flag = conn.State != ConnectionState.Open;
-			if (flag)
+			if (conn.State != ConnectionState.Open)
 			{
 				conn.Open();
 			}
 			cmd.Connection = conn;
 			cmd.CommandText = cmdText;
-			bool flag2 = useTrans;
-			if (flag2)
+			if (useTrans)
 			{
 				trans = conn.BeginTransaction(IsolationLevel.ReadCommitted);
 				cmd.Transaction = trans;
 			}
 			cmd.CommandType = cmdType;
-			bool flag3 = cmdParms != null;
-			if (flag3)
+			if (cmdParms != null)
 			{
 				foreach (SQLiteParameter value in cmdParms)
 				{
