@@ -69,7 +69,7 @@ namespace TelroNor.Net
                 Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
                 Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
                 Buffer.BlockCopy(User_ByteSingleChatPicture, 0, nullData, 16 + ObjData.Length, User_ByteSingleChatPicture.Length);
-                TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
+                TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
             }
             catch (SocketException k)
             {
@@ -113,7 +113,7 @@ namespace TelroNor.Net
                 Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
                 Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
                 Buffer.BlockCopy(User_ByteGroupChatPicture, 0, nullData, 16 + ObjData.Length, User_ByteGroupChatPicture.Length);
-                TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
+                TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
             }
             catch (SocketException k)
             {
@@ -141,7 +141,7 @@ namespace TelroNor.Net
 				byte[] nullData = new byte[16 + ObjData.Length];
 				Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
 				Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
-				TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
+				TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
 			}
 			catch (SocketException k)
 			{
@@ -162,7 +162,7 @@ namespace TelroNor.Net
 				byte[] nullData = new byte[16 + ObjData.Length];
 				Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
 				Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
-				TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
+				TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
 			}
 			catch (SocketException k)
 			{
@@ -185,9 +185,9 @@ namespace TelroNor.Net
                 Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
                 // Creates a connection object on demand when none exists yet, so this command can
                 // be sent before the chat connection is otherwise set up.
-                if (TelroNor.OAuth.TcpCore.Instance.cc == null)
-                    TelroNor.OAuth.TcpCore.Instance.cc = new TelroNor.OAuth.TcpCore();
-                TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
+                if (TelroNor.OAuth.TcpCore.Instance.Current == null)
+                    TelroNor.OAuth.TcpCore.Instance.Current = new TelroNor.OAuth.TcpCore();
+                TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
             }
             catch (SocketException k)
             {
@@ -219,9 +219,9 @@ namespace TelroNor.Net
                 byte[] nullData = new byte[16 + ObjData.Length];
                 Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
                 Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
-                if (TelroNor.OAuth.TcpCore.Instance.cc == null)
-                    TelroNor.OAuth.TcpCore.Instance.cc = new TelroNor.OAuth.TcpCore();
-                TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
+                if (TelroNor.OAuth.TcpCore.Instance.Current == null)
+                    TelroNor.OAuth.TcpCore.Instance.Current = new TelroNor.OAuth.TcpCore();
+                TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
             }
             catch (SocketException k)
             {
@@ -242,7 +242,7 @@ namespace TelroNor.Net
             transHeader.Length = 16;
             byte[] CmdData = PropertysConvert.StructToBytes(transHeader);
             // Not wrapped in try/catch, so a SocketException propagates to the caller.
-            TelroNor.OAuth.TcpCore.Instance.cc.Send(CmdData);
+            TelroNor.OAuth.TcpCore.Instance.Current.Send(CmdData);
         }
         
         /// <summary>
@@ -349,7 +349,7 @@ namespace TelroNor.Net
                 Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
                 Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
                 Buffer.BlockCopy(User_ByteSingleChat, 0, nullData, 16 + ObjData.Length, User_ByteSingleChat.Length);
-                TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
+                TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
             }
             catch (SocketException k)
             {
@@ -393,7 +393,7 @@ namespace TelroNor.Net
                 Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
                 Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
                 Buffer.BlockCopy(User_ByteSingleChat, 0, nullData, 16 + ObjData.Length, User_ByteSingleChat.Length);
-                TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
+                TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
             }
             catch (SocketException k)
             {
@@ -436,7 +436,7 @@ namespace TelroNor.Net
                 Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
                 Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
                 Buffer.BlockCopy(User_ByteSingleChat, 0, nullData, 16 + ObjData.Length, User_ByteSingleChat.Length);
-                TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
+                TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
             }
             catch (SocketException k)
             {
@@ -463,7 +463,7 @@ namespace TelroNor.Net
                 byte[] nullData = new byte[16 + ObjData.Length];
                 Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
                 Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
-                TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
+                TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
             }
             catch (SocketException k)
             {
@@ -485,7 +485,7 @@ namespace TelroNor.Net
                 byte[] nullData = new byte[16 + ObjData.Length];
                 Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
                 Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
-                TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
+                TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
             }
             catch (SocketException k)
             {
@@ -507,7 +507,7 @@ namespace TelroNor.Net
                 byte[] nullData = new byte[16 + ObjData.Length];
                 Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
                 Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
-                TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
+                TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
             }
             catch (SocketException k)
             {
@@ -531,7 +531,7 @@ namespace TelroNor.Net
                 byte[] nullData = new byte[16 + ObjData.Length];
                 Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
                 Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
-                TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
+                TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
             }
             catch (SocketException k)
             {
@@ -545,8 +545,8 @@ namespace TelroNor.Net
             {
                 // The connection is created on demand before sending, as in the other senders that
                 // allow no connection yet.
-                if (TelroNor.OAuth.TcpCore.Instance.cc == null)
-                    TelroNor.OAuth.TcpCore.Instance.cc = new TelroNor.OAuth.TcpCore();
+                if (TelroNor.OAuth.TcpCore.Instance.Current == null)
+                    TelroNor.OAuth.TcpCore.Instance.Current = new TelroNor.OAuth.TcpCore();
                 byte[] ObjData = NetPublicFuncation.Proto_ObjectToBytes<TransCommand.Group>(d_Group);
                 TransHeader transHeader = new TransHeader();
                 transHeader.MajorCmd = NetCmd.Cmd_DeleteGroup;
@@ -557,7 +557,7 @@ namespace TelroNor.Net
                 byte[] nullData = new byte[16 + ObjData.Length];
                 Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
                 Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
-                TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
+                TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
             }
             catch (SocketException k)
             {
@@ -579,7 +579,7 @@ namespace TelroNor.Net
             byte[] nullData = new byte[16 + ObjData.Length];
             Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
             Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
-            TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
+            TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
         }
         #endregion
 
@@ -597,7 +597,7 @@ namespace TelroNor.Net
             byte[] nullData = new byte[16 + ObjData.Length];
             Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
             Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
-            TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
+            TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
         }
         /// <summary>
         /// 删除好友申请发送
@@ -616,7 +616,7 @@ namespace TelroNor.Net
                 byte[] nullData = new byte[16 + ObjData.Length];
                 Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
                 Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
-                TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
+                TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
             }
             catch (SocketException k)
             {
@@ -641,7 +641,7 @@ namespace TelroNor.Net
                 byte[] nullData = new byte[16 + ObjData.Length];
                 Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
                 Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
-                TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
+                TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
             }
             catch (SocketException k)
             {
@@ -664,7 +664,7 @@ namespace TelroNor.Net
                 byte[] nullData = new byte[16 + ObjData.Length];
                 Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
                 Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
-                TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
+                TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
             }
             catch (SocketException k)
             {
@@ -691,7 +691,7 @@ namespace TelroNor.Net
                 byte[] nullData = new byte[16 + ObjData.Length];
                 Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
                 Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
-                TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
+                TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
             }
             catch (SocketException k)
             {
@@ -720,7 +720,7 @@ namespace TelroNor.Net
                 byte[] nullData = new byte[16 + ObjData.Length];
                 Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
                 Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
-                TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
+                TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
 
 
                 // The local status is set to finished right after sending, without waiting for a
@@ -766,7 +766,7 @@ namespace TelroNor.Net
                 byte[] nullData = new byte[16 + ObjData.Length];
                 Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
                 Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
-                TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
+                TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
             }
             catch (SocketException k)
             {
@@ -798,7 +798,7 @@ namespace TelroNor.Net
                 Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
                 Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
                 Buffer.BlockCopy(User_ByteSingleChat, 0, nullData, 16 + ObjData.Length, User_ByteSingleChat.Length);
-                TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
+                TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
             }
             catch (SocketException k)
             {
@@ -822,7 +822,7 @@ namespace TelroNor.Net
                 byte[] nullData = new byte[16 + ObjData.Length];
                 Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
                 Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
-                TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
+                TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
             }
             catch (SocketException k)
             {
@@ -846,7 +846,7 @@ namespace TelroNor.Net
                 byte[] nullData = new byte[16 + ObjData.Length];
                 Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
                 Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
-                TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
+                TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
             }
             catch (SocketException k)
             {

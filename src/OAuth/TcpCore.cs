@@ -20,7 +20,7 @@ namespace TelroNor.OAuth
         /// <summary>
         /// 当前连接，用时创建
         /// </summary>
-        public TcpCore cc
+        public TcpCore Current
         {
             get
             {
