@@ -803,9 +803,9 @@ namespace TelroNor
 
 
                                 #region 界面刷新
-                                if (OAuthUserInfo.AlldaGroupMemberdt != null && OAuthUserInfo.AlldaGroupMemberdt.Tables.Count > 0)
+                                if (OAuthUserInfo.GroupMemberData != null && OAuthUserInfo.GroupMemberData.Tables.Count > 0)
                                 {
-                                    DataView dv = OAuthUserInfo.AlldaGroupMemberdt.Tables[0].DefaultView;
+                                    DataView dv = OAuthUserInfo.GroupMemberData.Tables[0].DefaultView;
                                     dv.RowFilter = "GID='" + AccountHelper.SelectedSchool.GroupID + "' and UserID='" + OAuthUserInfo.MyUser.UserID + "'";
                                     if (dv.Count > 0)
                                     {

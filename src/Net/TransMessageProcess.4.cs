@@ -1126,7 +1126,7 @@ namespace TelroNor.Net
             // releases the next upload instead of leaving the flag stuck at true.
             TelroNor.OAuth.OAuthUserInfo.fileIsUpLoad = false;
             TransCommand.ServerFullPath ServerFullPath = NetPublicFuncation.Proto_BytesToObject<TransCommand.ServerFullPath>(ObjData);
-            TelroNor.OAuth.TcpCore.Instance.Shared8SizeFile.fe_Finish(ServerFullPath);
+            TelroNor.OAuth.TcpCore.Instance.AnswerSheetFile.UploadFinished(ServerFullPath);
         }
         public static void MessageProcess_Code_UploadTaskFileFailed(byte[] ObjData)
         {

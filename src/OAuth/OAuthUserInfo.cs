@@ -213,7 +213,7 @@ namespace TelroNor.OAuth
         /// </summary>
         public static System.Collections.IList AllBanUserOnline { get; set; } = new System.Collections.Generic.List<TransCommand.User>();
 
-        public static DataSet AlldaGroupMemberdt { get; set; }
+        public static DataSet GroupMemberData { get; set; }
 
         public static int CurrentUserCount { get; set; }
 

@@ -36,7 +36,7 @@ namespace TelroNor.OAuth
         /// <summary>
         /// 答题卡文件上传
         /// </summary>
-        public TcpFile Shared8SizeFile = new TcpFile();
+        public TcpFile AnswerSheetFile = new TcpFile();
 
         private TcpClient client;
 
@@ -110,7 +110,7 @@ namespace TelroNor.OAuth
         /// <summary>
         /// 上传完成
         /// </summary>
-        public void fe_Finish(ServerFullPath path)
+        public void UploadFinished(ServerFullPath path)
         {
             // Nothing in the program starts an upload, so no upload is left to finish here.
         }

@@ -157,13 +157,13 @@ namespace TelroNor.ServerWCF
             });
         }
 
-        /// <summary>Reloads OAuthUserInfo.AlldaGroupMemberdt from the group-member table.</summary>
+        /// <summary>Reloads OAuthUserInfo.GroupMemberData from the group-member table.</summary>
         public static bool RefreshAllUserInfo(SQLiteHelper db)
         {
             try
             {
                 CreateGroupMemberTable(db);
-                OAuthUserInfo.AlldaGroupMemberdt = db.ExecuteDataSet("select * from T_GroupMember", CommandType.Text);
+                OAuthUserInfo.GroupMemberData = db.ExecuteDataSet("select * from T_GroupMember", CommandType.Text);
                 return true;
             }
             catch (Exception)
