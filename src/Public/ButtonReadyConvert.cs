@@ -33,16 +33,16 @@ namespace TelroNor.Public
                 // there. If no course has it, isOK stays false.
                 for (int i = 0; i < OAuthUserInfo.O_Course.Count; i++)
                 {
-                    var tmpExamStauts = OAuthUserInfo.O_Course[i].exam;
-                    var fst = tmpExamStauts.Where(p => p.ID == examID).FirstOrDefault(); //当前正在操作的考试
-                    if (fst != null)
+                    var courseExams = OAuthUserInfo.O_Course[i].exam;
+                    var exam = courseExams.Where(p => p.ID == examID).FirstOrDefault(); //当前正在操作的考试
+                    if (exam != null)
                     {
-                        int indexOfST = OAuthUserInfo.O_Course[i].exam.IndexOf(fst); //是当前的哪个考试
-                        var papers = OAuthUserInfo.O_Course[i].exam[indexOfST].PaperSelectUserID; //获得当前正在操作考试的考卷选择者列表
+                        int index = OAuthUserInfo.O_Course[i].exam.IndexOf(exam); //是当前的哪个考试
+                        var selectUserID = OAuthUserInfo.O_Course[i].exam[index].PaperSelectUserID; //获得当前正在操作考试的考卷选择者ID
 
                         // A match means the signed-in user is the exam's paper selector, which
                         // switches to the selector's labels.
-                        isOK = (OAuthUserInfo.MyUser.UserID.Equals(papers));
+                        isOK = (OAuthUserInfo.MyUser.UserID.Equals(selectUserID));
                         break;
                     }
                 }
@@ -73,8 +73,8 @@ namespace TelroNor.Public
                 myUserIDList = myUserIDList.Where(p => p.SchoolID == OAuthUserInfo.MyUser.SchoolID).ToList(); //获取登录用户的UserGroupID集合
                 // SingleOrDefault throws InvalidOperationException if more than one admin entry
                 // matches, so at most one is expected per school.
-                var list = myUserIDList.Where(p => p.UserGroup == UserGroup.校管理员).SingleOrDefault();//查询是否是校管理员
-                if (list != null) //有校管理员权限
+                var schoolAdmin = myUserIDList.Where(p => p.UserGroup == UserGroup.校管理员).SingleOrDefault();//查询是否是校管理员
+                if (schoolAdmin != null) //有校管理员权限
                 {
                     return "查看详情";
                 }
@@ -84,10 +84,10 @@ namespace TelroNor.Public
                     {
                         // The exam is found by the user's SSID. More than one match in a course
                         // throws.
-                        var ACourse = OAuthUserInfo.O_Course[i].exam.Where(p => p.SSID == currentUser.SSID).SingleOrDefault();
-                        if (ACourse != null)
+                        var exam = OAuthUserInfo.O_Course[i].exam.Where(p => p.SSID == currentUser.SSID).SingleOrDefault();
+                        if (exam != null)
                         {
-                            var UserInExam = ACourse.user.Where(p => p.UserID == currentUser.UserID).SingleOrDefault();
+                            var UserInExam = exam.user.Where(p => p.UserID == currentUser.UserID).SingleOrDefault();
                             if (UserInExam != null)
                             {
                                 // A class lead is recognised by an entry whose ClassID equals the
@@ -99,7 +99,7 @@ namespace TelroNor.Public
                                 }
                                 // A course lead is recognised by an entry whose ClassID equals the
                                 // exam's ID.
-                                var listCourseMaster = myUserIDList.Where(p => p.ClassID == ACourse.ID).SingleOrDefault();
+                                var listCourseMaster = myUserIDList.Where(p => p.ClassID == exam.ID).SingleOrDefault();
                                 if (listCourseMaster != null)
                                 {
                                     return "查看详情";
@@ -124,8 +124,8 @@ namespace TelroNor.Public
             if (myUserIDList != null)
             {
                 myUserIDList = myUserIDList.Where(p => p.SchoolID == OAuthUserInfo.MyUser.SchoolID).ToList(); //获取登录用户的UserGroupID集合
-                var list = myUserIDList.Where(p => p.UserGroup == UserGroup.校管理员).SingleOrDefault();//查询是否是校管理员
-                if (list != null) //有校管理员权限
+                var schoolAdmin = myUserIDList.Where(p => p.UserGroup == UserGroup.校管理员).SingleOrDefault();//查询是否是校管理员
+                if (schoolAdmin != null) //有校管理员权限
                 {
                     return "出卷(进行中)";
                 }
@@ -133,10 +133,10 @@ namespace TelroNor.Public
                 {
                     for (int i = 0; i < OAuthUserInfo.O_Course.Count; i++)
                     {
-                        var ACourse = OAuthUserInfo.O_Course[i].exam.Where(p => p.SSID == currentUser.SSID).SingleOrDefault();
-                        if (ACourse != null)
+                        var exam = OAuthUserInfo.O_Course[i].exam.Where(p => p.SSID == currentUser.SSID).SingleOrDefault();
+                        if (exam != null)
                         {
-                            var UserInExam = ACourse.user.Where(p => p.UserID == currentUser.UserID).SingleOrDefault();
+                            var UserInExam = exam.user.Where(p => p.UserID == currentUser.UserID).SingleOrDefault();
                             if (UserInExam != null)
                             {
                                 var listClassMaster = myUserIDList.Where(p => p.ClassID == OAuthUserInfo.O_Course[i].ClassID).SingleOrDefault();
@@ -144,7 +144,7 @@ namespace TelroNor.Public
                                 {
                                     return "出卷(进行中)";
                                 }
-                                var listCourseMaster = myUserIDList.Where(p => p.ClassID == ACourse.ID).SingleOrDefault();
+                                var listCourseMaster = myUserIDList.Where(p => p.ClassID == exam.ID).SingleOrDefault();
                                 if (listCourseMaster != null)
                                 {
                                     return "出卷(进行中)";

@@ -152,10 +152,10 @@ namespace TelroNor.Public
                 // it.
                 for (int i = 0; i < TelroNor.OAuth.OAuthUserInfo.O_Course.Count; i++)
                 {
-                    var dd = TelroNor.OAuth.OAuthUserInfo.O_Course[i].exam.Where(p => p.ID == examID).FirstOrDefault();
-                    if (dd != null)
+                    var exam = TelroNor.OAuth.OAuthUserInfo.O_Course[i].exam.Where(p => p.ID == examID).FirstOrDefault();
+                    if (exam != null)
                     {
-                        var index = TelroNor.OAuth.OAuthUserInfo.O_Course[i].exam.IndexOf(dd);
+                        var index = TelroNor.OAuth.OAuthUserInfo.O_Course[i].exam.IndexOf(exam);
                         var userID = TelroNor.OAuth.OAuthUserInfo.O_Course[i].exam[index].PaperSelectUserID;
                         // values[2] is compared with Equals, so the user id and PaperSelectUserID
                         // must have the same boxed type to match.

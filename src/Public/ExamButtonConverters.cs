@@ -56,7 +56,7 @@ namespace TelroNor.Public
                 var regStatus = (ExamStatus)values[0];
                 var examID = values[1].ToString();
 
-                bool issta = false;
+                bool isSelector = false;
 
                 // The first course holding an exam with this ID decides; later courses are not
                 // searched.
@@ -70,7 +70,7 @@ namespace TelroNor.Public
                         var userID = OAuthUserInfo.O_Course[i].exam[index].PaperSelectUserID;
                         // True only when the current user is the one recorded in PaperSelectUserID
                         // for that exam.
-                        issta = OAuthUserInfo.MyUser.UserID.Equals(userID);
+                        isSelector = OAuthUserInfo.MyUser.UserID.Equals(userID);
                         break;
                     }
                 }
@@ -86,7 +86,7 @@ namespace TelroNor.Public
                     case ExamStatus.Start:
                         return true;
                     case ExamStatus.Finish:
-                        return issta;
+                        return isSelector;
 
                     default:
                         return true;
@@ -145,22 +145,22 @@ namespace TelroNor.Public
         {
             var myUser = OAuthUserInfo.MyUser;//获取当前用户对象
 
-            var Per = OAuthUserInfo.MyUser.PID;//获取权限列表
+            var permissions = OAuthUserInfo.MyUser.PID;//获取权限列表
 
-            if (Per != null)
+            if (permissions != null)
             {
 
                 //获取一个人是否是教师
-                Per = Per.Where(p => p.SchoolID == OAuthUserInfo.MyUser.SchoolID).ToList();
+                permissions = permissions.Where(p => p.SchoolID == OAuthUserInfo.MyUser.SchoolID).ToList();
                 // One Teacher entry at this school is enough; a teacher may hold several.
-                var p1 = Per.Where(p => p.UserGroup == UserGroup.Teacher).FirstOrDefault();
+                var teacher = permissions.Where(p => p.UserGroup == UserGroup.Teacher).FirstOrDefault();
 
-                if (p1 != null)
+                if (teacher != null)
                 {
                     return Visibility.Visible;
                 }
 
-                if (Per != null)
+                if (permissions != null)
                 {
                     //遍历当前考试列表
                     for (int i = 0; i < OAuthUserInfo.O_Course.Count; i++)
@@ -173,14 +173,14 @@ namespace TelroNor.Public
                             if (examUser != null)
                             {
                                 // A permission matching the course's class shows the button.
-                                var p2 = Per.Where(p => p.ClassID == OAuthUserInfo.O_Course[i].ClassID).SingleOrDefault();
-                                if (p2 != null)
+                                var classPermission = permissions.Where(p => p.ClassID == OAuthUserInfo.O_Course[i].ClassID).SingleOrDefault();
+                                if (classPermission != null)
                                 {
                                     return Visibility.Visible;
                                 }
                                 // The exam ID is also compared against ClassID as a second way in.
-                                var p3 = Per.Where(p => p.ClassID == exam.ID).SingleOrDefault();
-                                if (p3 != null)
+                                var examPermission = permissions.Where(p => p.ClassID == exam.ID).SingleOrDefault();
+                                if (examPermission != null)
                                 {
                                     return Visibility.Visible;
                                 }

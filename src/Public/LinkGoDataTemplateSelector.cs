@@ -36,16 +36,16 @@ namespace TelroNor.Public
             if (value != null)
             {
                 User user = value as User;
-                var corups = user.PID;
-                if (corups != null)
+                var permissions = user.PID;
+                if (permissions != null)
                 {
                     // Only role entries in the signed-in user's school count, so roles held in
                     // other schools never colour the name.
-                    corups = corups.Where(p => p.SchoolID == OAuthUserInfo.MyUser.SchoolID).ToList();
+                    permissions = permissions.Where(p => p.SchoolID == OAuthUserInfo.MyUser.SchoolID).ToList();
                     #region 学校管理员
                     // SingleOrDefault throws if the user holds more than one admin entry in this
                     // school.
-                    var schoolAdmin = corups.Where(p => p.UserGroup == UserGroup.Admin).SingleOrDefault();
+                    var schoolAdmin = permissions.Where(p => p.UserGroup == UserGroup.Admin).SingleOrDefault();
                     // Admin is checked first, so a school administrator stays purple even when
                     // also a class or exam manager.
                     if (schoolAdmin != null)
@@ -55,7 +55,7 @@ namespace TelroNor.Public
                     #endregion
 
                     #region 班级管理员
-                    if(corups!=null)
+                    if(permissions!=null)
                     for (int i = 0; i < OAuthUserInfo.O_Course.Count; i++)
                     {
                         // A course counts only when an exam matches the user's SSID and that exam
@@ -68,12 +68,12 @@ namespace TelroNor.Public
                             {
                                 // Blue is checked before green, and the first qualifying course
                                 // decides the colour.
-                                var classAdmin = corups.Where(p => p.ClassID == OAuthUserInfo.O_Course[i].ClassID).SingleOrDefault();
+                                var classAdmin = permissions.Where(p => p.ClassID == OAuthUserInfo.O_Course[i].ClassID).SingleOrDefault();
                                 if (classAdmin != null)
                                 {
                                     return new SolidColorBrush(Colors.Blue);
                                 }
-                                var examAdmin = corups.Where(p => p.ClassID == exam.ID).SingleOrDefault();
+                                var examAdmin = permissions.Where(p => p.ClassID == exam.ID).SingleOrDefault();
                                 if (examAdmin != null)
                                 {
                                     return new SolidColorBrush(Colors.Green);

@@ -85,8 +85,8 @@ namespace TelroNor.Public
         {
             if (parameter.Equals("color"))
             {
-                var user = value as TransCommand.SchoolGroupPermission;
-                switch (user.UserGroup)
+                var permission = value as TransCommand.SchoolGroupPermission;
+                switch (permission.UserGroup)
                 {
                     case TransCommand.UserGroup.SchoolAdmin:                    
                         return new SolidColorBrush(Colors.Purple);
@@ -101,8 +101,8 @@ namespace TelroNor.Public
                         return new SolidColorBrush(Colors.Black);                       
                 }
             }
-            var user1 = value as TransCommand.SchoolGroupPermission;
-            switch (user1.UserGroup)
+            var role = value as TransCommand.SchoolGroupPermission;
+            switch (role.UserGroup)
             {
                 case TransCommand.UserGroup.SchoolAdmin:
                     return "管理员";
