@@ -42,19 +42,19 @@ namespace TelroNor.Other
         public static int UpdateApplication(bool isClose)
         {
             Version TempVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
-            string UpdateMD5 = TempVersion.ToString();
+            string updateInfo = TempVersion.ToString();
             UpdateFunc.Update u = new UpdateFunc.Update();
             // CheckUpdate receives the running assembly version and returns an empty string when
             // there is no update, or '|'-separated fields otherwise.
-            UpdateMD5 = u.CheckUpdate(UpdateMD5);
-            if (!UpdateMD5.Equals(""))
+            updateInfo = u.CheckUpdate(updateInfo);
+            if (!updateInfo.Equals(""))
             {                
-                string[] UpdateFileMD5 = UpdateMD5.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
-                if (UpdateFileMD5.Length > 2)
+                string[] updateFields = updateInfo.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+                if (updateFields.Length > 2)
                 {
                     // A third field of "force" means the update is mandatory; return codes are 0
                     // none, 1 forced, 2 optional.
-                    if (UpdateFileMD5[2].Equals("force"))
+                    if (updateFields[2].Equals("force"))
                     {
                         return 1;
                     }
@@ -293,18 +293,18 @@ namespace TelroNor.Other
             byte[] byteArray = null;
             try
             {
-                Stream smarket = bmp.StreamSource;
+                Stream stream = bmp.StreamSource;
                 // Returns null when the image has no stream source (for example when it was loaded
                 // from a Uri) or the stream is empty; any read error also gives null.
-                if (smarket != null && smarket.Length > 0)
+                if (stream != null && stream.Length > 0)
                 {
                     //设置当前位置
-                    smarket.Position = 0;
+                    stream.Position = 0;
                     // Disposing the reader also closes StreamSource, so the BitmapImage's stream
                     // cannot be read a second time after this call.
-                    using (BinaryReader br = new BinaryReader(smarket))
+                    using (BinaryReader br = new BinaryReader(stream))
                     {
-                        byteArray = br.ReadBytes((int)smarket.Length);
+                        byteArray = br.ReadBytes((int)stream.Length);
                     }
                 }
             }
