@@ -22,7 +22,7 @@ namespace TelroNor.OAuth
     /// </summary>
     public sealed class OAuthFunc
     {
-        private static readonly TimeSpan ts = new TimeSpan(0, 0, 30);
+        private static readonly TimeSpan RequestTimeout = new TimeSpan(0, 0, 30);
 
         public static IAuthorizationState Authorization = null;
 
@@ -156,7 +156,7 @@ namespace TelroNor.OAuth
                 var response = new HttpResponseMessage();
                 using (var client = new OAuthHttpClient(Authorization.AccessToken))
                 {
-                    client.Timeout = ts;
+                    client.Timeout = RequestTimeout;
                     client.BaseAddress = new Uri(Api_URL);
 
                     try

@@ -95,11 +95,11 @@ namespace TelroNor.Public
             {
                 string examID = value.ToString();
                 //通过考试ID获取考试试卷，以此获取度秒
-                O_Examination Ps = (from c in OAuthUserInfo.O_Course
-                                    from exam in c.exam
-                                    where exam.ID == examID
-                                    select exam).SingleOrDefault();
-                if (Ps == null || Ps.Paper == null)
+                O_Examination examination = (from c in OAuthUserInfo.O_Course
+                                             from exam in c.exam
+                                             where exam.ID == examID
+                                             select exam).SingleOrDefault();
+                if (examination == null || examination.Paper == null)
                 {
                     return "";
                 }
@@ -107,7 +107,7 @@ namespace TelroNor.Public
                 {
                     // ExamTime is divided by 60 to show minutes; with integer division 5400 gives
                     // 90 and 90 gives 1, dropping any remainder.
-                    return "考试时间:" + Ps.Paper.ExamTime / 60 + "分钟";
+                    return "考试时间:" + examination.Paper.ExamTime / 60 + "分钟";
                 }
 
             }
