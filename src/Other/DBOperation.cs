@@ -60,8 +60,8 @@ namespace TelroNor.Other
             object o = sql_helper.ExecuteScalar(s, CommandType.Text, parameters);
             if (Convert.ToInt32(o) == 0)
             {
-                int num = sql_helper.ExecuteNonQuery(strsql, CommandType.Text, parameters);
-                if (num <= 0)
+                int rows = sql_helper.ExecuteNonQuery(strsql, CommandType.Text, parameters);
+                if (rows <= 0)
                 {
                     return false;
                 }
@@ -72,9 +72,9 @@ namespace TelroNor.Other
             }
             else
             {
-                string sq = "update T_Login set IsAutoLogin=@IsAutoLogin,IsRemember=@IsRemember where ID=@ID";
-                int num = sql_helper.ExecuteNonQuery(sq, CommandType.Text, parameters);
-                if (num <= 0)
+                string updateSql = "update T_Login set IsAutoLogin=@IsAutoLogin,IsRemember=@IsRemember where ID=@ID";
+                int rows = sql_helper.ExecuteNonQuery(updateSql, CommandType.Text, parameters);
+                if (rows <= 0)
                 {
                     return false;
                 }
@@ -338,8 +338,8 @@ namespace TelroNor.Other
                         new SQLiteParameter("@ID", ID)
                                    };
             string strsql = "Delete From T_TaskPaper Where ID=@ID";
-            int num = sql_helper.ExecuteNonQuery(strsql, CommandType.Text, parameters);
-            if (num <= 0)
+            int rows = sql_helper.ExecuteNonQuery(strsql, CommandType.Text, parameters);
+            if (rows <= 0)
             {
                 return false;
             }
@@ -360,8 +360,8 @@ namespace TelroNor.Other
                         new SQLiteParameter("@IsReader", true)//已经阅读过的删除
                                    };
             string strsql = "Delete From T_TaskPaper Where SchoolID=@SchoolID and IsReader=@IsReader";
-            int num = sql_helper.ExecuteNonQuery(strsql, CommandType.Text, parameters);
-            if (num <= 0)
+            int rows = sql_helper.ExecuteNonQuery(strsql, CommandType.Text, parameters);
+            if (rows <= 0)
             {
                 return false;
             }
