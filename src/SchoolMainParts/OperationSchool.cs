@@ -4,7 +4,7 @@ namespace Engine
 {
     /// <summary>
     /// How the school console lists members after a role change: Add puts the operator's own row
-    /// first (src/SchoolMain.3.xaml.cs, 转让班主任).
+    /// first (src/SchoolMain.ChatAndMemberList.cs, 转让班主任).
     /// </summary>
     public enum OperationSchoolTypeEnum
     {

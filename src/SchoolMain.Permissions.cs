@@ -20,7 +20,7 @@ using System.Windows.Interop;
 namespace TelroNor
 {
     /// <summary>
-    /// School_Main.xaml 的交互逻辑
+    /// SchoolMain.xaml 的交互逻辑
     /// </summary>
     public partial class SchoolMain : MetroWindow
     {
