@@ -28,7 +28,6 @@ namespace TelroNor
 {
     public partial class SchoolMain
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void btnFont_Click(object sender, RoutedEventArgs e)
         {
             // Toggles the font panel and grows or shrinks the last row of gridRight by the panel's
@@ -56,7 +55,6 @@ namespace TelroNor
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void btnSend_Click(object sender, RoutedEventArgs e)
         {
             // The send options menu is opened by code on a plain click, anchored to the button,
@@ -66,14 +64,12 @@ namespace TelroNor
         }
 
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void btnSend_Initialized(object sender, EventArgs e)
         {
             // The button's own ContextMenu is dropped so a right-click does not open a second copy
             // of the menu that a left-click already shows.
             btnSend.ContextMenu = null;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public bool SendMessageTime()
         {
             // DateTime.Parse uses the current culture. The stored value is written below as
@@ -94,7 +90,6 @@ namespace TelroNor
             }
             return true;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void SendGroupMessage()
         {
 
@@ -234,7 +229,6 @@ namespace TelroNor
 
             #endregion
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void MetroWindow_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             // In Ctrl+Enter mode, only Ctrl+Enter sends. A plain Enter is left to the text box.
@@ -272,13 +266,11 @@ namespace TelroNor
 
             }
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public async void ShowMessage(string msg)
         {
             await this.ShowMessageAsync("标题：", msg, MessageDialogStyle.Affirmative);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void listViewMainContextMenu_Loaded(object sender, RoutedEventArgs e)
         {
             // The menu is rebuilt on every load from the shared PermissionList, filtered by who is
@@ -444,7 +436,6 @@ namespace TelroNor
             listViewMain.ContextMenu = listViewMainContextMenu;
             #endregion
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private async void listViewMainContextMenu_Click(object sender, RoutedEventArgs e)
         {
             // Dispatch is by the Permission ID of the clicked item. The cases for 7 to 10 do
@@ -1006,7 +997,6 @@ namespace TelroNor
                 OpenFlyout(Tabcontrol_SchoolMessage.Items[0] as MetroTabItem, adds, extend: false);
             }
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void BtnFollow_Click(object sender, RoutedEventArgs e)
         {
             //人工客服关注
