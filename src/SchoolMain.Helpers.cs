@@ -103,7 +103,7 @@ namespace TelroNor
             if (user.UserID == OAuthUserInfo.MyUser.UserID)
             {
                 KillUserDialog();
-                A(null);
+                ShowReLoginAndClose(null);
                 return;
             }
             PublicFunction.DeleteUserTreeViewItem(user.UserID);

@@ -27,7 +27,7 @@ namespace TelroNor
         /// <summary>
         /// This is async void, so the caller cannot await it or catch its exceptions.
         /// </summary>
-        async public void A(Action b)
+        async public void ShowReLoginAndClose(Action unused)
         {
             var mySettings = new MetroDialogSettings();
 
