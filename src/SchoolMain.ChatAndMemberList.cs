@@ -504,7 +504,7 @@ namespace TelroNor
                         {
                             OAuthUserInfo.AllBanUserOnline.Clear();
                             OAuthUserInfo.AllBanUserOnline = ol;
-                            ChangeMessage11("解除禁言<br>对象" + (user.NickName + "(" + user.UserName + ")") + "<br>禁言时长(小时) 0<br>禁言类型 科目", user.UserID);
+                            WriteUserNotice("解除禁言<br>对象" + (user.NickName + "(" + user.UserName + ")") + "<br>禁言时长(小时) 0<br>禁言类型 科目", user.UserID);
                             await this.ShowMessageAsync(user.NickName + "", "成功");
                         }
                     }
@@ -571,7 +571,7 @@ namespace TelroNor
                 await controller.CloseAsync();
                 if (banUser != null)
                 {
-                    ChangeMessage11("禁言<br>"+ user.NickName + "(" + user.UserName + ")" + "<br>禁言时长(小时) 禁言时长需选择<br>禁言类型 科目<br>禁言原因 禁言原因需选择", user.UserID);
+                    WriteUserNotice("禁言<br>"+ user.NickName + "(" + user.UserName + ")" + "<br>禁言时长(小时) 禁言时长需选择<br>禁言类型 科目<br>禁言原因 禁言原因需选择", user.UserID);
 
                     var dis = await this.ShowDialogAsync(new BanMessage() { internalLeftWindow = internalLeftWindow }, new Action<MetroDialogSettings>(c =>
                     {
@@ -583,7 +583,7 @@ namespace TelroNor
                     if (!dis)
                     {
                         await AccountHelper.BanSpeak(false, user.UserID, AccountHelper.SelectedSchool.ClassID, new List<string>() { "--" });
-                        ChangeMessage11(user.NickName + "(" + user.UserName + ")" + "<br>禁言失败", user.UserID);
+                        WriteUserNotice(user.NickName + "(" + user.UserName + ")" + "<br>禁言失败", user.UserID);
                         return;
                     }
                     controller = await this.ShowProgressAsync(user.NickName + "", "更新系统数据");
@@ -645,7 +645,7 @@ namespace TelroNor
                     }
                     else
                     {
-                        ChangeMessage11("解除禁言<br>对象" + (user.NickName + "(" + user.UserName + ")") + "<br>禁言时长(小时) 禁言时长需选择<br>禁言类型 科目<br>禁言原因无", user.UserID);
+                        WriteUserNotice("解除禁言<br>对象" + (user.NickName + "(" + user.UserName + ")") + "<br>禁言时长(小时) 禁言时长需选择<br>禁言类型 科目<br>禁言原因无", user.UserID);
                         controller = await this.ShowProgressAsync(user.NickName + "", "更新系统数据");
                         var ol = await AccountHelper.GetAllBanUserOnline();
                         await controller.CloseAsync();

@@ -235,7 +235,7 @@ namespace TelroNor
         }
 
         /// <summary>Writes a notice about the user into the group message box.</summary>
-        private void ChangeMessage11(string text, string userID)
+        private void WriteUserNotice(string text, string userID)
         {
             RichTextBoxRealization.AddToMySelf(txtGroupMessageList, text.Replace("<br>", Environment.NewLine));
         }
