@@ -865,8 +865,7 @@ namespace TelroNor
                                             dr[15] = OAuthUserInfo.MyUser.Sex;
                                             dat.Rows.Add(dr);
 
-                                            DataTable itemTab = dat;
-                                            DataView tabView = itemTab.DefaultView;
+                                            DataView tabView = dat.DefaultView;
                                             tabView.Sort = "UserGroup";
                                             DataTable tab2 = tabView.ToTable();
 
@@ -917,8 +916,7 @@ namespace TelroNor
                                     dr[15] = OAuthUserInfo.MyUser.Sex;
                                     dat.Rows.Add(dr);
 
-                                    DataTable itemTab = dat;
-                                    DataView tabView = itemTab.DefaultView;
+                                    DataView tabView = dat.DefaultView;
                                     tabView.Sort = "UserGroup";
                                     DataTable tab2 = tabView.ToTable();
 
@@ -981,9 +979,8 @@ namespace TelroNor
                 var user = listViewMain.SelectedValue as User;
 
                 string ExamID = user.ExamID;
-                MetroTabControl tabControl = Tabcontrol_SchoolMessage;
                 HistoryUserPaperScore hop = new HistoryUserPaperScore(ExamID, user.UserID);
-                OpenFlyout(tabControl.Items[0] as MetroTabItem, hop);
+                OpenFlyout(Tabcontrol_SchoolMessage.Items[0] as MetroTabItem, hop);
                 #endregion
             }
             else if (item.ID == 100)

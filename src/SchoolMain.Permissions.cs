@@ -36,7 +36,7 @@ namespace TelroNor
             // Reuses the window's own dialog colour scheme so the dialog matches the window.
             mySettings.ColorScheme = this.MetroDialogOptions.ColorScheme;
 
-            var result = await this.ShowMessageAsync(QStrings.SchoolMain_ReLogin,
+            await this.ShowMessageAsync(QStrings.SchoolMain_ReLogin,
                 QStrings.SchoolMain_ReLogin_Msg,
                  MessageDialogStyle.Affirmative, mySettings);
 
@@ -109,7 +109,7 @@ namespace TelroNor
             // so ID 1 maps to Items[0]. An ID of 0 or above the item count throws
             // ArgumentOutOfRangeException. Items are only switched on here, never off.
             foreach (var Item in mk)
-                ((MenuItem)((ContextMenu)button_gd.ContextMenu).Items[(Item.ID - 1)]).IsEnabled = true;
+                ((MenuItem)button_gd.ContextMenu.Items[(Item.ID - 1)]).IsEnabled = true;
         }
         //课程管理权限
         private void Kcgl_Permi()

@@ -128,9 +128,8 @@ namespace TelroNor
                 AffirmativeButtonText = "是",
                 ColorScheme = this.MetroDialogOptions.ColorScheme
             };
-            // The result is not used, because the single-button dialog only acknowledges the
-            // notice.
-            MessageDialogResult result = await this.ShowMessageAsync("强制开始考试", msg, MessageDialogStyle.Affirmative, mySettings);
+            // No result is read, because the single-button dialog only acknowledges the notice.
+            await this.ShowMessageAsync("强制开始考试", msg, MessageDialogStyle.Affirmative, mySettings);
         }
     }
 }

@@ -34,16 +34,15 @@ namespace TelroNor
             // The menu is cleared first, so the early returns below (a click off any item, or on
             // the user's own node) leave no menu attached.
             tvSchool.ContextMenu = null;
-            TreeViewItem TVItem = TreeViewTools.VisualUpwardSearch<TreeViewItem>(e.OriginalSource as DependencyObject) as TreeViewItem;
-            if (TVItem == null)
+            TreeViewItem tvItem = TreeViewTools.VisualUpwardSearch<TreeViewItem>(e.OriginalSource as DependencyObject);
+            if (tvItem == null)
             {
                 return;
             }
             // The item is focused and selected so that tvSchoolContextMenu_Click, which reads
             // tvSchool.SelectedItem, acts on the node that was right-clicked.
-            TVItem.Focus();
-            TVItem.IsSelected = true;
-            TreeViewItem tvItem = TVItem;
+            tvItem.Focus();
+            tvItem.IsSelected = true;
 
             //设置显示右键菜单之前先判断当前所在节点，以确定设置何种右键菜单
             List<Model.Permission> lP = new List<Model.Permission>();
@@ -390,8 +389,7 @@ namespace TelroNor
                     DateTime BeginTime = DateTime.Now;
                     // 提交到服务器开始考试
 
-                    TreeViewItem ItemSelected = tvItem;
-                    OAuth.O_Examination o_Examination = ItemSelected.Header as OAuth.O_Examination;
+                    OAuth.O_Examination o_Examination = tvItem.Header as OAuth.O_Examination;
                     UserCommand uc = new UserCommand();
                     uc.OpUserID = OAuth.OAuthUserInfo.MyUser.UserID;
                     uc.TargetUserID = OAuth.OAuthUserInfo.MyUser.UserID;
@@ -560,7 +558,7 @@ namespace TelroNor
             // Nothing is sent when no value is selected.
             if (SelectValue == null) return;
 
-            TreeViewItem SelectItem = TreeViewTools.GetItemFromObject(tvSchool, SelectValue) as TreeViewItem;
+            TreeViewItem SelectItem = TreeViewTools.GetItemFromObject(tvSchool, SelectValue);
 
             TreeViewItem item = null;
             Guid ClassID = Guid.Empty;

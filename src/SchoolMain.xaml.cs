@@ -118,7 +118,7 @@ namespace TelroNor
             }
             //初始化颜色
 
-            var colors = typeof(System.Windows.Media.Colors).GetMembers().Cast<MemberInfo>().Where(m => m.MemberType == MemberTypes.Property).Select(m => m.Name);
+            var colors = typeof(System.Windows.Media.Colors).GetMembers().Where(m => m.MemberType == MemberTypes.Property).Select(m => m.Name);
             // Every public static property of Colors is a named colour, so each name converts back
             // to a Color through ColorConverter.
             var datas = colors.Select(p => new { ColorName = p, ColorBrush = (Color)ColorConverter.ConvertFromString(p) });
