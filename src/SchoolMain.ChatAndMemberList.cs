@@ -494,16 +494,16 @@ namespace TelroNor
                         controller = await this.ShowProgressAsync(user.NickName + "", "更新系统数据");
                         // After lifting the ban, the cached ban list is replaced only when the
                         // refresh succeeds. On failure the old cache stays.
-                        var ol = await AccountHelper.GetAllBanUserOnline();
+                        var banUsers = await AccountHelper.GetAllBanUserOnline();
                         await controller.CloseAsync();
-                        if (ol == null)
+                        if (banUsers == null)
                         {
                             await this.ShowMessageAsync("操作失败", "更新系统数据失败");
                         }
                         else
                         {
                             OAuthUserInfo.AllBanUserOnline.Clear();
-                            OAuthUserInfo.AllBanUserOnline = ol;
+                            OAuthUserInfo.AllBanUserOnline = banUsers;
                             WriteUserNotice("解除禁言<br>对象" + (user.NickName + "(" + user.UserName + ")") + "<br>禁言时长(小时) 0<br>禁言类型 科目", user.UserID);
                             await this.ShowMessageAsync(user.NickName + "", "成功");
                         }
@@ -573,30 +573,30 @@ namespace TelroNor
                 {
                     WriteUserNotice("禁言<br>"+ user.NickName + "(" + user.UserName + ")" + "<br>禁言时长(小时) 禁言时长需选择<br>禁言类型 科目<br>禁言原因 禁言原因需选择", user.UserID);
 
-                    var dis = await this.ShowDialogAsync(new BanMessage() { internalLeftWindow = internalLeftWindow }, new Action<MetroDialogSettings>(c =>
+                    var confirmed = await this.ShowDialogAsync(new BanMessage() { internalLeftWindow = internalLeftWindow }, new Action<MetroDialogSettings>(c =>
                     {
                         c.AffirmativeButtonText = "确认";
                         c.NegativeButtonText = "取消";
                     }));
                     // If the BanMessage dialog is cancelled, the ban just applied is lifted again
                     // with the "--" reason, and a failure line is posted.
-                    if (!dis)
+                    if (!confirmed)
                     {
                         await AccountHelper.BanSpeak(false, user.UserID, AccountHelper.SelectedSchool.ClassID, new List<string>() { "--" });
                         WriteUserNotice(user.NickName + "(" + user.UserName + ")" + "<br>禁言失败", user.UserID);
                         return;
                     }
                     controller = await this.ShowProgressAsync(user.NickName + "", "更新系统数据");
-                    var ol = await AccountHelper.GetAllBanUserOnline();
+                    var banUsers = await AccountHelper.GetAllBanUserOnline();
                     await controller.CloseAsync();
-                    if (ol == null)
+                    if (banUsers == null)
                     {
                         await this.ShowMessageAsync("操作失败", "更新系统数据失败");
                     }
                     else
                     {
                         OAuthUserInfo.AllBanUserOnline.Clear();
-                        OAuthUserInfo.AllBanUserOnline = ol;
+                        OAuthUserInfo.AllBanUserOnline = banUsers;
                         await this.ShowMessageAsync(user.NickName + "", "成功");
                     }
                 }
@@ -647,16 +647,16 @@ namespace TelroNor
                     {
                         WriteUserNotice("解除禁言<br>对象" + (user.NickName + "(" + user.UserName + ")") + "<br>禁言时长(小时) 禁言时长需选择<br>禁言类型 科目<br>禁言原因无", user.UserID);
                         controller = await this.ShowProgressAsync(user.NickName + "", "更新系统数据");
-                        var ol = await AccountHelper.GetAllBanUserOnline();
+                        var banUsers = await AccountHelper.GetAllBanUserOnline();
                         await controller.CloseAsync();
-                        if (ol == null)
+                        if (banUsers == null)
                         {
                             await this.ShowMessageAsync("操作失败", "更新系统数据失败");
                         }
                         else
                         {
                             OAuthUserInfo.AllBanUserOnline.Clear();
-                            OAuthUserInfo.AllBanUserOnline = ol;
+                            OAuthUserInfo.AllBanUserOnline = banUsers;
                             await this.ShowMessageAsync(user.NickName + "", "成功");
                         }
                     }
@@ -742,8 +742,8 @@ namespace TelroNor
                         var result = await this.ShowMessageAsync("班主任", "该学员将成为该班级班主任是否确定此操作", MessageDialogStyle.AffirmativeAndNegative);
                         if (result == MessageDialogResult.Affirmative)
                         {
-                            var aa = await AccountHelper.UpdateSchoolUserHealthManager(user.ExamID, user.UserID);
-                            if (aa == null)
+                            var updateResult = await AccountHelper.UpdateSchoolUserHealthManager(user.ExamID, user.UserID);
+                            if (updateResult == null)
                             {
                                 await this.ShowMessageAsync("操作失败", "更新失败");
                                 return;
@@ -754,11 +754,11 @@ namespace TelroNor
                                 // The local database is reloaded only when ErrorMessage is true,
                                 // and the unassigned-members view is selected only when that
                                 // reload succeeds.
-                                if (aa.ErrorMessage)
+                                if (updateResult.ErrorMessage)
                                 {
                                     //刷新数据库
-                                    var al = AccountHelper.RefreshAllUserInfo(AccountHelper.daSqlite);
-                                    if (al)
+                                    var refreshed = AccountHelper.RefreshAllUserInfo(AccountHelper.daSqlite);
+                                    if (refreshed)
                                     {
                                         await this.ShowMessageAsync(user.NickName + "", "转让成功");
 

@@ -16,7 +16,7 @@ namespace TelroNor
         {
             // The menu item's Header must be a Model.Permission, because its PermissionName picks
             // the action below.
-            var x = (e.OriginalSource as MenuItem).Header as Model.Permission;
+            var permission = (e.OriginalSource as MenuItem).Header as Model.Permission;
             // The delete confirmation uses these settings so its buttons and colours match this
             // window.
             var dialogSettings = new MetroDialogSettings
@@ -28,49 +28,49 @@ namespace TelroNor
             // Every entry acts on the member selected in the list; with none selected nothing is done.
             if (this.listViewMain.SelectedValue == null)
                 return;
-            switch (x.PermissionName)
+            switch (permission.PermissionName)
             {
                 //解除禁言
                 case "软锁":
-                    var u1 = this.listViewMain.SelectedValue as TransCommand.User;
-                    var m1 = TelroNor.Net.MyClientSocket.CreateCommand(TransCommand.UserCommand.Unmute, u1.UserID);
+                    var unmuteUser = this.listViewMain.SelectedValue as TransCommand.User;
+                    var unmuteCommand = TelroNor.Net.MyClientSocket.CreateCommand(TransCommand.UserCommand.Unmute, unmuteUser.UserID);
                     // The whole command buffer is sent, from offset 0 to its length.
-                    Net.MyClientSocket.ws.Send(m1, 0, m1.Length);
+                    Net.MyClientSocket.ws.Send(unmuteCommand, 0, unmuteCommand.Length);
                     break;
                 //禁言
                 case "禁言":
-                    var u2 = this.listViewMain.SelectedValue as TransCommand.User;
-                    var m2 = TelroNor.Net.MyClientSocket.CreateCommand(TransCommand.UserCommand.Muted, u2.UserID);
-                    Net.MyClientSocket.ws.Send(m2, 0, m2.Length);
+                    var muteUser = this.listViewMain.SelectedValue as TransCommand.User;
+                    var muteCommand = TelroNor.Net.MyClientSocket.CreateCommand(TransCommand.UserCommand.Muted, muteUser.UserID);
+                    Net.MyClientSocket.ws.Send(muteCommand, 0, muteCommand.Length);
                     break;
                 //发送私信
                 case "私信":
-                    var dialog1 = (BaseMetroDialog)this.Resources["UserInputDialog"];
+                    var inputDialog = (BaseMetroDialog)this.Resources["UserInputDialog"];
                     // This only opens the private message input dialog. Nothing is sent to the
                     // server from this method for this case.
-                    await this.ShowMetroDialogAsync(dialog1);
+                    await this.ShowMetroDialogAsync(inputDialog);
                     break;
                 //删除用户
                 case "删除":
-                    var u4 = this.listViewMain.SelectedValue as TransCommand.User;
-                    var r3 = await this.ShowMessageAsync("删除用户",
-                       "你确定要删除：" + u4.NickName + "？",
+                    var userToDelete = this.listViewMain.SelectedValue as TransCommand.User;
+                    var deleteAnswer = await this.ShowMessageAsync("删除用户",
+                       "你确定要删除：" + userToDelete.NickName + "？",
                        MessageDialogStyle.AffirmativeAndNegative, dialogSettings);
                     // The delete command is sent only when the administrator confirms. Cancelling
                     // or closing the dialog sends nothing.
-                    if (r3 == MessageDialogResult.Affirmative)
+                    if (deleteAnswer == MessageDialogResult.Affirmative)
                     {
                         // Delete and unset-job commands carry the whole selected User object,
                         // while mute and unmute carry only its UserID.
-                        var m4 = TelroNor.Net.MyClientSocket.CreateCommand(TransCommand.UserCommand.DeleteUser, u4);
-                        Net.MyClientSocket.ws.Send(m4, 0, m4.Length);
+                        var deleteCommand = TelroNor.Net.MyClientSocket.CreateCommand(TransCommand.UserCommand.DeleteUser, userToDelete);
+                        Net.MyClientSocket.ws.Send(deleteCommand, 0, deleteCommand.Length);
                     }
                     break;
                 //取消职务
                 case "撤":
-                    var u5 = this.listViewMain.SelectedValue as TransCommand.User;
-                    var m5 = TelroNor.Net.MyClientSocket.CreateCommand(TransCommand.UserCommand.UnSetJob, u5);
-                    Net.MyClientSocket.ws.Send(m5, 0, m5.Length);
+                    var userToUnset = this.listViewMain.SelectedValue as TransCommand.User;
+                    var unsetJobCommand = TelroNor.Net.MyClientSocket.CreateCommand(TransCommand.UserCommand.UnSetJob, userToUnset);
+                    Net.MyClientSocket.ws.Send(unsetJobCommand, 0, unsetJobCommand.Length);
                   
                     break;
                 default: break;

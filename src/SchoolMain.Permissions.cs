@@ -92,23 +92,23 @@ namespace TelroNor
             var Main_Gltgsykc_b = SchoolResourse.DownloadPermission.Where(p => p.PermissionName == QStrings.SchoolMain_SER_Task_Duration);
             var Main_Glrzzxjn_g = Main_Glrzzxjn_f.Union(Main_Gltgsykc_b);
             //考试通过设置
-            var mh = SchoolResourse.DownloadPermission.Where(p => p.PermissionName == QStrings.SchoolMain_SER_Task_Through);
-            var mi = mh.Union(Main_Glrzzxjn_g);
-            var mj = mi.Select(p => p);
+            var taskThrough = SchoolResourse.DownloadPermission.Where(p => p.PermissionName == QStrings.SchoolMain_SER_Task_Through);
+            var scoreSettings = taskThrough.Union(Main_Glrzzxjn_g);
+            var scoreSettingsList = scoreSettings.Select(p => p);
             // Union drops duplicate entries, but only whether any entry matches matters. One
             // permission named ExportToExcle, ImportFromExcle, Task_Through or Task_Duration is
             // enough to enable button_cjsz.
-            if (mj.Any())
+            if (scoreSettingsList.Any())
             {
                 // This is only ever set to true, so with no match the button keeps its XAML state.
                 button_cjsz.IsEnabled = true;
             }
             //根据权限数量大小依次对主界面权限菜单进行设置显示
-            var mk = SchoolResourse.DownloadPermission.Where(p => p.ID != 3 && p.ID != 4);
+            var menuPermissions = SchoolResourse.DownloadPermission.Where(p => p.ID != 3 && p.ID != 4);
             // Each permission ID other than 3 and 4 enables the context menu item at index ID - 1,
             // so ID 1 maps to Items[0]. An ID of 0 or above the item count throws
             // ArgumentOutOfRangeException. Items are only switched on here, never off.
-            foreach (var Item in mk)
+            foreach (var Item in menuPermissions)
                 ((MenuItem)button_gd.ContextMenu.Items[(Item.ID - 1)]).IsEnabled = true;
         }
         //课程管理权限

@@ -150,9 +150,9 @@ namespace TelroNor
 
                 // The target is counted in both the attention and friend lists; any match at all
                 // counts as already followed, so only "取注" is offered.
-                int F = OAuth.OAuthUserInfo.lAttention.Where((p) => { return p.UserID.ToString() == user.UserID; }).Count();
-                F += OAuth.OAuthUserInfo.lFirend.Where((p) => { return p.UserID.ToString() == user.UserID; }).Count();
-                if (F > 0)
+                int followCount = OAuth.OAuthUserInfo.lAttention.Where((p) => { return p.UserID.ToString() == user.UserID; }).Count();
+                followCount += OAuth.OAuthUserInfo.lFirend.Where((p) => { return p.UserID.ToString() == user.UserID; }).Count();
+                if (followCount > 0)
                 {
                     Model.Permission PF = lP.Where((pp) => { return string.Compare(pp.OpName, "关注") == 0; }).SingleOrDefault();
                     lP.Remove(PF);
@@ -621,7 +621,7 @@ namespace TelroNor
                         downLoadDialog.game = PublicParam.HasGame;
                         downLoadDialog.LocalPath = "WorkFile/SourceData/schooldata.db";
                         // The game runs unless Progress is 2, 3 or 14.
-                        var z = (PublicParam.Current.Progress == 2||PublicParam.Current.Progress == 3||PublicParam.Current.Progress == 14) ? false : true;
+                        var runGame = (PublicParam.Current.Progress == 2||PublicParam.Current.Progress == 3||PublicParam.Current.Progress == 14) ? false : true;
                         downLoadDialog.IsPublish = false;
                         downLoadDialog.Answer = false;
                         if (PublicParam.Current.Progress == 14)
@@ -634,7 +634,7 @@ namespace TelroNor
                             downLoadDialog.Answer = true;
                             downLoadDialog.IsPublish = false;
                         }
-                        downLoadDialog.IsRunGame = z;
+                        downLoadDialog.IsRunGame = runGame;
                         Modules.Cache.Visibility = Visibility.Collapsed;
                         downLoadDialog.MiniCurrent = "DaoshiGuanKa";
                         Modules.Cache.Visibility = Visibility.Visible;

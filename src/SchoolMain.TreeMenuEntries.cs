@@ -21,7 +21,7 @@ namespace TelroNor
         {
             // The 'as' casts yield null when the source is not a MenuItem or its Header is not a
             // Permission, and the next read of PermissionName then throws.
-            var ee = (e.OriginalSource as MenuItem).Header as Model.Permission;
+            var permission = (e.OriginalSource as MenuItem).Header as Model.Permission;
             // These settings are shared by every confirmation prompt below. Only the Affirmative
             // ("是") result leads to a command being sent.
             MahApps.Metro.Controls.Dialogs.MetroDialogSettings dialogSettings = new MahApps.Metro.Controls.Dialogs.MetroDialogSettings
@@ -32,7 +32,7 @@ namespace TelroNor
             };
             // This is an async void handler, so an exception after an await goes to the dispatcher
             // rather than back to the menu.
-            switch (ee.PermissionName)
+            switch (permission.PermissionName)
             {
                 case "创建学科":
                     {
@@ -248,7 +248,7 @@ namespace TelroNor
                 case "允许发言":
                     {
                         var user = tvSchool.SelectedValue as TransCommand.User;
-                        int command = ee.PermissionName == "关注" ? TransCommand.UserCommand.NewAttention : ee.PermissionName == "禁言" ? TransCommand.UserCommand.Muted : TransCommand.UserCommand.Unmute;
+                        int command = permission.PermissionName == "关注" ? TransCommand.UserCommand.NewAttention : permission.PermissionName == "禁言" ? TransCommand.UserCommand.Muted : TransCommand.UserCommand.Unmute;
                         var data = Net.MyClientSocket.CreateCommand(command, user.UserID);
                         Net.MyClientSocket.ws.Send(data, 0, data.Length);
                         break;
