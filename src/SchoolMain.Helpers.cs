@@ -202,7 +202,7 @@ namespace TelroNor
 
         /// <summary>
         /// Runs a tree-menu entry: 展开/收起 (OpName Expand/Expanded) open or close the node, every
-        /// other entry goes to the PermissionName switch of AddCorudOrExam_Click.
+        /// other entry goes to the PermissionName switch of TreeMenuEntry_Click.
         /// </summary>
         private void OperateTreeItem(Model.Permission per, TreeViewItem item)
         {
@@ -211,7 +211,7 @@ namespace TelroNor
                 item.IsExpanded = per.OpName == "Expand";
                 return;
             }
-            AddCorudOrExam_Click(item, new RoutedEventArgs(MenuItem.ClickEvent, new MenuItem { Header = per }));
+            TreeMenuEntry_Click(item, new RoutedEventArgs(MenuItem.ClickEvent, new MenuItem { Header = per }));
         }
 
         private void ExamForeAndAnswerWindow_Closing(object sender, CancelEventArgs e)

@@ -17,7 +17,7 @@ namespace TelroNor
         /// Every tree context-menu entry routes here. The branch is chosen by the exact
         /// PermissionName text, so a renamed menu label silently matches no case and does nothing.
         /// </summary>
-        async void AddCorudOrExam_Click(object sender, RoutedEventArgs e)
+        async void TreeMenuEntry_Click(object sender, RoutedEventArgs e)
         {
             // The 'as' casts yield null when the source is not a MenuItem or its Header is not a
             // Permission, and the next read of PermissionName then throws.

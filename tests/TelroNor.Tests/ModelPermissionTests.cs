@@ -28,7 +28,7 @@ namespace TelroNor.Tests
             Assert.DoesNotContain(1101, members);
         }
 
-        // The tree menu shows OpName and runs the case of SchoolMain.AddCorudOrExam_Click that
+        // The tree menu shows OpName and runs the case of SchoolMain.TreeMenuEntry_Click that
         // PermissionName names: the exam's DOWN_EXAMID case deletes the exam, the course's DELETE_CLASSID
         // case the course, and the node-wide message switches and 发布过关卷, which the program has no
         // send for, are not offered.
