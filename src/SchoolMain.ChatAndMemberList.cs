@@ -297,7 +297,7 @@ namespace TelroNor
 
             var user = listViewMain.SelectedValue as User;
 
-            List<SchoolGroupPermission> u = user.PID;
+            List<SchoolGroupPermission> userPID = user.PID;
 
             if (user.UserID == OAuthUserInfo.MyUser.UserID)
             {
@@ -322,13 +322,13 @@ namespace TelroNor
             {
                 // If an entry is absent, Remove(null) just returns false, so a missing permission
                 // does not break the menu.
-                Model.Permission s = list_Permissions.Where(w => w.ID == 33).SingleOrDefault();
-                list_Permissions.Remove(s);
+                Model.Permission entry = list_Permissions.Where(w => w.ID == 33).SingleOrDefault();
+                list_Permissions.Remove(entry);
             }
             else
             {
-                Model.Permission s = list_Permissions.Where(w => w.ID == 34).SingleOrDefault();
-                list_Permissions.Remove(s);
+                Model.Permission entry = list_Permissions.Where(w => w.ID == 34).SingleOrDefault();
+                list_Permissions.Remove(entry);
             }
             #endregion
             #region 第二步，判断选中权限是否被禁言
@@ -342,14 +342,14 @@ namespace TelroNor
                 {
                     if (allEaxm.AllowedMessageList == null)
                     {
-                        Model.Permission s = list_Permissions.Where(w => w.ID == 71).SingleOrDefault();
-                        list_Permissions.Remove(s);
+                        Model.Permission entry = list_Permissions.Where(w => w.ID == 71).SingleOrDefault();
+                        list_Permissions.Remove(entry);
                         break;
                     }
                     if (allEaxm.AllowedMessageList.Where(Q => Q.UserID.Equals(user.UserID)).Count() > 0)
                     {
-                        Model.Permission s = list_Permissions.Where(w => w.ID == 61).SingleOrDefault();
-                        list_Permissions.Remove(s);
+                        Model.Permission entry = list_Permissions.Where(w => w.ID == 61).SingleOrDefault();
+                        list_Permissions.Remove(entry);
                         break;
                     }
                     Model.Permission g = list_Permissions.Where(w => w.ID == 81).SingleOrDefault();
@@ -359,10 +359,10 @@ namespace TelroNor
             }
             #endregion
             //第三步，判断是否在群组中
-            if (u != null)
+            if (userPID != null)
             {
                 //获取对方在群中权限
-                ssgp = u.Where(Q => Q.JGID.GID == OAuthUserInfo.CurrentSchool.GroupID).SingleOrDefault();
+                ssgp = userPID.Where(Q => Q.JGID.GID == OAuthUserInfo.CurrentSchool.GroupID).SingleOrDefault();
                 //判断权限中是否有群组专有权限
                 foreach (var item in list_Permissions)
                 {
@@ -399,10 +399,10 @@ namespace TelroNor
                     {
                         // The matches are copied with ToList first, so list_Permissions is not
                         // changed while it is being enumerated.
-                        var d = list_Permissions.Where(Q => Q.Group == UserGroup.ADMINISTRATOR).ToList();
-                        for (int i = 0; i < d.Count; i++)
+                        var adminEntries = list_Permissions.Where(Q => Q.Group == UserGroup.ADMINISTRATOR).ToList();
+                        for (int i = 0; i < adminEntries.Count; i++)
                         {
-                            list_Permissions.Remove(d[i]);
+                            list_Permissions.Remove(adminEntries[i]);
                         }
                     }
                 }
@@ -440,8 +440,8 @@ namespace TelroNor
         {
             // Dispatch is by the Permission ID of the clicked item. The cases for 7 to 10 do
             // nothing.
-            MenuItem s = e.OriginalSource as MenuItem;
-            var item = (s.DataContext as Model.Permission);
+            MenuItem menuItem = e.OriginalSource as MenuItem;
+            var item = (menuItem.DataContext as Model.Permission);
             if (item.ID == 4)
             {
                 //聊天开始
