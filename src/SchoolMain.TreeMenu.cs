@@ -588,8 +588,8 @@ namespace TelroNor
             MyClientSocket.ws.Send(data, 0, data.Length);
             
         }
-        private Guid __BtnReday_ClickID = Guid.Empty;
-        private async void BtnReday_Click(object sender, RoutedEventArgs e)
+        private Guid __OperationButton_ClickID = Guid.Empty;
+        private async void OperationButton_Click(object sender, RoutedEventArgs e)
         {
             if (sender.DynamicCast<Button>().Content.ToString()== "开始闯关")
             {
@@ -602,17 +602,17 @@ namespace TelroNor
                     // The first click stores the current game ID. Any click while an ID is stored
                     // returns at once. The ID is cleared again whether or not PublicParam.Current
                     // matches it.
-                    if (__BtnReday_ClickID == Guid.Empty)
+                    if (__OperationButton_ClickID == Guid.Empty)
                     {
-                        __BtnReday_ClickID = PublicParam.HasGame.ID.ToGuid();
+                        __OperationButton_ClickID = PublicParam.HasGame.ID.ToGuid();
                     }
                     else
                     {
                         return;
                     }
-                    if (PublicParam.Current.ID.ToGuid() == __BtnReday_ClickID)
+                    if (PublicParam.Current.ID.ToGuid() == __OperationButton_ClickID)
                     {
-                        __BtnReday_ClickID = Guid.Empty;
+                        __OperationButton_ClickID = Guid.Empty;
                         GameDownLoadDialog downLoadDialog = new GameDownLoadDialog();
                         downLoadDialog.Owner = this;
                         downLoadDialog.LocalDBFilePath = MethodExtender.AppLocalFilePath;
@@ -646,7 +646,7 @@ namespace TelroNor
                     }
                     else
                     {
-                        __BtnReday_ClickID = Guid.Empty;
+                        __OperationButton_ClickID = Guid.Empty;
                     }
                 }
                 else
@@ -733,7 +733,7 @@ namespace TelroNor
         private Guid __btnKillUserOk_ClickID = Guid.Empty;
         private async void btnKillUserOk_Click(object sender, RoutedEventArgs e)
         {
-            // The same click guard as in BtnReday_Click: a second click while an ID is stored is
+            // The same click guard as in OperationButton_Click: a second click while an ID is stored is
             // ignored.
             if (__btnKillUserOk_ClickID == Guid.Empty)
             {
