@@ -28,7 +28,6 @@ namespace TelroNor
 {
     public partial class SchoolMain
     {
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void btnFont_Click(object sender, RoutedEventArgs e)
         {
             // Toggles the font panel and grows or shrinks the last row of gridRight by the panel's
@@ -56,7 +55,6 @@ namespace TelroNor
             }
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void btnSend_Click(object sender, RoutedEventArgs e)
         {
             // The send options menu is opened by code on a plain click, anchored to the button,
@@ -66,14 +64,12 @@ namespace TelroNor
         }
 
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void btnSend_Initialized(object sender, EventArgs e)
         {
             // The button's own ContextMenu is dropped so a right-click does not open a second copy
             // of the menu that a left-click already shows.
             btnSend.ContextMenu = null;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public bool SendMessageTime()
         {
             // DateTime.Parse uses the current culture. The stored value is written below as
@@ -94,7 +90,6 @@ namespace TelroNor
             }
             return true;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void SendGroupMessage()
         {
 
@@ -234,7 +229,6 @@ namespace TelroNor
 
             #endregion
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void MetroWindow_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             // In Ctrl+Enter mode, only Ctrl+Enter sends. A plain Enter is left to the text box.
@@ -272,13 +266,11 @@ namespace TelroNor
 
             }
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public async void ShowMessage(string msg)
         {
             await this.ShowMessageAsync("标题：", msg, MessageDialogStyle.Affirmative);
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void listViewMainContextMenu_Loaded(object sender, RoutedEventArgs e)
         {
             // The menu is rebuilt on every load from the shared PermissionList, filtered by who is
@@ -305,7 +297,7 @@ namespace TelroNor
 
             var user = listViewMain.SelectedValue as User;
 
-            List<SchoolGroupPermission> u = user.PID;
+            List<SchoolGroupPermission> userPID = user.PID;
 
             if (user.UserID == OAuthUserInfo.MyUser.UserID)
             {
@@ -330,13 +322,13 @@ namespace TelroNor
             {
                 // If an entry is absent, Remove(null) just returns false, so a missing permission
                 // does not break the menu.
-                Model.Permission s = list_Permissions.Where(w => w.ID == 33).SingleOrDefault();
-                list_Permissions.Remove(s);
+                Model.Permission entry = list_Permissions.Where(w => w.ID == 33).SingleOrDefault();
+                list_Permissions.Remove(entry);
             }
             else
             {
-                Model.Permission s = list_Permissions.Where(w => w.ID == 34).SingleOrDefault();
-                list_Permissions.Remove(s);
+                Model.Permission entry = list_Permissions.Where(w => w.ID == 34).SingleOrDefault();
+                list_Permissions.Remove(entry);
             }
             #endregion
             #region 第二步，判断选中权限是否被禁言
@@ -350,14 +342,14 @@ namespace TelroNor
                 {
                     if (allEaxm.AllowedMessageList == null)
                     {
-                        Model.Permission s = list_Permissions.Where(w => w.ID == 71).SingleOrDefault();
-                        list_Permissions.Remove(s);
+                        Model.Permission entry = list_Permissions.Where(w => w.ID == 71).SingleOrDefault();
+                        list_Permissions.Remove(entry);
                         break;
                     }
                     if (allEaxm.AllowedMessageList.Where(Q => Q.UserID.Equals(user.UserID)).Count() > 0)
                     {
-                        Model.Permission s = list_Permissions.Where(w => w.ID == 61).SingleOrDefault();
-                        list_Permissions.Remove(s);
+                        Model.Permission entry = list_Permissions.Where(w => w.ID == 61).SingleOrDefault();
+                        list_Permissions.Remove(entry);
                         break;
                     }
                     Model.Permission g = list_Permissions.Where(w => w.ID == 81).SingleOrDefault();
@@ -367,10 +359,10 @@ namespace TelroNor
             }
             #endregion
             //第三步，判断是否在群组中
-            if (u != null)
+            if (userPID != null)
             {
                 //获取对方在群中权限
-                ssgp = u.Where(Q => Q.JGID.GID == OAuthUserInfo.CurrentSchool.GroupID).SingleOrDefault();
+                ssgp = userPID.Where(Q => Q.JGID.GID == OAuthUserInfo.CurrentSchool.GroupID).SingleOrDefault();
                 //判断权限中是否有群组专有权限
                 foreach (var item in list_Permissions)
                 {
@@ -407,10 +399,10 @@ namespace TelroNor
                     {
                         // The matches are copied with ToList first, so list_Permissions is not
                         // changed while it is being enumerated.
-                        var d = list_Permissions.Where(Q => Q.Group == UserGroup.ADMINISTRATOR).ToList();
-                        for (int i = 0; i < d.Count; i++)
+                        var adminEntries = list_Permissions.Where(Q => Q.Group == UserGroup.ADMINISTRATOR).ToList();
+                        for (int i = 0; i < adminEntries.Count; i++)
                         {
-                            list_Permissions.Remove(d[i]);
+                            list_Permissions.Remove(adminEntries[i]);
                         }
                     }
                 }
@@ -444,13 +436,12 @@ namespace TelroNor
             listViewMain.ContextMenu = listViewMainContextMenu;
             #endregion
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private async void listViewMainContextMenu_Click(object sender, RoutedEventArgs e)
         {
             // Dispatch is by the Permission ID of the clicked item. The cases for 7 to 10 do
             // nothing.
-            MenuItem s = e.OriginalSource as MenuItem;
-            var item = (s.DataContext as Model.Permission);
+            MenuItem menuItem = e.OriginalSource as MenuItem;
+            var item = (menuItem.DataContext as Model.Permission);
             if (item.ID == 4)
             {
                 //聊天开始
@@ -503,17 +494,17 @@ namespace TelroNor
                         controller = await this.ShowProgressAsync(user.NickName + "", "更新系统数据");
                         // After lifting the ban, the cached ban list is replaced only when the
                         // refresh succeeds. On failure the old cache stays.
-                        var ol = await AccountHelper.GetAllBanUserOnline();
+                        var banUsers = await AccountHelper.GetAllBanUserOnline();
                         await controller.CloseAsync();
-                        if (ol == null)
+                        if (banUsers == null)
                         {
                             await this.ShowMessageAsync("操作失败", "更新系统数据失败");
                         }
                         else
                         {
                             OAuthUserInfo.AllBanUserOnline.Clear();
-                            OAuthUserInfo.AllBanUserOnline = ol;
-                            ChangeMessage11("解除禁言<br>对象" + (user.NickName + "(" + user.UserName + ")") + "<br>禁言时长(小时) 0<br>禁言类型 科目", user.UserID);
+                            OAuthUserInfo.AllBanUserOnline = banUsers;
+                            WriteUserNotice("解除禁言<br>对象" + (user.NickName + "(" + user.UserName + ")") + "<br>禁言时长(小时) 0<br>禁言类型 科目", user.UserID);
                             await this.ShowMessageAsync(user.NickName + "", "成功");
                         }
                     }
@@ -580,32 +571,32 @@ namespace TelroNor
                 await controller.CloseAsync();
                 if (banUser != null)
                 {
-                    ChangeMessage11("禁言<br>"+ user.NickName + "(" + user.UserName + ")" + "<br>禁言时长(小时) 禁言时长需选择<br>禁言类型 科目<br>禁言原因 禁言原因需选择", user.UserID);
+                    WriteUserNotice("禁言<br>"+ user.NickName + "(" + user.UserName + ")" + "<br>禁言时长(小时) 禁言时长需选择<br>禁言类型 科目<br>禁言原因 禁言原因需选择", user.UserID);
 
-                    var dis = await this.ShowDialogAsync(new BanMessage() { internalLeftWindow = internalLeftWindow }, new Action<MetroDialogSettings>(c =>
+                    var confirmed = await this.ShowDialogAsync(new BanMessage() { internalLeftWindow = internalLeftWindow }, new Action<MetroDialogSettings>(c =>
                     {
                         c.AffirmativeButtonText = "确认";
                         c.NegativeButtonText = "取消";
                     }));
                     // If the BanMessage dialog is cancelled, the ban just applied is lifted again
                     // with the "--" reason, and a failure line is posted.
-                    if (!dis)
+                    if (!confirmed)
                     {
                         await AccountHelper.BanSpeak(false, user.UserID, AccountHelper.SelectedSchool.ClassID, new List<string>() { "--" });
-                        ChangeMessage11(user.NickName + "(" + user.UserName + ")" + "<br>禁言失败", user.UserID);
+                        WriteUserNotice(user.NickName + "(" + user.UserName + ")" + "<br>禁言失败", user.UserID);
                         return;
                     }
                     controller = await this.ShowProgressAsync(user.NickName + "", "更新系统数据");
-                    var ol = await AccountHelper.GetAllBanUserOnline();
+                    var banUsers = await AccountHelper.GetAllBanUserOnline();
                     await controller.CloseAsync();
-                    if (ol == null)
+                    if (banUsers == null)
                     {
                         await this.ShowMessageAsync("操作失败", "更新系统数据失败");
                     }
                     else
                     {
                         OAuthUserInfo.AllBanUserOnline.Clear();
-                        OAuthUserInfo.AllBanUserOnline = ol;
+                        OAuthUserInfo.AllBanUserOnline = banUsers;
                         await this.ShowMessageAsync(user.NickName + "", "成功");
                     }
                 }
@@ -654,18 +645,18 @@ namespace TelroNor
                     }
                     else
                     {
-                        ChangeMessage11("解除禁言<br>对象" + (user.NickName + "(" + user.UserName + ")") + "<br>禁言时长(小时) 禁言时长需选择<br>禁言类型 科目<br>禁言原因无", user.UserID);
+                        WriteUserNotice("解除禁言<br>对象" + (user.NickName + "(" + user.UserName + ")") + "<br>禁言时长(小时) 禁言时长需选择<br>禁言类型 科目<br>禁言原因无", user.UserID);
                         controller = await this.ShowProgressAsync(user.NickName + "", "更新系统数据");
-                        var ol = await AccountHelper.GetAllBanUserOnline();
+                        var banUsers = await AccountHelper.GetAllBanUserOnline();
                         await controller.CloseAsync();
-                        if (ol == null)
+                        if (banUsers == null)
                         {
                             await this.ShowMessageAsync("操作失败", "更新系统数据失败");
                         }
                         else
                         {
                             OAuthUserInfo.AllBanUserOnline.Clear();
-                            OAuthUserInfo.AllBanUserOnline = ol;
+                            OAuthUserInfo.AllBanUserOnline = banUsers;
                             await this.ShowMessageAsync(user.NickName + "", "成功");
                         }
                     }
@@ -751,8 +742,8 @@ namespace TelroNor
                         var result = await this.ShowMessageAsync("班主任", "该学员将成为该班级班主任是否确定此操作", MessageDialogStyle.AffirmativeAndNegative);
                         if (result == MessageDialogResult.Affirmative)
                         {
-                            var aa = await AccountHelper.UpdateSchoolUserHealthManager(user.ExamID, user.UserID);
-                            if (aa == null)
+                            var updateResult = await AccountHelper.UpdateSchoolUserHealthManager(user.ExamID, user.UserID);
+                            if (updateResult == null)
                             {
                                 await this.ShowMessageAsync("操作失败", "更新失败");
                                 return;
@@ -763,11 +754,11 @@ namespace TelroNor
                                 // The local database is reloaded only when ErrorMessage is true,
                                 // and the unassigned-members view is selected only when that
                                 // reload succeeds.
-                                if (aa.ErrorMessage)
+                                if (updateResult.ErrorMessage)
                                 {
                                     //刷新数据库
-                                    var al = AccountHelper.RefreshAllUserInfo(AccountHelper.daSqlite);
-                                    if (al)
+                                    var refreshed = AccountHelper.RefreshAllUserInfo(AccountHelper.daSqlite);
+                                    if (refreshed)
                                     {
                                         await this.ShowMessageAsync(user.NickName + "", "转让成功");
 
@@ -874,8 +865,7 @@ namespace TelroNor
                                             dr[15] = OAuthUserInfo.MyUser.Sex;
                                             dat.Rows.Add(dr);
 
-                                            DataTable itemTab = dat;
-                                            DataView tabView = itemTab.DefaultView;
+                                            DataView tabView = dat.DefaultView;
                                             tabView.Sort = "UserGroup";
                                             DataTable tab2 = tabView.ToTable();
 
@@ -926,8 +916,7 @@ namespace TelroNor
                                     dr[15] = OAuthUserInfo.MyUser.Sex;
                                     dat.Rows.Add(dr);
 
-                                    DataTable itemTab = dat;
-                                    DataView tabView = itemTab.DefaultView;
+                                    DataView tabView = dat.DefaultView;
                                     tabView.Sort = "UserGroup";
                                     DataTable tab2 = tabView.ToTable();
 
@@ -990,9 +979,8 @@ namespace TelroNor
                 var user = listViewMain.SelectedValue as User;
 
                 string ExamID = user.ExamID;
-                MetroTabControl tabControl = Tabcontrol_SchoolMessage;
                 HistoryUserPaperScore hop = new HistoryUserPaperScore(ExamID, user.UserID);
-                OpenFlyout(tabControl.Items[0] as MetroTabItem, hop);
+                OpenFlyout(Tabcontrol_SchoolMessage.Items[0] as MetroTabItem, hop);
                 #endregion
             }
             else if (item.ID == 100)
@@ -1006,7 +994,6 @@ namespace TelroNor
                 OpenFlyout(Tabcontrol_SchoolMessage.Items[0] as MetroTabItem, adds, extend: false);
             }
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void BtnFollow_Click(object sender, RoutedEventArgs e)
         {
             //人工客服关注

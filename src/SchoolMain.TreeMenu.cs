@@ -34,16 +34,15 @@ namespace TelroNor
             // The menu is cleared first, so the early returns below (a click off any item, or on
             // the user's own node) leave no menu attached.
             tvSchool.ContextMenu = null;
-            TreeViewItem TVItem = TreeViewTools.VisualUpwardSearch<TreeViewItem>(e.OriginalSource as DependencyObject) as TreeViewItem;
-            if (TVItem == null)
+            TreeViewItem tvItem = TreeViewTools.VisualUpwardSearch<TreeViewItem>(e.OriginalSource as DependencyObject);
+            if (tvItem == null)
             {
                 return;
             }
             // The item is focused and selected so that tvSchoolContextMenu_Click, which reads
             // tvSchool.SelectedItem, acts on the node that was right-clicked.
-            TVItem.Focus();
-            TVItem.IsSelected = true;
-            TreeViewItem tvItem = TVItem;
+            tvItem.Focus();
+            tvItem.IsSelected = true;
 
             //设置显示右键菜单之前先判断当前所在节点，以确定设置何种右键菜单
             List<Model.Permission> lP = new List<Model.Permission>();
@@ -151,9 +150,9 @@ namespace TelroNor
 
                 // The target is counted in both the attention and friend lists; any match at all
                 // counts as already followed, so only "取注" is offered.
-                int F = OAuth.OAuthUserInfo.lAttention.Where((p) => { return p.UserID.ToString() == user.UserID; }).Count();
-                F += OAuth.OAuthUserInfo.lFirend.Where((p) => { return p.UserID.ToString() == user.UserID; }).Count();
-                if (F > 0)
+                int followCount = OAuth.OAuthUserInfo.lAttention.Where((p) => { return p.UserID.ToString() == user.UserID; }).Count();
+                followCount += OAuth.OAuthUserInfo.lFirend.Where((p) => { return p.UserID.ToString() == user.UserID; }).Count();
+                if (followCount > 0)
                 {
                     Model.Permission PF = lP.Where((pp) => { return string.Compare(pp.OpName, "关注") == 0; }).SingleOrDefault();
                     lP.Remove(PF);
@@ -390,8 +389,7 @@ namespace TelroNor
                     DateTime BeginTime = DateTime.Now;
                     // 提交到服务器开始考试
 
-                    TreeViewItem ItemSelected = tvItem;
-                    OAuth.O_Examination o_Examination = ItemSelected.Header as OAuth.O_Examination;
+                    OAuth.O_Examination o_Examination = tvItem.Header as OAuth.O_Examination;
                     UserCommand uc = new UserCommand();
                     uc.OpUserID = OAuth.OAuthUserInfo.MyUser.UserID;
                     uc.TargetUserID = OAuth.OAuthUserInfo.MyUser.UserID;
@@ -560,7 +558,7 @@ namespace TelroNor
             // Nothing is sent when no value is selected.
             if (SelectValue == null) return;
 
-            TreeViewItem SelectItem = TreeViewTools.GetItemFromObject(tvSchool, SelectValue) as TreeViewItem;
+            TreeViewItem SelectItem = TreeViewTools.GetItemFromObject(tvSchool, SelectValue);
 
             TreeViewItem item = null;
             Guid ClassID = Guid.Empty;
@@ -590,8 +588,8 @@ namespace TelroNor
             MyClientSocket.ws.Send(data, 0, data.Length);
             
         }
-        private Guid __BtnReday_ClickID = Guid.Empty;
-        private async void BtnReday_Click(object sender, RoutedEventArgs e)
+        private Guid __OperationButton_ClickID = Guid.Empty;
+        private async void OperationButton_Click(object sender, RoutedEventArgs e)
         {
             if (sender.DynamicCast<Button>().Content.ToString()== "开始闯关")
             {
@@ -604,17 +602,17 @@ namespace TelroNor
                     // The first click stores the current game ID. Any click while an ID is stored
                     // returns at once. The ID is cleared again whether or not PublicParam.Current
                     // matches it.
-                    if (__BtnReday_ClickID == Guid.Empty)
+                    if (__OperationButton_ClickID == Guid.Empty)
                     {
-                        __BtnReday_ClickID = PublicParam.HasGame.ID.ToGuid();
+                        __OperationButton_ClickID = PublicParam.HasGame.ID.ToGuid();
                     }
                     else
                     {
                         return;
                     }
-                    if (PublicParam.Current.ID.ToGuid() == __BtnReday_ClickID)
+                    if (PublicParam.Current.ID.ToGuid() == __OperationButton_ClickID)
                     {
-                        __BtnReday_ClickID = Guid.Empty;
+                        __OperationButton_ClickID = Guid.Empty;
                         GameDownLoadDialog downLoadDialog = new GameDownLoadDialog();
                         downLoadDialog.Owner = this;
                         downLoadDialog.LocalDBFilePath = MethodExtender.AppLocalFilePath;
@@ -623,7 +621,7 @@ namespace TelroNor
                         downLoadDialog.game = PublicParam.HasGame;
                         downLoadDialog.LocalPath = "WorkFile/SourceData/schooldata.db";
                         // The game runs unless Progress is 2, 3 or 14.
-                        var z = (PublicParam.Current.Progress == 2||PublicParam.Current.Progress == 3||PublicParam.Current.Progress == 14) ? false : true;
+                        var runGame = (PublicParam.Current.Progress == 2||PublicParam.Current.Progress == 3||PublicParam.Current.Progress == 14) ? false : true;
                         downLoadDialog.IsPublish = false;
                         downLoadDialog.Answer = false;
                         if (PublicParam.Current.Progress == 14)
@@ -636,7 +634,7 @@ namespace TelroNor
                             downLoadDialog.Answer = true;
                             downLoadDialog.IsPublish = false;
                         }
-                        downLoadDialog.IsRunGame = z;
+                        downLoadDialog.IsRunGame = runGame;
                         Modules.Cache.Visibility = Visibility.Collapsed;
                         downLoadDialog.MiniCurrent = "DaoshiGuanKa";
                         Modules.Cache.Visibility = Visibility.Visible;
@@ -648,7 +646,7 @@ namespace TelroNor
                     }
                     else
                     {
-                        __BtnReday_ClickID = Guid.Empty;
+                        __OperationButton_ClickID = Guid.Empty;
                     }
                 }
                 else
@@ -735,7 +733,7 @@ namespace TelroNor
         private Guid __btnKillUserOk_ClickID = Guid.Empty;
         private async void btnKillUserOk_Click(object sender, RoutedEventArgs e)
         {
-            // The same click guard as in BtnReday_Click: a second click while an ID is stored is
+            // The same click guard as in OperationButton_Click: a second click while an ID is stored is
             // ignored.
             if (__btnKillUserOk_ClickID == Guid.Empty)
             {
