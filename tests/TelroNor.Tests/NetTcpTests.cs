@@ -12,7 +12,7 @@ namespace TelroNor.Tests
     {
         private static byte[] Frame(NetCmd cmd, int result, byte[] body)
         {
-            // As the senders of TransMessageProcess.4.cs build a frame.
+            // As the senders of TransMessageProcess.TcpCommands.cs build a frame.
             TransHeader transHeader = new TransHeader { MajorCmd = cmd, MinorCmd = 0, Result = result, Length = 16 + body.Length };
             byte[] head = PropertysConvert.StructToBytes(transHeader);
             Assert.Equal(16, head.Length);

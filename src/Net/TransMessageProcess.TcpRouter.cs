@@ -11,8 +11,8 @@ namespace TelroNor.Net
     {
         /// <summary>
         /// Routes a reply of the TCP side (TcpCore) on its MajorCmd, which is the request's, to
-        /// its handler in TransMessageProcess.4.cs. As in TransProcess, commands without a case
-        /// are ignored and exceptions are swallowed.
+        /// its handler in TransMessageProcess.TcpCommands.cs. As in TransProcess, commands
+        /// without a case are ignored and exceptions are swallowed.
         /// </summary>
         public static void TcpProcess(TransHeader header, byte[] ObjData)
         {
