@@ -16,7 +16,7 @@ namespace TelroNor.Net
         /// <summary>
         /// 修改考试题库用户
         /// </summary>
-        private sealed class UpdateExamSelectPaperUserClosure
+        private sealed class ExamSelectPaperUserUpdate
         {
             public TransCommand.Examination exam;
             public O_Examination o_exam;
@@ -36,7 +36,7 @@ namespace TelroNor.Net
         /// <summary>
         /// 分享功能
         /// </summary>
-        private sealed class ShareSiteClosure
+        private sealed class ShareSiteUpdate
         {
             public TransCommand.School s;
             public SchoolMain sm;
@@ -48,7 +48,7 @@ namespace TelroNor.Net
             }
         }
 
-        private sealed class GetExamInfoClosure
+        private sealed class ExamInfoReply
         {
             public List<MainExamInfoGroup> Data;
         }
@@ -56,9 +56,9 @@ namespace TelroNor.Net
         /// <summary>
         /// 获取考试信息：主窗口没有显示考试信息的地方
         /// </summary>
-        private sealed class GetExamInfoWindowClosure
+        private sealed class ExamInfoWindowUpdate
         {
-            public GetExamInfoClosure Outer;
+            public ExamInfoReply Reply;
             public Welvidex_Main gWin;
 
             public void Run()
@@ -69,7 +69,7 @@ namespace TelroNor.Net
         /// <summary>
         /// AbortExam没有命令码
         /// </summary>
-        private sealed class AbortExamClosure
+        private sealed class AbortExamUpdate
         {
             public TransCommand.Examination exam;
 
@@ -78,7 +78,7 @@ namespace TelroNor.Net
             }
         }
 
-        private sealed class StopExamClosure
+        private sealed class StopExamReply
         {
             public TransCommand.Examination exam;
         }
@@ -86,9 +86,9 @@ namespace TelroNor.Net
         /// <summary>
         /// 终止考试广播：与考试窗口倒计时结束时一样交卷
         /// </summary>
-        private sealed class StopExamWindowClosure
+        private sealed class StopExamWindowUpdate
         {
-            public StopExamClosure Outer;
+            public StopExamReply Reply;
             public ExamWindow eWin;
 
             public void Run()
@@ -100,7 +100,7 @@ namespace TelroNor.Net
         /// <summary>
         /// 用戶修改成绩：替换或添加考试成绩表中该用户的成绩
         /// </summary>
-        private sealed class UpdateUserExamInfoClosure
+        private sealed class UserExamInfoUpdate
         {
             public ExamScoreInfo esi;
 
@@ -127,7 +127,7 @@ namespace TelroNor.Net
         /// <summary>
         /// 用户状态改变：考试、考场与状态写入各列表中的该用户
         /// </summary>
-        private sealed class UserExamStatusChangeClosure
+        private sealed class UserExamStatusUpdate
         {
             public User u;
 
@@ -189,9 +189,9 @@ namespace TelroNor.Net
         /// <summary>
         /// 自己进入作答：重新绑定学校窗口上显示自己状态的部分
         /// </summary>
-        private sealed class UserExamStatusChangeSchoolClosure
+        private sealed class OwnExamStatusSchoolUpdate
         {
-            public UserExamStatusChangeClosure Outer;
+            public UserExamStatusUpdate StatusUpdate;
             public SchoolMain SchoolMain;
 
             public void Run()
@@ -206,7 +206,7 @@ namespace TelroNor.Net
         /// <summary>
         /// 发布通知给学生：学校写回关注列表，使任务数重新读取
         /// </summary>
-        private sealed class SendSchoolTaskClosure
+        private sealed class SchoolTaskUpdate
         {
             public TaskPaper tp;
 
@@ -222,7 +222,7 @@ namespace TelroNor.Net
         /// <summary>
         /// 删除指定黑名单
         /// </summary>
-        private sealed class DeleteSchoolBlackUserClosure
+        private sealed class DeleteSchoolBlackUserUpdate
         {
             public byte[] ObjData;
 
@@ -234,7 +234,7 @@ namespace TelroNor.Net
             }
         }
 
-        private sealed class GetSchoolBlackUserClosure
+        private sealed class SchoolBlackUserReply
         {
             public List<SchoolBlackUser> result;
         }
@@ -242,19 +242,19 @@ namespace TelroNor.Net
         /// <summary>
         /// 获取所有黑名单
         /// </summary>
-        private sealed class GetSchoolBlackUserWindowClosure
+        private sealed class SchoolBlackUserWindowUpdate
         {
-            public GetSchoolBlackUserClosure Outer;
+            public SchoolBlackUserReply Reply;
             public SchoolSetting ss;
 
             public void Run()
             {
-                OAuthUserInfo.O_SchoolBlackUser = new ObservableCollection<SchoolBlackUser>(Outer.result);
+                OAuthUserInfo.O_SchoolBlackUser = new ObservableCollection<SchoolBlackUser>(Reply.result);
                 ss.lvBlackList.ItemsSource = OAuthUserInfo.O_SchoolBlackUser;
             }
         }
 
-        private sealed class GetSchoolAllRoleClosure
+        private sealed class SchoolAllRoleReply
         {
             public List<SchoolUserPermission> result;
         }
@@ -262,14 +262,14 @@ namespace TelroNor.Net
         /// <summary>
         /// 查询所有权限
         /// </summary>
-        private sealed class GetSchoolAllRoleWindowClosure
+        private sealed class SchoolAllRoleWindowUpdate
         {
-            public GetSchoolAllRoleClosure Outer;
+            public SchoolAllRoleReply Reply;
             public SchoolSetting ss;
 
             public void Run()
             {
-                OAuthUserInfo.O_SchoolUserPermission = new ObservableCollection<SchoolUserPermission>(Outer.result);
+                OAuthUserInfo.O_SchoolUserPermission = new ObservableCollection<SchoolUserPermission>(Reply.result);
                 ss.lvPermissionManager.ItemsSource = OAuthUserInfo.O_SchoolUserPermission;
             }
         }
@@ -277,7 +277,7 @@ namespace TelroNor.Net
         /// <summary>
         /// 修改学校配置
         /// </summary>
-        private sealed class SchoolSettingClosure
+        private sealed class SchoolSettingUpdate
         {
             public TransCommand.School s;
 
@@ -291,7 +291,7 @@ namespace TelroNor.Net
         /// <summary>
         /// 关注学校：IsDelete时按ID移除，否则加入；关注按钮恢复可用
         /// </summary>
-        private sealed class AttentionSchoolClosure
+        private sealed class AttentionSchoolUpdate
         {
             public byte[] ObjData;
             public SchoolMain SchoolMain;

@@ -279,227 +279,227 @@ namespace TelroNor.Net
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void UpdateExamSelectPaperUser(byte[] ObjData, WebSocket ws)
         {
-            UpdateExamSelectPaperUserClosure closure = new UpdateExamSelectPaperUserClosure();
-            closure.exam = NetPublicFuncation.Proto_BytesToObject<TransCommand.Examination>(ObjData);
+            ExamSelectPaperUserUpdate update = new ExamSelectPaperUserUpdate();
+            update.exam = NetPublicFuncation.Proto_BytesToObject<TransCommand.Examination>(ObjData);
             // Converts the protobuf type to O_Examination by a JSON round trip that matches
             // properties by name. Members that do not exist on both types keep their defaults.
-            closure.o_exam = JsonConvert.DeserializeObject<O_Examination>(JsonConvert.SerializeObject(closure.exam));
+            update.o_exam = JsonConvert.DeserializeObject<O_Examination>(JsonConvert.SerializeObject(update.exam));
             if (PublicFunction.GlobalWindowIsExists(EncryptedStrings.Get(0x5d86)))
             {
                 SchoolMain sWin = (SchoolMain) PublicProperty.GlobalWindows[EncryptedStrings.Get(0x5d86)];
                 // Invoke blocks the socket thread until the UI thread finishes Run. Messages are
                 // therefore applied to the window one at a time, in arrival order.
-                sWin.Dispatcher.Invoke(new ThreadStart(closure.Run), new object[0]);
+                sWin.Dispatcher.Invoke(new ThreadStart(update.Run), new object[0]);
             }
         }
 
         /// <summary>
-        /// Hands the decoded school and the school window to the closure. Run executes on that
+        /// Hands the decoded school and the school window to the update. Run executes on that
         /// window's own dispatcher.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void ShareSite(byte[] ObjData, WebSocket ws)
         {
-            ShareSiteClosure closure = new ShareSiteClosure();
-            closure.s = NetPublicFuncation.Proto_BytesToObject<TransCommand.School>(ObjData);
+            ShareSiteUpdate update = new ShareSiteUpdate();
+            update.s = NetPublicFuncation.Proto_BytesToObject<TransCommand.School>(ObjData);
             if (PublicFunction.GlobalWindowIsExists(EncryptedStrings.Get(0x5d86)))
             {
-                closure.sm = (SchoolMain) PublicProperty.GlobalWindows[EncryptedStrings.Get(0x5d86)];
-                closure.sm.Dispatcher.Invoke(new ThreadStart(closure.Run), new object[0]);
+                update.sm = (SchoolMain) PublicProperty.GlobalWindows[EncryptedStrings.Get(0x5d86)];
+                update.sm.Dispatcher.Invoke(new ThreadStart(update.Run), new object[0]);
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void GetExamInfo(byte[] ObjData, WebSocket ws)
         {
-            GetExamInfoClosure closure = new GetExamInfoClosure();
+            ExamInfoReply reply = new ExamInfoReply();
             // The payload is decoded even when the main window is closed. A malformed payload
             // therefore throws before the window check.
-            closure.Data = NetPublicFuncation.Proto_BytesToObject<List<MainExamInfoGroup>>(ObjData);
+            reply.Data = NetPublicFuncation.Proto_BytesToObject<List<MainExamInfoGroup>>(ObjData);
             if (PublicFunction.GlobalWindowIsExists(EncryptedStrings.Get(0x5d9e)))
             {
-                // The inner closure reaches the decoded data through Outer and the window through
+                // The window update reaches the decoded data through Reply and the window through
                 // gWin.
-                GetExamInfoWindowClosure windowClosure = new GetExamInfoWindowClosure();
-                windowClosure.Outer = closure;
-                windowClosure.gWin = (Welvidex_Main) PublicProperty.GlobalWindows[EncryptedStrings.Get(0x5d9e)];
-                windowClosure.gWin.Dispatcher.Invoke(new ThreadStart(windowClosure.Run), new object[0]);
+                ExamInfoWindowUpdate windowUpdate = new ExamInfoWindowUpdate();
+                windowUpdate.Reply = reply;
+                windowUpdate.gWin = (Welvidex_Main) PublicProperty.GlobalWindows[EncryptedStrings.Get(0x5d9e)];
+                windowUpdate.gWin.Dispatcher.Invoke(new ThreadStart(windowUpdate.Run), new object[0]);
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void AbortExam(byte[] ObjData, WebSocket ws)
         {
-            AbortExamClosure closure = new AbortExamClosure();
-            closure.exam = NetPublicFuncation.Proto_BytesToObject<TransCommand.Examination>(ObjData);
+            AbortExamUpdate update = new AbortExamUpdate();
+            update.exam = NetPublicFuncation.Proto_BytesToObject<TransCommand.Examination>(ObjData);
             if (PublicFunction.GlobalWindowIsExists(EncryptedStrings.Get(0x5db8)))
             {
                 ExamWindow eWin = (ExamWindow) PublicProperty.GlobalWindows[EncryptedStrings.Get(0x5db8)];
-                eWin.Dispatcher.Invoke(new ThreadStart(closure.Run), new object[0]);
+                eWin.Dispatcher.Invoke(new ThreadStart(update.Run), new object[0]);
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void StopExam(byte[] ObjData, WebSocket ws)
         {
-            StopExamClosure closure = new StopExamClosure();
-            closure.exam = NetPublicFuncation.Proto_BytesToObject<TransCommand.Examination>(ObjData);
+            StopExamReply reply = new StopExamReply();
+            reply.exam = NetPublicFuncation.Proto_BytesToObject<TransCommand.Examination>(ObjData);
             if (PublicFunction.GlobalWindowIsExists(EncryptedStrings.Get(0x5db8)))
             {
-                // Uses the same Outer pattern as GetExamInfo: the inner closure reads the exam
-                // from the outer one and runs on the exam window's dispatcher.
-                StopExamWindowClosure windowClosure = new StopExamWindowClosure();
-                windowClosure.Outer = closure;
-                windowClosure.eWin = (ExamWindow) PublicProperty.GlobalWindows[EncryptedStrings.Get(0x5db8)];
-                windowClosure.eWin.Dispatcher.Invoke(new ThreadStart(windowClosure.Run), new object[0]);
+                // Uses the same Reply pattern as GetExamInfo: the window update reads the exam
+                // from the reply and runs on the exam window's dispatcher.
+                StopExamWindowUpdate windowUpdate = new StopExamWindowUpdate();
+                windowUpdate.Reply = reply;
+                windowUpdate.eWin = (ExamWindow) PublicProperty.GlobalWindows[EncryptedStrings.Get(0x5db8)];
+                windowUpdate.eWin.Dispatcher.Invoke(new ThreadStart(windowUpdate.Run), new object[0]);
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void UpdateUserExamInfo(byte[] ObjData, WebSocket ws)
         {
-            UpdateUserExamInfoClosure closure = new UpdateUserExamInfoClosure();
+            UserExamInfoUpdate update = new UserExamInfoUpdate();
             // The score change is applied only to an open exam window. If none is open it is
             // dropped.
-            closure.esi = NetPublicFuncation.Proto_BytesToObject<ExamScoreInfo>(ObjData);
+            update.esi = NetPublicFuncation.Proto_BytesToObject<ExamScoreInfo>(ObjData);
             if (PublicFunction.GlobalWindowIsExists(EncryptedStrings.Get(0x5db8)))
             {
                 ExamWindow eWin = (ExamWindow) PublicProperty.GlobalWindows[EncryptedStrings.Get(0x5db8)];
-                eWin.Dispatcher.Invoke(new ThreadStart(closure.Run), new object[0]);
+                eWin.Dispatcher.Invoke(new ThreadStart(update.Run), new object[0]);
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void UserExamStatusChange(byte[] ObjData, WebSocket ws)
         {
-            UserExamStatusChangeClosure closure = new UserExamStatusChangeClosure();
-            closure.u = NetPublicFuncation.Proto_BytesToObject<User>(ObjData);
+            UserExamStatusUpdate update = new UserExamStatusUpdate();
+            update.u = NetPublicFuncation.Proto_BytesToObject<User>(ObjData);
             // When the change concerns the signed-in user, the cached profile takes the new exam
             // id, SSID and status. The school window's extra step only runs once the status
             // reaches 作答中. Changes to other users refresh the main window instead.
-            if (OAuthUserInfo.MyUser.UserID == closure.u.UserID)
+            if (OAuthUserInfo.MyUser.UserID == update.u.UserID)
             {
-                OAuthUserInfo.MyUser.ExamID = closure.u.ExamID;
-                OAuthUserInfo.MyUser.SSID = closure.u.SSID;
-                OAuthUserInfo.MyUser.ExamStatus = closure.u.ExamStatus;
-                if ((closure.u.ExamStatus == ExamStatus.作答中) && PublicFunction.GlobalWindowIsExists(EncryptedStrings.Get(0x5d86)))
+                OAuthUserInfo.MyUser.ExamID = update.u.ExamID;
+                OAuthUserInfo.MyUser.SSID = update.u.SSID;
+                OAuthUserInfo.MyUser.ExamStatus = update.u.ExamStatus;
+                if ((update.u.ExamStatus == ExamStatus.作答中) && PublicFunction.GlobalWindowIsExists(EncryptedStrings.Get(0x5d86)))
                 {
-                    UserExamStatusChangeSchoolClosure schoolClosure = new UserExamStatusChangeSchoolClosure();
-                    schoolClosure.Outer = closure;
-                    schoolClosure.SchoolMain = (SchoolMain) PublicProperty.GlobalWindows[EncryptedStrings.Get(0x5d86)];
-                    schoolClosure.SchoolMain.Dispatcher.Invoke(new ThreadStart(schoolClosure.Run), new object[0]);
+                    OwnExamStatusSchoolUpdate schoolUpdate = new OwnExamStatusSchoolUpdate();
+                    schoolUpdate.StatusUpdate = update;
+                    schoolUpdate.SchoolMain = (SchoolMain) PublicProperty.GlobalWindows[EncryptedStrings.Get(0x5d86)];
+                    schoolUpdate.SchoolMain.Dispatcher.Invoke(new ThreadStart(schoolUpdate.Run), new object[0]);
                 }
             }
             else if (PublicFunction.GlobalWindowIsExists(EncryptedStrings.Get(0x5d9e)))
             {
                 Window gWin = PublicProperty.GlobalWindows[EncryptedStrings.Get(0x5d9e)];
-                gWin.Dispatcher.Invoke(new ThreadStart(closure.UpdateMainWindow), new object[0]);
+                gWin.Dispatcher.Invoke(new ThreadStart(update.UpdateMainWindow), new object[0]);
             }
             // Runs for both branches above, so an open school window always sees the change,
             // including the signed-in user's own.
             if (PublicFunction.GlobalWindowIsExists(EncryptedStrings.Get(0x5d86)))
             {
                 SchoolMain sWin = (SchoolMain) PublicProperty.GlobalWindows[EncryptedStrings.Get(0x5d86)];
-                sWin.Dispatcher.Invoke(new ThreadStart(closure.UpdateSchoolMain), new object[0]);
+                sWin.Dispatcher.Invoke(new ThreadStart(update.UpdateSchoolMain), new object[0]);
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void SendSchoolTask(byte[] ObjData, WebSocket ws)
         {
-            SendSchoolTaskClosure closure = new SendSchoolTaskClosure();
-            closure.tp = NetPublicFuncation.Proto_BytesToObject<TaskPaper>(ObjData);
+            SchoolTaskUpdate update = new SchoolTaskUpdate();
+            update.tp = NetPublicFuncation.Proto_BytesToObject<TaskPaper>(ObjData);
             // The task is stored locally before the UI is touched. It stays saved even if the
             // window update that follows throws.
-            DBOperation.AddSchoolTask(closure.tp, false);
+            DBOperation.AddSchoolTask(update.tp, false);
             // This lookup has no existence check, unlike the other handlers. It depends on the
             // main window being registered when a task arrives.
             Window gWin = PublicProperty.GlobalWindows[EncryptedStrings.Get(0x5d9e)];
-            gWin.Dispatcher.Invoke(new ThreadStart(closure.Run), new object[0]);
+            gWin.Dispatcher.Invoke(new ThreadStart(update.Run), new object[0]);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void DeleteSchoolBlackUser(byte[] ObjData, WebSocket ws)
         {
-            DeleteSchoolBlackUserClosure closure = new DeleteSchoolBlackUserClosure();
+            DeleteSchoolBlackUserUpdate update = new DeleteSchoolBlackUserUpdate();
             // The raw bytes are passed on undecoded. Run is left to interpret them on the UI
             // thread.
-            closure.ObjData = ObjData;
+            update.ObjData = ObjData;
             if (PublicFunction.GlobalWindowIsExists(EncryptedStrings.Get(240)))
             {
                 SchoolSetting ss = (SchoolSetting) PublicProperty.GlobalWindows[EncryptedStrings.Get(240)];
-                ss.Dispatcher.Invoke(new ThreadStart(closure.Run), new object[0]);
+                ss.Dispatcher.Invoke(new ThreadStart(update.Run), new object[0]);
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void GetSchoolBlackUser(byte[] ObjData, WebSocket ws)
         {
-            GetSchoolBlackUserClosure closure = new GetSchoolBlackUserClosure();
-            closure.result = NetPublicFuncation.Proto_BytesToObject<List<TransCommand.SchoolBlackUser>>(ObjData);
+            SchoolBlackUserReply reply = new SchoolBlackUserReply();
+            reply.result = NetPublicFuncation.Proto_BytesToObject<List<TransCommand.SchoolBlackUser>>(ObjData);
             // A null decode result is ignored and no window is touched.
-            if (closure.result != null)
+            if (reply.result != null)
             {
-                GetSchoolBlackUserWindowClosure windowClosure = new GetSchoolBlackUserWindowClosure();
-                windowClosure.Outer = closure;
+                SchoolBlackUserWindowUpdate windowUpdate = new SchoolBlackUserWindowUpdate();
+                windowUpdate.Reply = reply;
                 // If the settings window is not open, the decoded list is discarded. It is not
                 // kept for a later open.
                 if (!PublicFunction.GlobalWindowIsExists(EncryptedStrings.Get(240)))
                 {
                     return;
                 }
-                windowClosure.ss = (SchoolSetting) PublicProperty.GlobalWindows[EncryptedStrings.Get(240)];
-                windowClosure.ss.Dispatcher.Invoke(new ThreadStart(windowClosure.Run), new object[0]);
+                windowUpdate.ss = (SchoolSetting) PublicProperty.GlobalWindows[EncryptedStrings.Get(240)];
+                windowUpdate.ss.Dispatcher.Invoke(new ThreadStart(windowUpdate.Run), new object[0]);
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void GetSchoolAllRole(byte[] ObjData, WebSocket ws)
         {
-            GetSchoolAllRoleClosure closure = new GetSchoolAllRoleClosure();
-            closure.result = NetPublicFuncation.Proto_BytesToObject<List<TransCommand.SchoolUserPermission>>(ObjData);
+            SchoolAllRoleReply reply = new SchoolAllRoleReply();
+            reply.result = NetPublicFuncation.Proto_BytesToObject<List<TransCommand.SchoolUserPermission>>(ObjData);
             // Uses the same rule as GetSchoolBlackUser: a null result or a closed settings window
             // means nothing is shown.
-            if (closure.result != null)
+            if (reply.result != null)
             {
-                GetSchoolAllRoleWindowClosure windowClosure = new GetSchoolAllRoleWindowClosure();
-                windowClosure.Outer = closure;
+                SchoolAllRoleWindowUpdate windowUpdate = new SchoolAllRoleWindowUpdate();
+                windowUpdate.Reply = reply;
                 if (!PublicFunction.GlobalWindowIsExists(EncryptedStrings.Get(240)))
                 {
                     return;
                 }
-                windowClosure.ss = (SchoolSetting) PublicProperty.GlobalWindows[EncryptedStrings.Get(240)];
-                windowClosure.ss.Dispatcher.Invoke(new ThreadStart(windowClosure.Run), new object[0]);
+                windowUpdate.ss = (SchoolSetting) PublicProperty.GlobalWindows[EncryptedStrings.Get(240)];
+                windowUpdate.ss.Dispatcher.Invoke(new ThreadStart(windowUpdate.Run), new object[0]);
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void SchoolSetting(byte[] ObjData, WebSocket ws)
         {
-            SchoolSettingClosure closure = new SchoolSettingClosure();
+            SchoolSettingUpdate update = new SchoolSettingUpdate();
             // A settings change reaches only an open school window. Without one, the decoded
             // school is discarded.
-            closure.s = NetPublicFuncation.Proto_BytesToObject<TransCommand.School>(ObjData);
+            update.s = NetPublicFuncation.Proto_BytesToObject<TransCommand.School>(ObjData);
             if (PublicFunction.GlobalWindowIsExists(EncryptedStrings.Get(0x5d86)))
             {
                 SchoolMain sWin = (SchoolMain) PublicProperty.GlobalWindows[EncryptedStrings.Get(0x5d86)];
-                sWin.Dispatcher.Invoke(new ThreadStart(closure.Run), new object[0]);
+                sWin.Dispatcher.Invoke(new ThreadStart(update.Run), new object[0]);
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void AttentionSchool(byte[] ObjData, WebSocket ws)
         {
-            AttentionSchoolClosure closure = new AttentionSchoolClosure();
-            closure.ObjData = ObjData;
+            AttentionSchoolUpdate update = new AttentionSchoolUpdate();
+            update.ObjData = ObjData;
             // Both windows must be open. Run executes on the main window's dispatcher but also
-            // uses the SchoolMain captured in the closure.
+            // uses the SchoolMain held by the update.
             if (PublicFunction.GlobalWindowIsExists(EncryptedStrings.Get(0x5d9e)) && PublicFunction.GlobalWindowIsExists(EncryptedStrings.Get(0x5d86)))
             {
                 Window gWin = PublicProperty.GlobalWindows[EncryptedStrings.Get(0x5d9e)];
-                closure.SchoolMain = (SchoolMain) PublicProperty.GlobalWindows[EncryptedStrings.Get(0x5d86)];
+                update.SchoolMain = (SchoolMain) PublicProperty.GlobalWindows[EncryptedStrings.Get(0x5d86)];
                 // A null argument array is used here because ThreadStart takes no parameters.
-                gWin.Dispatcher.Invoke(new ThreadStart(closure.Run), null);
+                gWin.Dispatcher.Invoke(new ThreadStart(update.Run), null);
             }
         }
 
