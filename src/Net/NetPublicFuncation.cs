@@ -54,7 +54,7 @@ namespace TelroNor.Net
 		/// 消息内容(JSON文本)转换为对象
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static T Proto_OffsetConvert<T>(string content)
+		public static T Json_StringToObject<T>(string content)
 		{
 			return JsonConvert.DeserializeObject<T>(content);
 		}
@@ -63,7 +63,7 @@ namespace TelroNor.Net
 		/// 消息内容(JSON文本)中的文字部分
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static string FromByteString(this string content)
+		public static string ToPlainText(this string content)
 		{
 			List<TelroNor.ChatRichTextBox.MessageContent> lmc = JsonConvert.DeserializeObject<List<TelroNor.ChatRichTextBox.MessageContent>>(content);
 			return string.Concat(lmc.Where(mc => mc.msgType == TelroNor.ChatRichTextBox.MessageType.Text).Select(mc => mc.messageContent));

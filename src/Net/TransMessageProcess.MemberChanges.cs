@@ -96,9 +96,9 @@ namespace TelroNor.Net
                     // through with no effect.
                     if (!sgm.MessageType.Equals(MessageTypeStatus.Normal))
                     {
-                        // The content is decoded with Proto_OffsetConvert rather than
+                        // The content is read as JSON with Json_StringToObject rather than
                         // Proto_BytesToObject, the same as in SendSchoolGMessage.
-                        List<MessageContent> lmc = NetPublicFuncation.Proto_OffsetConvert<List<MessageContent>>(sgm.MessageContent);
+                        List<MessageContent> lmc = NetPublicFuncation.Json_StringToObject<List<MessageContent>>(sgm.MessageContent);
                         // The append runs without a dispatcher, so the caller must already be on
                         // the UI thread of that window.
                         gc.txtGroupMessageList.AppendRecvRichTextBoxEx(sgm.NickName, sgm.FromUserID,
@@ -823,7 +823,7 @@ namespace TelroNor.Net
                     // onto each window's dispatcher.
                     if (!sgm.MessageType.Equals(MessageTypeStatus.Normal))
                     {
-                        List<MessageContent> lmc = NetPublicFuncation.Proto_OffsetConvert<List<MessageContent>>(sgm.MessageContent);
+                        List<MessageContent> lmc = NetPublicFuncation.Json_StringToObject<List<MessageContent>>(sgm.MessageContent);
                         schoolM.Dispatcher.Invoke((ThreadStart)delegate
                         {
                             schoolM.txtGroupMessageList.AppendRecvRichTextBoxEx(sgm.NickName,
@@ -862,7 +862,7 @@ namespace TelroNor.Net
                             WelvidexDebug.Debug("开始接收消息：" + DateTime.Now.ToString());
                             RichTextBox rtb = (RichTextBox)PublicProperty.UserChatWindows[sum.FromUserID].FindName("rtbMessageSend");
                             TextBlock tebDate = (TextBlock)PublicProperty.UserChatWindows[sum.FromUserID].FindName("txtTime");
-                            List<MessageContent> lmc = NetPublicFuncation.Proto_OffsetConvert<List<MessageContent>>(sum.MessageContent);
+                            List<MessageContent> lmc = NetPublicFuncation.Json_StringToObject<List<MessageContent>>(sum.MessageContent);
                             rtb.AppendRecvRichTextBoxEx(tebDate.Text, sum.FromUserID, lmc, ShowTime.Server, HeaderColor.Green, sum.SendDateTime);
                         }
                     }

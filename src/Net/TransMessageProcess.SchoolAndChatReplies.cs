@@ -44,7 +44,7 @@ namespace TelroNor.Net
                         mc.messageContent = cWin.Title;
                         cWin.txt.AppendText(mc, ChatRichTextBox.SelfDefineRun.SelfDefineRunType.time, ChatRichTextBox.SelfDefineRun.SelfDefineRunAlignment.Left);
                         cWin.txt.AppendText("\r\n", ChatRichTextBox.SelfDefineRun.SelfDefineRunType.time, ChatRichTextBox.SelfDefineRun.SelfDefineRunAlignment.Left, 2);
-                        cWin.txt.AppendText(sum.MessageContent.FromByteString(), ChatRichTextBox.SelfDefineRun.SelfDefineRunType.other, ChatRichTextBox.SelfDefineRun.SelfDefineRunAlignment.Left);
+                        cWin.txt.AppendText(sum.MessageContent.ToPlainText(), ChatRichTextBox.SelfDefineRun.SelfDefineRunType.other, ChatRichTextBox.SelfDefineRun.SelfDefineRunAlignment.Left);
                         cWin.txt.AppendText("\r\n", ChatRichTextBox.SelfDefineRun.SelfDefineRunType.other, ChatRichTextBox.SelfDefineRun.SelfDefineRunAlignment.Left);
                         cWin.txt.ScrollToEnd();
                     }));

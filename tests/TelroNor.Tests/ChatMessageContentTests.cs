@@ -21,7 +21,7 @@ namespace TelroNor.Tests
             // The text GetSendMessageContent builds and the receivers decode.
             string json = JsonConvert.SerializeObject(sent);
 
-            List<MessageContent> got = NetPublicFuncation.Proto_OffsetConvert<List<MessageContent>>(json);
+            List<MessageContent> got = NetPublicFuncation.Json_StringToObject<List<MessageContent>>(json);
 
             Assert.Equal(MessageType.Text, got[0].msgType);
             Assert.Equal("hello", got[0].messageContent);
