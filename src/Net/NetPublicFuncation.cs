@@ -31,8 +31,7 @@ namespace TelroNor.Net
 			using (MemoryStream memoryStream = new MemoryStream())
 			{
 				Serializer.Serialize<T>(memoryStream, obj);
-				byte[] array = memoryStream.ToArray();
-				result = array;
+				result = memoryStream.ToArray();
 			}
 			return result;
 		}
@@ -98,7 +97,7 @@ namespace TelroNor.Net
 			{
 				handle.Free();
 			}
-			return (T)((object)obj);
+			return (T)obj;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -134,7 +133,7 @@ namespace TelroNor.Net
 			{
 				Marshal.FreeHGlobal(ptr);
 			}
-			return (T)((object)obj);
+			return (T)obj;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -179,8 +178,8 @@ namespace TelroNor.Net
 				}
 				if (!string.IsNullOrEmpty(_strReferer))
 				{
-					HttpWebRequest httpWebRequest2 = webRequest as HttpWebRequest;
-					httpWebRequest2.Referer = _strReferer;
+					HttpWebRequest httpWebRequest = webRequest as HttpWebRequest;
+					httpWebRequest.Referer = _strReferer;
 				}
 				HttpWebResponse httpWebResponse;
 				try
@@ -216,7 +215,7 @@ namespace TelroNor.Net
 				WebRequest webRequest = WebRequest.Create(postUrl);
 				webRequest.Method = "POST";
 				webRequest.ContentType = "application/x-www-form-urlencoded";
-				webRequest.ContentLength = (long)bytes.Length;
+				webRequest.ContentLength = bytes.Length;
 				webRequest.Timeout = 30000;
 				HttpWebRequest httpWebRequest = webRequest as HttpWebRequest;
 				httpWebRequest.ServicePoint.Expect100Continue = false;
@@ -263,11 +262,9 @@ namespace TelroNor.Net
 		{
 			string data;
 			string result;
-			string msg;
 			Dictionary<string, string> updateDic;
 			data = await TaskEx.Run<string>(() => NetPublicFuncation.WebRequestGet(UpdateURL + ver, null, null));
-			msg = data;
-			updateDic = JsonConvert.DeserializeObject<Dictionary<string, string>>(msg);
+			updateDic = JsonConvert.DeserializeObject<Dictionary<string, string>>(data);
 			result = ((updateDic != null && updateDic.Count > 0) ? updateDic["downloadURL"] : "");
 			return result;
 		}
