@@ -37,19 +37,18 @@ namespace TelroNor.Net
                     // ordering is needed.
                     if (item.exam[index].user == null)
                     {
-                        var userss = new ObservableCollection<TransCommand.User>();
-                        userss.Add(u);
-                        item.exam[index].user = userss;
+                        var roomUsers = new ObservableCollection<TransCommand.User>();
+                        roomUsers.Add(u);
+                        item.exam[index].user = roomUsers;
                     }
                     else
                     {
-                        var myusers = item.exam[index].user;
                         if (u.PID != null)
                         {
                             // Only roles in the current school count toward placing the user.
-                            var results = u.PID.Where(p => p.SchoolID == OAuthUserInfo.CurrentSchool.ID).ToList();
-                            var results1 = results.Where(p => p.UserGroup == UserGroup.Administrator).ToList();
-                            if (results1.Count > 0)
+                            var schoolRoles = u.PID.Where(p => p.SchoolID == OAuthUserInfo.CurrentSchool.ID).ToList();
+                            var adminRoles = schoolRoles.Where(p => p.UserGroup == UserGroup.Administrator).ToList();
+                            if (adminRoles.Count > 0)
                             {
                                 // Administrators always go to the front, ahead of anyone already
                                 // there.
@@ -57,8 +56,8 @@ namespace TelroNor.Net
                             }
                             else
                             {
-                                var results2 = results.Where(p => p.ClassID == item.ClassID).ToList();
-                                if (results2.Count > 0)
+                                var classRoles = schoolRoles.Where(p => p.ClassID == item.ClassID).ToList();
+                                if (classRoles.Count > 0)
                                 {
                                     if (item.exam[index].user.Count > 0)
                                     {
@@ -70,12 +69,12 @@ namespace TelroNor.Net
                                         }
                                         else
                                         {
-                                            var results3 = item.exam[index].user.TakeWhile(o => o.PID != null && o.PID.Any(p => p.UserGroup == UserGroup.Administrator)).ToList();
-                                            if (results3.Count > 0)
+                                            var headAdmins = item.exam[index].user.TakeWhile(o => o.PID != null && o.PID.Any(p => p.UserGroup == UserGroup.Administrator)).ToList();
+                                            if (headAdmins.Count > 0)
                                             {
                                                 // The administrators at the head keep their places, so
                                                 // the class member goes right after them.
-                                                item.exam[index].user.Insert(results3.Count, u);
+                                                item.exam[index].user.Insert(headAdmins.Count, u);
                                             }
                                             else
                                             {
@@ -93,26 +92,26 @@ namespace TelroNor.Net
                                     // This compares against the exam room's ID, not the course's
                                     // ClassID, so a member whose ClassID matches the room comes
                                     // after the administrators and class teachers.
-                                    var results3 = results.Where(p => p.ClassID == item.exam[index].ID).ToList();
-                                    if (results3.Count > 0)
+                                    var roomRoles = schoolRoles.Where(p => p.ClassID == item.exam[index].ID).ToList();
+                                    if (roomRoles.Count > 0)
                                     {
                                         if (item.exam[index].user.Count > 0)
                                         {
-                                            var results4 =
+                                            var membersWithRoles =
                                                 item.exam[index].user.Where(
                                                     p => p.PID != null).ToList();
-                                            var results5 = (from ous in results4
+                                            var leadMembers = (from ous in membersWithRoles
                                                             from p in ous.PID
                                                             where p.UserGroup == UserGroup.Administrator || p.ClassID == item.ClassID
                                                             select ous).Distinct().ToList();
-                                            if (results5.Count > 0)
+                                            if (leadMembers.Count > 0)
                                             {
                                                 // Counts the members who are administrators or
                                                 // teachers of the course class, so the new member
                                                 // goes right after them. Example: with two such
                                                 // members, the insert index is 2. This assumes those
                                                 // members sit at the front of the list.
-                                                item.exam[index].user.Insert(results5.Count, u);
+                                                item.exam[index].user.Insert(leadMembers.Count, u);
                                             }
                                             else
                                             {

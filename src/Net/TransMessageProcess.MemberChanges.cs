@@ -869,17 +869,17 @@ namespace TelroNor.Net
                 }
 
                 // SingleOrDefault throws if the friend list holds the same sender twice. If the
-                // sender is absent, upopa is null and the next lines throw. Either way the catch
+                // sender is absent, friend is null and the next lines throw. Either way the catch
                 // below logs the error and the method returns.
-                var upopa = OAuthUserInfo.lFirend.Where(p => p.ToUser.UserID == sum.FromUserID).SingleOrDefault();
+                var friend = OAuthUserInfo.lFirend.Where(p => p.ToUser.UserID == sum.FromUserID).SingleOrDefault();
                 // The entry is put back at its own index so that lFirend raises a Replace change
                 // and the friend list redraws for the sender.
-                int ix = OAuthUserInfo.lFirend.IndexOf(upopa);
+                int ix = OAuthUserInfo.lFirend.IndexOf(friend);
                 // UserID is rebuilt from its own characters, so the value stays the same and only
                 // the string instance changes.
-                char[] c = upopa.ToUser.UserID.ToCharArray();
-                upopa.ToUser.UserID = new string(c);
-                OAuthUserInfo.lFirend[ix] = upopa;
+                char[] c = friend.ToUser.UserID.ToCharArray();
+                friend.ToUser.UserID = new string(c);
+                OAuthUserInfo.lFirend[ix] = friend;
             }
             catch (Exception ex)
             {
@@ -915,11 +915,11 @@ namespace TelroNor.Net
                     var oou = OAuthUserInfo.O_Course[i].exam[j].user;
                     // When no user matches, IndexOf(null) returns -1, so the continue skips that
                     // exam.
-                    int fiii = oou.IndexOf(oou.Where(uu => uu.UserID == u.CurrentUser.UserID).SingleOrDefault());
-                    if (fiii < 0)
+                    int index = oou.IndexOf(oou.Where(uu => uu.UserID == u.CurrentUser.UserID).SingleOrDefault());
+                    if (index < 0)
                         continue;
                     // Each exam gets its own JSON copy, so no two lists share one User instance.
-                    OAuthUserInfo.O_Course[i].exam[j].user[fiii] = JsonConvert.DeserializeObject<User>(JsonConvert.SerializeObject(u.CurrentUser));
+                    OAuthUserInfo.O_Course[i].exam[j].user[index] = JsonConvert.DeserializeObject<User>(JsonConvert.SerializeObject(u.CurrentUser));
 
                     // The current user's PID is kept in step with the server copy.
                     if (u.CurrentUser.UserID == OAuthUserInfo.MyUser.UserID)
@@ -950,10 +950,10 @@ namespace TelroNor.Net
                 for (int j = 0; j < OAuthUserInfo.O_Course[i].exam.Count; j++)
                 {
                     var oou = OAuthUserInfo.O_Course[i].exam[j].user;
-                    int fiii = oou.IndexOf(oou.Where(uu => uu.UserID == u.CurrentUser.UserID).SingleOrDefault());
-                    if (fiii < 0)
+                    int index = oou.IndexOf(oou.Where(uu => uu.UserID == u.CurrentUser.UserID).SingleOrDefault());
+                    if (index < 0)
                         continue;
-                    OAuthUserInfo.O_Course[i].exam[j].user[fiii] = JsonConvert.DeserializeObject<User>(JsonConvert.SerializeObject(u.CurrentUser));
+                    OAuthUserInfo.O_Course[i].exam[j].user[index] = JsonConvert.DeserializeObject<User>(JsonConvert.SerializeObject(u.CurrentUser));
 
                     if (u.CurrentUser.UserID == OAuthUserInfo.MyUser.UserID)
                     {

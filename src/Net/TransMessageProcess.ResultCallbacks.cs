@@ -94,26 +94,26 @@ namespace TelroNor.Net
                 switch (df.Flag)
                 {
                     case 1:
-                        UserFriend from1 = OAuth.OAuthUserInfo.lAttention.Where(p => p.ToUser.UserID == df.ToUserID).SingleOrDefault();
+                        UserFriend attention = OAuth.OAuthUserInfo.lAttention.Where(p => p.ToUser.UserID == df.ToUserID).SingleOrDefault();
                         // When no entry matches, Remove(null) finds nothing and does no harm.
-                        OAuth.OAuthUserInfo.lAttention.Remove(from1);
+                        OAuth.OAuthUserInfo.lAttention.Remove(attention);
                         break;
                     case 2:
-                        UserFriend from2 = OAuth.OAuthUserInfo.lFirend.Where(p => p.ToUser.UserID == df.ToUserID).SingleOrDefault();
-                        OAuth.OAuthUserInfo.lFirend.Remove(from2);
+                        UserFriend friendToFan = OAuth.OAuthUserInfo.lFirend.Where(p => p.ToUser.UserID == df.ToUserID).SingleOrDefault();
+                        OAuth.OAuthUserInfo.lFirend.Remove(friendToFan);
                         // For flags 2 and 4, a missing friend entry moves nothing.
-                        if (from2 != null)
-                            OAuth.OAuthUserInfo.lFans.Add(from2);
+                        if (friendToFan != null)
+                            OAuth.OAuthUserInfo.lFans.Add(friendToFan);
                         break;
                     case 3:
-                        UserFriend from3 = OAuth.OAuthUserInfo.lFans.Where(p => p.ToUser.UserID == df.ToUserID).SingleOrDefault();
-                        OAuth.OAuthUserInfo.lFans.Remove(from3);
+                        UserFriend fan = OAuth.OAuthUserInfo.lFans.Where(p => p.ToUser.UserID == df.ToUserID).SingleOrDefault();
+                        OAuth.OAuthUserInfo.lFans.Remove(fan);
                         break;
                     case 4:
-                        UserFriend from4 = OAuth.OAuthUserInfo.lFirend.Where(p => p.ToUser.UserID == df.ToUserID).SingleOrDefault();
-                        OAuth.OAuthUserInfo.lFirend.Remove(from4);
-                        if (from4 != null)
-                            OAuth.OAuthUserInfo.lAttention.Add(from4);
+                        UserFriend friendToAttention = OAuth.OAuthUserInfo.lFirend.Where(p => p.ToUser.UserID == df.ToUserID).SingleOrDefault();
+                        OAuth.OAuthUserInfo.lFirend.Remove(friendToAttention);
+                        if (friendToAttention != null)
+                            OAuth.OAuthUserInfo.lAttention.Add(friendToAttention);
                         break;
                 }
             }));
@@ -167,12 +167,12 @@ namespace TelroNor.Net
                         p => p.ID == e.ID).SingleOrDefault();
                     if (exam != null)
                     {
-                        int a = OAuth.OAuthUserInfo.O_Course[i].exam.IndexOf(exam);
+                        int index = OAuth.OAuthUserInfo.O_Course[i].exam.IndexOf(exam);
                         // The scores are copied into a new ObservableCollection and bound to the
                         // grid, so later changes to this stored list show up in the window.
-                        OAuth.OAuthUserInfo.O_Course[i].exam[a].ExamScoreInfoList =
+                        OAuth.OAuthUserInfo.O_Course[i].exam[index].ExamScoreInfoList =
                             new ObservableCollection<ExamScoreInfo>(e.ScoreInfo);
-                        winExamWindow.dgScoreList.ItemsSource = OAuth.OAuthUserInfo.O_Course[i].exam[a].ExamScoreInfoList;
+                        winExamWindow.dgScoreList.ItemsSource = OAuth.OAuthUserInfo.O_Course[i].exam[index].ExamScoreInfoList;
                         winExamWindow.txtExamInfo.Text = "考试已完成,学员分数如下表所示：";
                         break;
                     }

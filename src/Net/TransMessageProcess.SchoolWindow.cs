@@ -60,12 +60,11 @@ namespace TelroNor.Net
             SchoolMain SchoolWindow = new SchoolMain();
             if (suite.user != null && OAuthUserInfo.O_Exam != null)
             {
-                var tmp = suite.user;
                 // Each exam gets only the users whose SSID equals its own, so a user appears under
                 // at most one exam.
                 for (int i = 0; i < OAuthUserInfo.O_Exam.Count; i++)
                 {
-                    List<User> _UserList = tmp.Where(p => p.SSID == OAuthUserInfo.O_Exam[i].SSID).ToList();
+                    List<User> _UserList = suite.user.Where(p => p.SSID == OAuthUserInfo.O_Exam[i].SSID).ToList();
                     OAuthUserInfo.O_Exam[i].user = new ObservableCollection<TransCommand.User>(_UserList);
                 }
             }
@@ -174,12 +173,12 @@ namespace TelroNor.Net
                 }
                 PublicFunction.UpdateSchoolUserCount(sm);
                 //人员权限变更为超级管理员
-                ListView treeView = (ListView)sm.FindName("tvProperty");
+                ListView propertyList = (ListView)sm.FindName("tvProperty");
                 if (item.UserID.Equals(OAuthUserInfo.MyUser.UserID))
                 {
                     // Re-assigning ItemsSource makes the list rebind to the re-sorted users when
                     // the change concerns the current user.
-                    treeView.ItemsSource = OAuthUserInfo.CurrentSchool.users;
+                    propertyList.ItemsSource = OAuthUserInfo.CurrentSchool.users;
                 }
                 if (item.ExamID.Equals(OAuthUserInfo.MyUser.ExamID) && item.PID.Any(p => p.SchoolID == OAuthUserInfo.CurrentSchool.ID && p.UserGroup == UserGroup.系统管理员))
                 {

@@ -442,8 +442,8 @@ namespace TelroNor.Net
                     break;
                 case MessageInfoList.NET_QUESTION://NetQuestionFrame
                     if (!PublicFunction.GlobalWindowIsExists(W.Welvidex_Main)) return;
-                    var Welvidex_Main1 = (Welvidex_Main)PublicProperty.GlobalWindows[W.Welvidex_Main];
-                    Welvidex_Main1.Dispatcher.Invoke((ThreadStart)delegate { Welvidex_Main1.NotifyMessage("你的好友申请已被同意", "你的好友申请已被同意"); });
+                    var mainWindow = (Welvidex_Main)PublicProperty.GlobalWindows[W.Welvidex_Main];
+                    mainWindow.Dispatcher.Invoke((ThreadStart)delegate { mainWindow.NotifyMessage("你的好友申请已被同意", "你的好友申请已被同意"); });
                     // After the notice is shown, this case closes the socket the message came on.
                     ws.Close();
                     return;
@@ -464,8 +464,8 @@ namespace TelroNor.Net
                 return;
             }
             if (!PublicFunction.GlobalWindowIsExists(W.Welvidex_Main)) return;
-            var Welvidex_Main2 = (Welvidex_Main)PublicProperty.GlobalWindows[W.Welvidex_Main];
-            Welvidex_Main2.Dispatcher.Invoke((ThreadStart)delegate { Welvidex_Main2.ShowMessageBox(mil); });
+            var welvidexMain = (Welvidex_Main)PublicProperty.GlobalWindows[W.Welvidex_Main];
+            welvidexMain.Dispatcher.Invoke((ThreadStart)delegate { welvidexMain.ShowMessageBox(mil); });
 
         }
         /// <summary>
