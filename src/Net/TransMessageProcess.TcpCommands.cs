@@ -732,10 +732,10 @@ namespace TelroNor.Net
                     for (int k = 0; k < OAuthUserInfo.O_Course[j].exam.Count; k++)
                     {
                         var s = from p in OAuthUserInfo.O_Course[j].exam[k].user where p.UserID == u.UserID select p;
-                        User school = s.SingleOrDefault();
-                        if (school != null)
+                        User member = s.SingleOrDefault();
+                        if (member != null)
                         {
-                            int index = OAuthUserInfo.O_Course[j].exam[k].user.IndexOf(school);
+                            int index = OAuthUserInfo.O_Course[j].exam[k].user.IndexOf(member);
                             OAuthUserInfo.O_Course[j].exam[k].user[index].ExamStatus = ExamStatus.结束考试;
                             // The break ends only the inner loop over exams, so later courses are
                             // still searched.
@@ -870,11 +870,11 @@ namespace TelroNor.Net
 
             if (!Form.Dispatcher.CheckAccess())
             {
-                Action ac_CleintAddSchoolAttention = () =>
+                Action reenter = () =>
                 {
                     MessageProcess_ConnectToServer();
                 };
-                Form.Dispatcher.Invoke(ac_CleintAddSchoolAttention);
+                Form.Dispatcher.Invoke(reenter);
             }
         }
         #endregion
@@ -1009,10 +1009,10 @@ namespace TelroNor.Net
                 for (int k = 0; k < OAuthUserInfo.O_Course[j].exam.Count; k++)
                 {
                     var s = from p in OAuthUserInfo.O_Course[j].exam[k].user where p.UserID == u.UserID select p;
-                    User school = s.SingleOrDefault();
-                    if (school != null)
+                    User member = s.SingleOrDefault();
+                    if (member != null)
                     {
-                        int index = OAuthUserInfo.O_Course[j].exam[k].user.IndexOf(school);
+                        int index = OAuthUserInfo.O_Course[j].exam[k].user.IndexOf(member);
                         // Status and time string come from the server's copy of the user.
                         OAuthUserInfo.O_Course[j].exam[k].user[index].ExamStatus = u.ExamStatus;
                         OAuthUserInfo.O_Course[j].exam[k].user[index].CurrentTimeString = u.CurrentTimeString;
@@ -1033,20 +1033,20 @@ namespace TelroNor.Net
             var s = from p in OAuthUserInfo.lFans where p.ToUser.UserID == result.ToUser.UserID select p;
             var f = from p in OAuthUserInfo.lFirend where p.ToUser.UserID == result.ToUser.UserID select p;
 
-            TransCommand.UserFriend removeIn = s.SingleOrDefault();
-            if (removeIn != null)
+            TransCommand.UserFriend fan = s.SingleOrDefault();
+            if (fan != null)
             {
-                OAuthUserInfo.lFans.Remove(removeIn);
+                OAuthUserInfo.lFans.Remove(fan);
             }
-            TransCommand.UserFriend removeout = a.SingleOrDefault();
-            if (removeout != null)
+            TransCommand.UserFriend attention = a.SingleOrDefault();
+            if (attention != null)
             {
-                OAuthUserInfo.lAttention.Remove(removeout);
+                OAuthUserInfo.lAttention.Remove(attention);
             }
-            TransCommand.UserFriend remove = f.SingleOrDefault();
-            if (remove != null)
+            TransCommand.UserFriend friend = f.SingleOrDefault();
+            if (friend != null)
             {
-                OAuthUserInfo.lFirend.Remove(remove);
+                OAuthUserInfo.lFirend.Remove(friend);
             }
             // Added whether or not it was removed first, so after the removal above the friend
             // list holds exactly one entry for this user.
@@ -1063,20 +1063,20 @@ namespace TelroNor.Net
             var a = from p in OAuthUserInfo.lAttention where p.ToUser.UserID == result.ToUser.UserID select p;
             var s = from p in OAuthUserInfo.lFans where p.ToUser.UserID == result.ToUser.UserID select p;
             var f = from p in OAuthUserInfo.lFirend where p.ToUser.UserID == result.ToUser.UserID select p;
-            TransCommand.UserFriend removewin = s.SingleOrDefault();
-            if (removewin != null)
+            TransCommand.UserFriend fan = s.SingleOrDefault();
+            if (fan != null)
             {
-                OAuthUserInfo.lFans.Remove(removewin);
+                OAuthUserInfo.lFans.Remove(fan);
             }
-            TransCommand.UserFriend removeout = a.SingleOrDefault();
-            if (removeout != null)
+            TransCommand.UserFriend attention = a.SingleOrDefault();
+            if (attention != null)
             {
-                OAuthUserInfo.lAttention.Remove(removeout);
+                OAuthUserInfo.lAttention.Remove(attention);
             }
-            TransCommand.UserFriend removein = f.SingleOrDefault();
-            if (removein != null)
+            TransCommand.UserFriend friend = f.SingleOrDefault();
+            if (friend != null)
             {
-                OAuthUserInfo.lFirend.Remove(removein);
+                OAuthUserInfo.lFirend.Remove(friend);
             }
         }
         /// <summary>
@@ -1101,15 +1101,15 @@ namespace TelroNor.Net
             // list; an existing friend entry is not removed first.
             var a = from p in OAuthUserInfo.lAttention where p.ToUser.UserID == result.ToUser.UserID select p;
             var s = from p in OAuthUserInfo.lFans where p.ToUser.UserID == result.ToUser.UserID select p;
-            TransCommand.UserFriend remove = a.SingleOrDefault();
-            if (remove != null)
+            TransCommand.UserFriend attention = a.SingleOrDefault();
+            if (attention != null)
             {
-                OAuthUserInfo.lAttention.Remove(remove);
+                OAuthUserInfo.lAttention.Remove(attention);
             }
-            TransCommand.UserFriend remove2 = s.SingleOrDefault();
-            if (remove2 != null)
+            TransCommand.UserFriend fan = s.SingleOrDefault();
+            if (fan != null)
             {
-                OAuthUserInfo.lFans.Remove(remove2);
+                OAuthUserInfo.lFans.Remove(fan);
             }
             OAuthUserInfo.lFirend.Add(result);
         }
@@ -1252,8 +1252,7 @@ namespace TelroNor.Net
         {
             TransCommand.AllowedUserMessage uam = NetPublicFuncation.Proto_BytesToObject<TransCommand.AllowedUserMessage>(ObjData);
             // Only the first course is searched for the exam.
-            var s = from p in OAuthUserInfo.O_Course[0].exam where p.ID == uam.ExamID select p;
-            TelroNor.OAuth.O_Examination index = OAuthUserInfo.O_Course[0].exam.Where(p => p.ID == uam.ExamID).SingleOrDefault();
+            TelroNor.OAuth.O_Examination target = OAuthUserInfo.O_Course[0].exam.Where(p => p.ID == uam.ExamID).SingleOrDefault();
             // A permission already held for the same exam, school and user is replaced, so only
             // one stays in the list.
             var a = from p in OAuthUserInfo.O_AllowedUserMessage where p.ExamID == uam.ExamID && p.SchoolID == uam.SchoolID && p.UserID == uam.UserID select p;
@@ -1263,9 +1262,9 @@ namespace TelroNor.Net
                 OAuthUserInfo.O_AllowedUserMessage.Remove(AllowedUserMessage);
             }
             OAuthUserInfo.O_AllowedUserMessage.Add(uam);
-            // If the exam is not in the first course, index is null, IndexOf returns -1 and the
+            // If the exam is not in the first course, target is null, IndexOf returns -1 and the
             // indexer throws.
-            OAuthUserInfo.O_Course[0].exam[OAuthUserInfo.O_Course[0].exam.IndexOf(index)].user.Add(uam.user);
+            OAuthUserInfo.O_Course[0].exam[OAuthUserInfo.O_Course[0].exam.IndexOf(target)].user.Add(uam.user);
             // The data is updated before this check, so it stays current even when the welcome
             // screen is showing and no view refresh happens.
             if (System.Windows.Application.Current.MainWindow is Welvidex_Main)
