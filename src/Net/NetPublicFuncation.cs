@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Net;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -17,14 +16,12 @@ namespace TelroNor.Net
 {
 	public static class NetPublicFuncation
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		static NetPublicFuncation()
 		{
 			defualtEncode = Encoding.GetEncoding("utf-8");
 			responseEncode = Encoding.GetEncoding("utf-8");
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static byte[] Proto_ObjectToBytes<T>(this T obj)
 		{
 			byte[] result;
@@ -36,7 +33,6 @@ namespace TelroNor.Net
 			return result;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static T Proto_BytesToObject<T>(this byte[] bytes)
 		{
 			T result;
@@ -52,7 +48,6 @@ namespace TelroNor.Net
 		/// <summary>
 		/// 消息内容(JSON文本)转换为对象
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static T Json_StringToObject<T>(string content)
 		{
 			return JsonConvert.DeserializeObject<T>(content);
@@ -61,14 +56,12 @@ namespace TelroNor.Net
 		/// <summary>
 		/// 消息内容(JSON文本)中的文字部分
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static string ToPlainText(this string content)
 		{
 			List<TelroNor.ChatRichTextBox.MessageContent> lmc = JsonConvert.DeserializeObject<List<TelroNor.ChatRichTextBox.MessageContent>>(content);
 			return string.Concat(lmc.Where(mc => mc.msgType == TelroNor.ChatRichTextBox.MessageType.Text).Select(mc => mc.messageContent));
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static byte[] Object2Bytes(this object obj)
 		{
 			byte[] array = new byte[Marshal.SizeOf(obj)];
@@ -84,7 +77,6 @@ namespace TelroNor.Net
 			return array;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static T Bytes2Object<T>(this byte[] buff)
 		{
 			object obj;
@@ -100,7 +92,6 @@ namespace TelroNor.Net
 			return (T)obj;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static byte[] StructureToByte<T>(this T structure)
 		{
 			int num = Marshal.SizeOf(typeof(T));
@@ -118,7 +109,6 @@ namespace TelroNor.Net
 			return array;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static T ByteToStructure<T>(this byte[] dataBuffer)
 		{
 			object obj = null;
@@ -136,7 +126,6 @@ namespace TelroNor.Net
 			return (T)obj;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static byte[] ObjectToBytes(this object obj)
 		{
 			byte[] result;
@@ -149,7 +138,6 @@ namespace TelroNor.Net
 			return result;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static object BytesToObject(this byte[] bytes)
 		{
 			object result;
@@ -161,7 +149,6 @@ namespace TelroNor.Net
 			return result;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static string WebRequestGet(string postUrl, string cookies, string _strReferer)
 		{
 			string text = string.Empty;
@@ -201,7 +188,6 @@ namespace TelroNor.Net
 			return text;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static string WebRequestPost(string postUrl, string postData, string _strReferer, Encoding resquestEn, Encoding responseEn, string cookies)
 		{
 			string text = string.Empty;
@@ -257,7 +243,6 @@ namespace TelroNor.Net
 			return text;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static async Task<string> CheckUpdate(string UpdateURL, string ver)
 		{
 			string data;

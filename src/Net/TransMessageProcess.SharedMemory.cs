@@ -30,7 +30,6 @@ namespace TelroNor.Net
         /// <summary>
         /// 关注班级
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static void AddAttention(byte[] ObjData, WebSocket ws)
         {
             if (!PublicFunction.GlobalWindowIsExists(W.Welvidex_Main))
@@ -77,7 +76,6 @@ namespace TelroNor.Net
         /// <summary>
         /// 添加好友/关注
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static void AddFirend(byte[] ObjData, WebSocket ws)
         {
             if (!PublicFunction.GlobalWindowIsExists(W.Welvidex_Main))
@@ -111,7 +109,6 @@ namespace TelroNor.Net
         /// <summary>
         /// 添加粉丝
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static void AddFans(byte[] ObjData, WebSocket ws)
         {
             if (!PublicFunction.GlobalWindowIsExists(W.Welvidex_Main))
@@ -142,7 +139,6 @@ namespace TelroNor.Net
                     MessageProcess_Code_InsertFriendsApply(ObjData);
             });
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static void DeleteUserHistory(byte[] ObjData, WebSocket ws)
         {
             // The payload is decoded before the window check, so a bad payload throws even when
@@ -176,7 +172,6 @@ namespace TelroNor.Net
                 binWriter.Dispose(); are.Dispose(); mmf.Dispose();//写完成后再释放视图流、事件与映射句柄
             });
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static void DeleteSchoolAttention(byte[] ObjData, WebSocket ws)
         {
             string schoolID = NetPublicFuncation.Proto_BytesToObject<string>(ObjData);
@@ -210,7 +205,6 @@ namespace TelroNor.Net
         /// <summary>
         /// 拉黑
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static void FirendBlackList(byte[] ObjData, WebSocket ws)
         {
             string UserId = NetPublicFuncation.Proto_BytesToObject<string>(ObjData);
@@ -272,7 +266,6 @@ namespace TelroNor.Net
         /// <summary>
         /// 删除好友
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static void DeleteFirend(byte[] ObjData, WebSocket ws)
         {
             DeleteFirend df = NetPublicFuncation.Proto_BytesToObject<DeleteFirend>(ObjData);
@@ -304,7 +297,6 @@ namespace TelroNor.Net
         /// <summary>
         /// 修改资料
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static void UpdateUserInfo(byte[] ObjData, WebSocket ws)
         {
             User user = NetPublicFuncation.Proto_BytesToObject<User>(ObjData);
@@ -318,7 +310,6 @@ namespace TelroNor.Net
         /// <summary>
         /// 开始测验结果
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static void StartExamResult(byte[] ObjData, WebSocket ws)
         {
             Examination exam = NetPublicFuncation.Proto_BytesToObject<Examination>(ObjData);
@@ -349,7 +340,6 @@ namespace TelroNor.Net
         /// <summary>
         /// 设置试卷测验结果
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static void SetExamPaperResult(byte[] ObjData, WebSocket ws)
         {
             Examination exam = NetPublicFuncation.Proto_BytesToObject<Examination>(ObjData);
@@ -366,7 +356,6 @@ namespace TelroNor.Net
                 sm.Dispatcher.Invoke((ThreadStart)delegate { sm.RefreshTestPaper(exam); });
             }
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static void ShowReturnMessage(byte[] ObjData, WebSocket ws)
         {
             MessageInfoList mil = NetPublicFuncation.Proto_BytesToObject<MessageInfoList>(ObjData);
@@ -471,7 +460,6 @@ namespace TelroNor.Net
         /// <summary>
         /// 强制老师下线
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static void KillSchoolUser(byte[] ObjData, WebSocket ws)
         {
             User user = NetPublicFuncation.Proto_BytesToObject<User>(ObjData);
@@ -483,7 +471,6 @@ namespace TelroNor.Net
             var schoolMain = (SchoolMain)PublicProperty.GlobalWindows[W.SchoolMain];
             mainWindow.Dispatcher.Invoke((ThreadStart)delegate { schoolMain.KillSchoolUser(user); });
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static void DelRoleResult(byte[] ObjData, WebSocket ws)
         {
             User user = NetPublicFuncation.Proto_BytesToObject<User>(ObjData);
@@ -491,7 +478,6 @@ namespace TelroNor.Net
             var schoolMain = (SchoolMain)PublicProperty.GlobalWindows[W.SchoolMain];
             schoolMain.Dispatcher.Invoke((ThreadStart)delegate { schoolMain.DelRoleResult(user); });
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static void AddRoleResult(byte[] ObjData, WebSocket ws)
         {
             User user = NetPublicFuncation.Proto_BytesToObject<User>(ObjData);
@@ -499,7 +485,6 @@ namespace TelroNor.Net
             var schoolMain = (SchoolMain)PublicProperty.GlobalWindows[W.SchoolMain];
             schoolMain.Dispatcher.Invoke((ThreadStart)delegate { schoolMain.AddRoleResult(user); });
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void DelCourceResult(byte[] DataBytes, WebSocket ws)
         {
             string cID = NetPublicFuncation.Proto_BytesToObject<string>(DataBytes);
@@ -516,7 +501,6 @@ namespace TelroNor.Net
         /// <summary>
         /// 已被老师删除
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void DelExamResult(byte[] DataBytes, WebSocket ws)
         {
             try
@@ -534,7 +518,6 @@ namespace TelroNor.Net
         /// <summary>
         /// 获取社区关注/用户关注 结果
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void GetFirendResult(byte[] DataBytes, WebSocket ws)
         {
             // The stored credentials are posted again to fetch fresh user info.
@@ -553,7 +536,6 @@ namespace TelroNor.Net
             userLogin.Dispatcher.Invoke((ThreadStart)delegate { userLogin.RefreshUserLogin(rs, ws); });
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool isToday(DateTime dt)
         {
             DateTime Today = DateTime.Today;
@@ -572,7 +554,6 @@ namespace TelroNor.Net
         /// <summary>
         /// 枚举UI树
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void EnumVisualTree(int Ident, Visual visualObj)
         {
             // The child count is read again on each pass. Ident grows by one space for each level,
@@ -590,7 +571,6 @@ namespace TelroNor.Net
         /// <summary>
         /// 枚举逻辑树
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void EnumLogicalTree(object logObj)
         {
             // LogicalTreeHelper needs a DependencyObject, so any other child ends the recursion.

@@ -10,7 +10,6 @@ namespace TelroNor.Net
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Linq;
-    using System.Runtime.CompilerServices;
     using System.Threading;
     using System.Windows;
     using System.Windows.Controls;
@@ -26,7 +25,6 @@ namespace TelroNor.Net
         /// is simply dropped. Handlers run on the socket thread and reach windows only through
         /// Dispatcher.Invoke.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void TransProcess(WebSocket ws, byte[] bytes)
         {
             try
@@ -276,7 +274,6 @@ namespace TelroNor.Net
         /// Pushes an exam's updated question-bank user to the school window. It does nothing if
         /// that window is closed.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void UpdateExamSelectPaperUser(byte[] ObjData, WebSocket ws)
         {
             ExamSelectPaperUserUpdate update = new ExamSelectPaperUserUpdate();
@@ -297,7 +294,6 @@ namespace TelroNor.Net
         /// Hands the decoded school and the school window to the update. Run executes on that
         /// window's own dispatcher.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void ShareSite(byte[] ObjData, WebSocket ws)
         {
             ShareSiteUpdate update = new ShareSiteUpdate();
@@ -309,7 +305,6 @@ namespace TelroNor.Net
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void GetExamInfo(byte[] ObjData, WebSocket ws)
         {
             ExamInfoReply reply = new ExamInfoReply();
@@ -327,7 +322,6 @@ namespace TelroNor.Net
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void AbortExam(byte[] ObjData, WebSocket ws)
         {
             AbortExamUpdate update = new AbortExamUpdate();
@@ -339,7 +333,6 @@ namespace TelroNor.Net
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void StopExam(byte[] ObjData, WebSocket ws)
         {
             StopExamReply reply = new StopExamReply();
@@ -355,7 +348,6 @@ namespace TelroNor.Net
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void UpdateUserExamInfo(byte[] ObjData, WebSocket ws)
         {
             UserExamInfoUpdate update = new UserExamInfoUpdate();
@@ -369,7 +361,6 @@ namespace TelroNor.Net
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void UserExamStatusChange(byte[] ObjData, WebSocket ws)
         {
             UserExamStatusUpdate update = new UserExamStatusUpdate();
@@ -404,7 +395,6 @@ namespace TelroNor.Net
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void SendSchoolTask(byte[] ObjData, WebSocket ws)
         {
             SchoolTaskUpdate update = new SchoolTaskUpdate();
@@ -418,7 +408,6 @@ namespace TelroNor.Net
             gWin.Dispatcher.Invoke(new ThreadStart(update.Run), new object[0]);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void DeleteSchoolBlackUser(byte[] ObjData, WebSocket ws)
         {
             DeleteSchoolBlackUserUpdate update = new DeleteSchoolBlackUserUpdate();
@@ -432,7 +421,6 @@ namespace TelroNor.Net
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void GetSchoolBlackUser(byte[] ObjData, WebSocket ws)
         {
             SchoolBlackUserReply reply = new SchoolBlackUserReply();
@@ -453,7 +441,6 @@ namespace TelroNor.Net
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void GetSchoolAllRole(byte[] ObjData, WebSocket ws)
         {
             SchoolAllRoleReply reply = new SchoolAllRoleReply();
@@ -473,7 +460,6 @@ namespace TelroNor.Net
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void SchoolSetting(byte[] ObjData, WebSocket ws)
         {
             SchoolSettingUpdate update = new SchoolSettingUpdate();
@@ -487,7 +473,6 @@ namespace TelroNor.Net
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void AttentionSchool(byte[] ObjData, WebSocket ws)
         {
             AttentionSchoolUpdate update = new AttentionSchoolUpdate();
@@ -503,7 +488,6 @@ namespace TelroNor.Net
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void AllowedUserMessage(byte[] ObjData, WebSocket ws)
         {
             // Flag true grants a message permission and false revokes it. ExamID then selects the
@@ -582,7 +566,6 @@ namespace TelroNor.Net
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void AllowedExamMessage(byte[] ObjData, WebSocket ws)
         {
             TransCommand.AllowedExamMessage aem = NetPublicFuncation.Proto_BytesToObject<TransCommand.AllowedExamMessage>(ObjData);
