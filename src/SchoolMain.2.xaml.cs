@@ -379,7 +379,7 @@ namespace TelroNor
                         gameUc.AllowedP2PMessage = false;
                         gameUc.ShowGameList = true;
                         byte[] gameData = MyClientSocket.CreateCommand<UserCommand>(UserCommand.AllowedGetDataInfo, gameUc);
-                        MyClientSocket.SendData2(gameData);
+                        MyClientSocket.SendData(gameData);
 
                         #endregion
                         return;
@@ -756,7 +756,7 @@ namespace TelroNor
                 uc.TargetUserID = tvItem.Header.DynamicCast<User>().UserID;
                 uc.ClassID = tvItem.Tag.DynamicCast<string>();
                 uc.SchoolID = OAuth.OAuthUserInfo.MyUser.SchoolID;
-                MyClientSocket.SendData2(MyClientSocket.CreateCommand<UserCommand>(UserCommand.KillUser, uc));
+                MyClientSocket.SendData(MyClientSocket.CreateCommand<UserCommand>(UserCommand.KillUser, uc));
             }
         }
         /// <summary>
@@ -784,7 +784,7 @@ namespace TelroNor
                 uc.TargetUserID = tvItem.Header.DynamicCast<User>().UserID;
                 uc.ClassID = tvItem.Tag.DynamicCast<string>();
                 uc.SchoolID = OAuth.OAuthUserInfo.MyUser.SchoolID;
-                MyClientSocket.SendData2(MyClientSocket.CreateCommand<UserCommand>(UserCommand.KillUser, uc));
+                MyClientSocket.SendData(MyClientSocket.CreateCommand<UserCommand>(UserCommand.KillUser, uc));
             }
         }
         /// <summary>
@@ -813,7 +813,7 @@ namespace TelroNor
                 // Permission to message is scoped to the examination node directly above the user.
                 uc.ClassID = (TreeViewTools.GetParentItem(tvItem).Header as OAuth.O_Examination).ID;
                 uc.SchoolID = OAuth.OAuthUserInfo.MyUser.SchoolID;
-                MyClientSocket.SendData2(MyClientSocket.CreateCommand<UserCommand>(UserCommand.AllowedMessage, uc));
+                MyClientSocket.SendData(MyClientSocket.CreateCommand<UserCommand>(UserCommand.AllowedMessage, uc));
             }
             
         }
@@ -845,7 +845,7 @@ namespace TelroNor
                 uc.Data = new byte[10] { 5, 0, 0, 0, 0, 0, 0, 0, 0, 0 };
                 uc.SendTime = DateTime.Now;
                 byte[] data = MyClientSocket.CreateCommand<UserCommand>(UserCommand.AllowedMessage, uc);
-                MyClientSocket.SendData2(data);
+                MyClientSocket.SendData(data);
             }
         }
     }

@@ -47,7 +47,7 @@ namespace TelroNor.Net
         /// <summary>
         /// 发送整个缓冲区
         /// </summary>
-        public static void SendData2(byte[] data)
+        public static void SendData(byte[] data)
         {
             ws.Send(data, 0, data.Length);
         }

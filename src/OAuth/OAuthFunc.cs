@@ -240,7 +240,7 @@ namespace TelroNor.OAuth
         public static void ProtoSendServer(TransCommand.TransCommandHead.TransCommandType type, TransCommand.SendUserMessage sum)
         {
             byte[] buffer = Net.MyClientSocket.CreateCommand(TransCommand.UserCommand.发送单独信息, sum);
-            Net.MyClientSocket.SendData2(buffer);
+            Net.MyClientSocket.SendData(buffer);
         }
 
         #endregion

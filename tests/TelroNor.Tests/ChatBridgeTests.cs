@@ -35,7 +35,7 @@ namespace TelroNor.Tests
             try
             {
                 var user = new User { UserName = "admin", UserPassword = new Qianji_Update.Encrypt().GetEncryptPassword("admin123"), OS = "test" };
-                MyClientSocket.SendData2(MyClientSocket.CreateCommand(UserCommand.LOGIN, user));
+                MyClientSocket.SendData(MyClientSocket.CreateCommand(UserCommand.LOGIN, user));
                 // What JsEvent.GetExamInfo sends for a course that has one exam.
                 new PipeServer().DisplayCommandOnServer(JsonConvert.SerializeObject(new PipeCommandData
                 {

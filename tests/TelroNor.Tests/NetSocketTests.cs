@@ -36,7 +36,7 @@ namespace TelroNor.Tests
             {
                 // As the login button sends it.
                 var user = new User { UserName = "admin", UserPassword = new Qianji_Update.Encrypt().GetEncryptPassword("admin123"), OS = "test" };
-                MyClientSocket.SendData2(MyClientSocket.CreateCommand(UserCommand.LOGIN, user));
+                MyClientSocket.SendData(MyClientSocket.CreateCommand(UserCommand.LOGIN, user));
                 Assert.True(reply.Task.Wait(10000), "no reply to LOGIN");
 
                 CommandData granted = NetPublicFuncation.Proto_BytesToObject<CommandData>(reply.Task.Result);
