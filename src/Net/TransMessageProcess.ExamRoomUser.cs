@@ -19,7 +19,7 @@ namespace TelroNor.Net
         /// <param name="DataBytes"></param>
         public static void User(byte[] DataBytes)
         {
-            // Runs for each user who joins an exam room; the shown code does not check whether the
+            // Runs for each user who joins an exam room; it does not check whether the
             // user is already listed before adding them.
             var u = NetPublicFuncation.Proto_BytesToObject<TransCommand.User>(DataBytes);
             TelroNor.Other.PublicFunction.DeleteUserTreeViewItem(u.UserID);
