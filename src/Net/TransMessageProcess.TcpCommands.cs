@@ -95,12 +95,12 @@ namespace TelroNor.Net
                 System.Drawing.Image image = TelroNor.ChatRichTextBox.ImageCovertHelper.ToBitmap(bi);
                 Byte[] User_ByteGroupChatPicture = TelroNor.Other.ImageHelper.ImageToBytes(image);
 
-                TransCommand.GroupChatPicture m_SingleMessage = new TransCommand.GroupChatPicture();
-                m_SingleMessage.FromUserID = OAuthUserInfo.LocalUser.UserID;
-                m_SingleMessage.SchoolID = OAuthUserInfo.CurrentSchool.ID;
-                m_SingleMessage.ExamID = OAuthUserInfo.CurrentExam.ID;
-                m_SingleMessage.PictrueFile = ImgFile;
-                byte[] ObjData = NetPublicFuncation.Proto_ObjectToBytes<TransCommand.GroupChatPicture>(m_SingleMessage);
+                TransCommand.GroupChatPicture m_GroupPicture = new TransCommand.GroupChatPicture();
+                m_GroupPicture.FromUserID = OAuthUserInfo.LocalUser.UserID;
+                m_GroupPicture.SchoolID = OAuthUserInfo.CurrentSchool.ID;
+                m_GroupPicture.ExamID = OAuthUserInfo.CurrentExam.ID;
+                m_GroupPicture.PictrueFile = ImgFile;
+                byte[] ObjData = NetPublicFuncation.Proto_ObjectToBytes<TransCommand.GroupChatPicture>(m_GroupPicture);
                 TransHeader transHeader = new TransHeader();
                 transHeader.MajorCmd = NetCmd.Cmd_GroupPictrue;
                 transHeader.MinorCmd = 0;
@@ -368,7 +368,7 @@ namespace TelroNor.Net
             {
                 // Same shared-template handling as the single chat: read the template, then clear
                 // it before building the next message.
-                Byte[] User_ByteSingleChat = TelroNor.OAuth.RichTextBoxImageHelper.Instance.GetByteFromParagraphUseDataTemplateString(Content);
+                Byte[] User_ByteGroupChat = TelroNor.OAuth.RichTextBoxImageHelper.Instance.GetByteFromParagraphUseDataTemplateString(Content);
                 String StrDataTemplate = TelroNor.OAuth.RichTextBoxImageHelper.Instance.DataTemplateString;
                 TelroNor.OAuth.RichTextBoxImageHelper.Instance.DataTemplateString = null;
                 TransCommand.GroupChatMessage m_GroupMessage = new TransCommand.GroupChatMessage();
@@ -389,10 +389,10 @@ namespace TelroNor.Net
                 transHeader.Result = 0;
                 transHeader.Length = 16 + ObjData.Length;
                 byte[] CmdData = PropertysConvert.StructToBytes(transHeader);
-                byte[] nullData = new byte[User_ByteSingleChat.Length + 16 + ObjData.Length];
+                byte[] nullData = new byte[User_ByteGroupChat.Length + 16 + ObjData.Length];
                 Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
                 Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
-                Buffer.BlockCopy(User_ByteSingleChat, 0, nullData, 16 + ObjData.Length, User_ByteSingleChat.Length);
+                Buffer.BlockCopy(User_ByteGroupChat, 0, nullData, 16 + ObjData.Length, User_ByteGroupChat.Length);
                 TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
             }
             catch (SocketException k)
@@ -411,7 +411,7 @@ namespace TelroNor.Net
             {
                 // Same ordering as the other chat senders: convert the paragraph first, since that
                 // call fills DataTemplateString.
-                Byte[] User_ByteSingleChat = TelroNor.OAuth.RichTextBoxImageHelper.Instance.GetByteFromParagraphUseDataTemplateString(Content);
+                Byte[] User_ByteBroadMessage = TelroNor.OAuth.RichTextBoxImageHelper.Instance.GetByteFromParagraphUseDataTemplateString(Content);
                 String StrDataTemplate = TelroNor.OAuth.RichTextBoxImageHelper.Instance.DataTemplateString;
                 TelroNor.OAuth.RichTextBoxImageHelper.Instance.DataTemplateString = null;
                 TransCommand.BroadMessage m_BroadMessage = new TransCommand.BroadMessage();
@@ -432,10 +432,10 @@ namespace TelroNor.Net
                 transHeader.Result = 0;
                 transHeader.Length = 16 + ObjData.Length;
                 byte[] CmdData = PropertysConvert.StructToBytes(transHeader);
-                byte[] nullData = new byte[User_ByteSingleChat.Length + 16 + ObjData.Length];
+                byte[] nullData = new byte[User_ByteBroadMessage.Length + 16 + ObjData.Length];
                 Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
                 Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
-                Buffer.BlockCopy(User_ByteSingleChat, 0, nullData, 16 + ObjData.Length, User_ByteSingleChat.Length);
+                Buffer.BlockCopy(User_ByteBroadMessage, 0, nullData, 16 + ObjData.Length, User_ByteBroadMessage.Length);
                 TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
             }
             catch (SocketException k)
@@ -778,26 +778,26 @@ namespace TelroNor.Net
         {
             try
             {
-                Byte[] User_ByteSingleChat = TelroNor.OAuth.RichTextBoxImageHelper.Instance.GetByteFromUser(u.ToUser);
-                TransCommand.ExamUserGroup m_SingleMessage = new TransCommand.ExamUserGroup();
-                m_SingleMessage.SID = u.SID;
-                m_SingleMessage.SSID = u.SSID;
-                m_SingleMessage.SchoolID = u.SchoolID;
-                m_SingleMessage.ExamID = u.ExamID;
-                m_SingleMessage.GroupID = u.GroupID;
-                m_SingleMessage.GroupName = u.GroupName;
-                m_SingleMessage.FromUserID = OAuthUserInfo.LocalUser.UserID;
-                byte[] ObjData = NetPublicFuncation.Proto_ObjectToBytes<TransCommand.ExamUserGroup>(m_SingleMessage);
+                Byte[] User_ByteUser = TelroNor.OAuth.RichTextBoxImageHelper.Instance.GetByteFromUser(u.ToUser);
+                TransCommand.ExamUserGroup m_UserGroup = new TransCommand.ExamUserGroup();
+                m_UserGroup.SID = u.SID;
+                m_UserGroup.SSID = u.SSID;
+                m_UserGroup.SchoolID = u.SchoolID;
+                m_UserGroup.ExamID = u.ExamID;
+                m_UserGroup.GroupID = u.GroupID;
+                m_UserGroup.GroupName = u.GroupName;
+                m_UserGroup.FromUserID = OAuthUserInfo.LocalUser.UserID;
+                byte[] ObjData = NetPublicFuncation.Proto_ObjectToBytes<TransCommand.ExamUserGroup>(m_UserGroup);
                 TransHeader transHeader = new TransHeader();
                 transHeader.MajorCmd = NetCmd.Cmd_InsertUser;
                 transHeader.MinorCmd = 0;
                 transHeader.Result = 0;
                 transHeader.Length = 16 + ObjData.Length;
                 byte[] CmdData = PropertysConvert.StructToBytes(transHeader);
-                byte[] nullData = new byte[User_ByteSingleChat.Length + 16 + ObjData.Length];
+                byte[] nullData = new byte[User_ByteUser.Length + 16 + ObjData.Length];
                 Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
                 Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
-                Buffer.BlockCopy(User_ByteSingleChat, 0, nullData, 16 + ObjData.Length, User_ByteSingleChat.Length);
+                Buffer.BlockCopy(User_ByteUser, 0, nullData, 16 + ObjData.Length, User_ByteUser.Length);
                 TelroNor.OAuth.TcpCore.Instance.cc.Send(nullData);
             }
             catch (SocketException k)
