@@ -39,11 +39,11 @@ namespace TelroNor.Net
         /// </summary>
         /// <param name="u">用户好友列表</param>
         /// <param name="UserId">用户ID</param>
-        /// <param name="D">添加关注后自动刷新列表方法</param>
+        /// <param name="refresh">添加关注后自动刷新列表方法</param>
         /// <param name="sender">用于调起UI窗体</param>
         /// <param name="e">用于查看返回参数，如返回中有错误提示应显示给用户</param>
         [MethodImpl(MethodImplOptions.Synchronized)]
-        public static void AttentionUserOK(User u, string UserId, Action D,
+        public static void AttentionUserOK(User u, string UserId, Action refresh,
             object sender, ReturnMessageEventArgs e)
         {
             //添加关注成功后进行UI更新
@@ -71,26 +71,26 @@ namespace TelroNor.Net
                     OAuth.OAuthUserInfo.lAttention.Remove(attention);
                 }
             }));
-            // D runs after Invoke returns, so the lists are already updated when the refresh reads
+            // refresh runs after Invoke returns, so the lists are already updated when it reads
             // them.
-            D();
+            refresh();
         }
         /// <summary>
         /// 对方删除我成功后处理方法
         /// </summary>
         /// <param name="df">接收删除消息</param>
-        /// <param name="D">删除后更新UI方法</param>
+        /// <param name="refresh">删除后更新UI方法</param>
         /// <param name="sender">用于调起UI窗体</param>
         /// <param name="e">用于查看返回参数，如返回中有错误提示应给用户</param>
         [MethodImpl(MethodImplOptions.Synchronized)]
-        public static void RemoveAttentionOK(DeleteFirend df, Action D,
+        public static void RemoveAttentionOK(DeleteFirend df, Action refresh,
             object sender, ReturnMessageEventArgs e)
         {
             //在服务器端未抛出异常，解除关系成功后进行UI更新
             App.Current.Dispatcher.Invoke(new Action(delegate
             {
                 // Flags 2 and 4 move an entry out of the friend list, into fans or into attention.
-                // Flags 1 and 3 only remove. Any other flag changes nothing, but D still runs.
+                // Flags 1 and 3 only remove. Any other flag changes nothing, but refresh still runs.
                 switch (df.Flag)
                 {
                     case 1:
@@ -117,7 +117,7 @@ namespace TelroNor.Net
                         break;
                 }
             }));
-            D();
+            refresh();
         }
         /// <summary>
         /// 考试信息接收方法

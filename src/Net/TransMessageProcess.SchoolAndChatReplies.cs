@@ -189,8 +189,8 @@ namespace TelroNor.Net
                 // group image never changes between joins; Next's upper bound is exclusive, so the
                 // range is Bg1 to Bg4.
                 Random ran = new Random(10);
-                var str =  ran.Next(1, 5);
-                chat_list.group_img.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"pack://application:,,,/Images/Bg" + str + ".png"));
+                var bgNumber =  ran.Next(1, 5);
+                chat_list.group_img.ImageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"pack://application:,,,/Images/Bg" + bgNumber + ".png"));
             }));
             
         }
@@ -227,16 +227,16 @@ namespace TelroNor.Net
                     schoolMain.Activate();
 
                     // The Course is serialized as a one-element array and read back as a list;
-                    // ocl2[0] is then the new course.
-                    var ocl2 = JsonConvert.DeserializeObject<List<O_Course>>(
+                    // newCourses[0] is then the new course.
+                    var newCourses = JsonConvert.DeserializeObject<List<O_Course>>(
                          JsonConvert.SerializeObject(new[] { c }));
-                    ocl2[0].exam = new System.Collections.ObjectModel.ObservableCollection<O_Examination>();
+                    newCourses[0].exam = new System.Collections.ObjectModel.ObservableCollection<O_Examination>();
                     // Inserting at index 0 keeps the newest course first in O_Course, matching the
                     // menu and flyout inserted at position 1 below.
-                    OAuthUserInfo.O_Course.Insert(0, ocl2[0]);
+                    OAuthUserInfo.O_Course.Insert(0, newCourses[0]);
 
-                    var menu = schoolMain.GetCourseMenu(new ObservableCollection<O_Course>(ocl2));
-                    var flyouts = schoolMain.GetCourseControl(new ObservableCollection<O_Course>(ocl2));
+                    var menu = schoolMain.GetCourseMenu(new ObservableCollection<O_Course>(newCourses));
+                    var flyouts = schoolMain.GetCourseControl(new ObservableCollection<O_Course>(newCourses));
                     // Index 1 keeps whatever sits at position 0 of the context menu and flyouts
                     // above the course entries; user menus go in at 0 in UserJoinSchool.
                     schoolMain.grid.ContextMenu.Items.Insert(1, menu);
@@ -245,7 +245,7 @@ namespace TelroNor.Net
 
                     PublicFunction.UpdateSchoolUserCount(schoolMain);
                     PublicFunction.CourseListLocalStatusHandle(schoolMain,
-                        new ObservableCollection<O_Course>(ocl2));
+                        new ObservableCollection<O_Course>(newCourses));
                 }));
             }
         }

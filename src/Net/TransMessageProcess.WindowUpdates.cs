@@ -212,10 +212,10 @@ namespace TelroNor.Net
 
             public void Run()
             {
-                TransCommand.School single = OAuthUserInfo.SchoolAttentionList.Where(p => p.ID == tp.SchoolID).SingleOrDefault();
-                int num = OAuthUserInfo.SchoolAttentionList.IndexOf(single);
-                single.ID = new string(single.ID.ToCharArray());
-                OAuthUserInfo.SchoolAttentionList[num] = single;
+                TransCommand.School school = OAuthUserInfo.SchoolAttentionList.Where(p => p.ID == tp.SchoolID).SingleOrDefault();
+                int index = OAuthUserInfo.SchoolAttentionList.IndexOf(school);
+                school.ID = new string(school.ID.ToCharArray());
+                OAuthUserInfo.SchoolAttentionList[index] = school;
             }
         }
 
