@@ -1171,7 +1171,7 @@ namespace TelroNor.Net
                 // the last entry and always present, even when the search returned nothing.
                 OAuthUserInfo.allschool = new ObservableCollection<School>(school);
                 Form.lbFindSchool.ItemsSource = OAuthUserInfo.allschool;
-                For_Elapsed(Form);
+                AfterSchoolSearchShown(Form);
                 School c = new School();
                 c.SchoolName = "没有找到?点击这里新增";
                 OAuthUserInfo.allschool.Add(c);

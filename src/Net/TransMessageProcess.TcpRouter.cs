@@ -87,7 +87,7 @@ namespace TelroNor.Net
         /// <summary>
         /// 学校搜索结果显示之后；界面已由调用方复位
         /// </summary>
-        public static void For_Elapsed(SchoolMain sm)
+        public static void AfterSchoolSearchShown(SchoolMain sm)
         {
         }
 
