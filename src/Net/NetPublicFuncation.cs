@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Net;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -17,27 +16,23 @@ namespace TelroNor.Net
 {
 	public static class NetPublicFuncation
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		static NetPublicFuncation()
 		{
 			defualtEncode = Encoding.GetEncoding("utf-8");
 			responseEncode = Encoding.GetEncoding("utf-8");
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static byte[] Proto_ObjectToBytes<T>(this T obj)
 		{
 			byte[] result;
 			using (MemoryStream memoryStream = new MemoryStream())
 			{
 				Serializer.Serialize<T>(memoryStream, obj);
-				byte[] array = memoryStream.ToArray();
-				result = array;
+				result = memoryStream.ToArray();
 			}
 			return result;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static T Proto_BytesToObject<T>(this byte[] bytes)
 		{
 			T result;
@@ -53,8 +48,7 @@ namespace TelroNor.Net
 		/// <summary>
 		/// 消息内容(JSON文本)转换为对象
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static T Proto_OffsetConvert<T>(string content)
+		public static T Json_StringToObject<T>(string content)
 		{
 			return JsonConvert.DeserializeObject<T>(content);
 		}
@@ -62,14 +56,12 @@ namespace TelroNor.Net
 		/// <summary>
 		/// 消息内容(JSON文本)中的文字部分
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static string FromByteString(this string content)
+		public static string ToPlainText(this string content)
 		{
 			List<TelroNor.ChatRichTextBox.MessageContent> lmc = JsonConvert.DeserializeObject<List<TelroNor.ChatRichTextBox.MessageContent>>(content);
 			return string.Concat(lmc.Where(mc => mc.msgType == TelroNor.ChatRichTextBox.MessageType.Text).Select(mc => mc.messageContent));
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static byte[] Object2Bytes(this object obj)
 		{
 			byte[] array = new byte[Marshal.SizeOf(obj)];
@@ -85,7 +77,6 @@ namespace TelroNor.Net
 			return array;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static T Bytes2Object<T>(this byte[] buff)
 		{
 			object obj;
@@ -98,10 +89,9 @@ namespace TelroNor.Net
 			{
 				handle.Free();
 			}
-			return (T)((object)obj);
+			return (T)obj;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static byte[] StructureToByte<T>(this T structure)
 		{
 			int num = Marshal.SizeOf(typeof(T));
@@ -119,7 +109,6 @@ namespace TelroNor.Net
 			return array;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static T ByteToStructure<T>(this byte[] dataBuffer)
 		{
 			object obj = null;
@@ -134,10 +123,9 @@ namespace TelroNor.Net
 			{
 				Marshal.FreeHGlobal(ptr);
 			}
-			return (T)((object)obj);
+			return (T)obj;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static byte[] ObjectToBytes(this object obj)
 		{
 			byte[] result;
@@ -150,7 +138,6 @@ namespace TelroNor.Net
 			return result;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static object BytesToObject(this byte[] bytes)
 		{
 			object result;
@@ -162,7 +149,6 @@ namespace TelroNor.Net
 			return result;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static string WebRequestGet(string postUrl, string cookies, string _strReferer)
 		{
 			string text = string.Empty;
@@ -179,8 +165,8 @@ namespace TelroNor.Net
 				}
 				if (!string.IsNullOrEmpty(_strReferer))
 				{
-					HttpWebRequest httpWebRequest2 = webRequest as HttpWebRequest;
-					httpWebRequest2.Referer = _strReferer;
+					HttpWebRequest httpWebRequest = webRequest as HttpWebRequest;
+					httpWebRequest.Referer = _strReferer;
 				}
 				HttpWebResponse httpWebResponse;
 				try
@@ -202,7 +188,6 @@ namespace TelroNor.Net
 			return text;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static string WebRequestPost(string postUrl, string postData, string _strReferer, Encoding resquestEn, Encoding responseEn, string cookies)
 		{
 			string text = string.Empty;
@@ -216,7 +201,7 @@ namespace TelroNor.Net
 				WebRequest webRequest = WebRequest.Create(postUrl);
 				webRequest.Method = "POST";
 				webRequest.ContentType = "application/x-www-form-urlencoded";
-				webRequest.ContentLength = (long)bytes.Length;
+				webRequest.ContentLength = bytes.Length;
 				webRequest.Timeout = 30000;
 				HttpWebRequest httpWebRequest = webRequest as HttpWebRequest;
 				httpWebRequest.ServicePoint.Expect100Continue = false;
@@ -258,16 +243,13 @@ namespace TelroNor.Net
 			return text;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static async Task<string> CheckUpdate(string UpdateURL, string ver)
 		{
 			string data;
 			string result;
-			string msg;
 			Dictionary<string, string> updateDic;
 			data = await TaskEx.Run<string>(() => NetPublicFuncation.WebRequestGet(UpdateURL + ver, null, null));
-			msg = data;
-			updateDic = JsonConvert.DeserializeObject<Dictionary<string, string>>(msg);
+			updateDic = JsonConvert.DeserializeObject<Dictionary<string, string>>(data);
 			result = ((updateDic != null && updateDic.Count > 0) ? updateDic["downloadURL"] : "");
 			return result;
 		}

@@ -39,11 +39,11 @@ namespace TelroNor.Net
         /// </summary>
         /// <param name="u">用户好友列表</param>
         /// <param name="UserId">用户ID</param>
-        /// <param name="D">添加关注后自动刷新列表方法</param>
+        /// <param name="refresh">添加关注后自动刷新列表方法</param>
         /// <param name="sender">用于调起UI窗体</param>
         /// <param name="e">用于查看返回参数，如返回中有错误提示应显示给用户</param>
         [MethodImpl(MethodImplOptions.Synchronized)]
-        public static void AttentionUserOK(User u, string UserId, Action D,
+        public static void AttentionUserOK(User u, string UserId, Action refresh,
             object sender, ReturnMessageEventArgs e)
         {
             //添加关注成功后进行UI更新
@@ -71,53 +71,53 @@ namespace TelroNor.Net
                     OAuth.OAuthUserInfo.lAttention.Remove(attention);
                 }
             }));
-            // D runs after Invoke returns, so the lists are already updated when the refresh reads
+            // refresh runs after Invoke returns, so the lists are already updated when it reads
             // them.
-            D();
+            refresh();
         }
         /// <summary>
         /// 对方删除我成功后处理方法
         /// </summary>
         /// <param name="df">接收删除消息</param>
-        /// <param name="D">删除后更新UI方法</param>
+        /// <param name="refresh">删除后更新UI方法</param>
         /// <param name="sender">用于调起UI窗体</param>
         /// <param name="e">用于查看返回参数，如返回中有错误提示应给用户</param>
         [MethodImpl(MethodImplOptions.Synchronized)]
-        public static void RemoveAttentionOK(DeleteFirend df, Action D,
+        public static void RemoveAttentionOK(DeleteFirend df, Action refresh,
             object sender, ReturnMessageEventArgs e)
         {
             //在服务器端未抛出异常，解除关系成功后进行UI更新
             App.Current.Dispatcher.Invoke(new Action(delegate
             {
                 // Flags 2 and 4 move an entry out of the friend list, into fans or into attention.
-                // Flags 1 and 3 only remove. Any other flag changes nothing, but D still runs.
+                // Flags 1 and 3 only remove. Any other flag changes nothing, but refresh still runs.
                 switch (df.Flag)
                 {
                     case 1:
-                        UserFriend from1 = OAuth.OAuthUserInfo.lAttention.Where(p => p.ToUser.UserID == df.ToUserID).SingleOrDefault();
+                        UserFriend attention = OAuth.OAuthUserInfo.lAttention.Where(p => p.ToUser.UserID == df.ToUserID).SingleOrDefault();
                         // When no entry matches, Remove(null) finds nothing and does no harm.
-                        OAuth.OAuthUserInfo.lAttention.Remove(from1);
+                        OAuth.OAuthUserInfo.lAttention.Remove(attention);
                         break;
                     case 2:
-                        UserFriend from2 = OAuth.OAuthUserInfo.lFirend.Where(p => p.ToUser.UserID == df.ToUserID).SingleOrDefault();
-                        OAuth.OAuthUserInfo.lFirend.Remove(from2);
+                        UserFriend friendToFan = OAuth.OAuthUserInfo.lFirend.Where(p => p.ToUser.UserID == df.ToUserID).SingleOrDefault();
+                        OAuth.OAuthUserInfo.lFirend.Remove(friendToFan);
                         // For flags 2 and 4, a missing friend entry moves nothing.
-                        if (from2 != null)
-                            OAuth.OAuthUserInfo.lFans.Add(from2);
+                        if (friendToFan != null)
+                            OAuth.OAuthUserInfo.lFans.Add(friendToFan);
                         break;
                     case 3:
-                        UserFriend from3 = OAuth.OAuthUserInfo.lFans.Where(p => p.ToUser.UserID == df.ToUserID).SingleOrDefault();
-                        OAuth.OAuthUserInfo.lFans.Remove(from3);
+                        UserFriend fan = OAuth.OAuthUserInfo.lFans.Where(p => p.ToUser.UserID == df.ToUserID).SingleOrDefault();
+                        OAuth.OAuthUserInfo.lFans.Remove(fan);
                         break;
                     case 4:
-                        UserFriend from4 = OAuth.OAuthUserInfo.lFirend.Where(p => p.ToUser.UserID == df.ToUserID).SingleOrDefault();
-                        OAuth.OAuthUserInfo.lFirend.Remove(from4);
-                        if (from4 != null)
-                            OAuth.OAuthUserInfo.lAttention.Add(from4);
+                        UserFriend friendToAttention = OAuth.OAuthUserInfo.lFirend.Where(p => p.ToUser.UserID == df.ToUserID).SingleOrDefault();
+                        OAuth.OAuthUserInfo.lFirend.Remove(friendToAttention);
+                        if (friendToAttention != null)
+                            OAuth.OAuthUserInfo.lAttention.Add(friendToAttention);
                         break;
                 }
             }));
-            D();
+            refresh();
         }
         /// <summary>
         /// 考试信息接收方法
@@ -167,12 +167,12 @@ namespace TelroNor.Net
                         p => p.ID == e.ID).SingleOrDefault();
                     if (exam != null)
                     {
-                        int a = OAuth.OAuthUserInfo.O_Course[i].exam.IndexOf(exam);
+                        int index = OAuth.OAuthUserInfo.O_Course[i].exam.IndexOf(exam);
                         // The scores are copied into a new ObservableCollection and bound to the
                         // grid, so later changes to this stored list show up in the window.
-                        OAuth.OAuthUserInfo.O_Course[i].exam[a].ExamScoreInfoList =
+                        OAuth.OAuthUserInfo.O_Course[i].exam[index].ExamScoreInfoList =
                             new ObservableCollection<ExamScoreInfo>(e.ScoreInfo);
-                        winExamWindow.dgScoreList.ItemsSource = OAuth.OAuthUserInfo.O_Course[i].exam[a].ExamScoreInfoList;
+                        winExamWindow.dgScoreList.ItemsSource = OAuth.OAuthUserInfo.O_Course[i].exam[index].ExamScoreInfoList;
                         winExamWindow.txtExamInfo.Text = "考试已完成,学员分数如下表所示：";
                         break;
                     }

@@ -95,12 +95,12 @@ namespace TelroNor.Net
                 System.Drawing.Image image = TelroNor.ChatRichTextBox.ImageCovertHelper.ToBitmap(bi);
                 Byte[] User_ByteGroupChatPicture = TelroNor.Other.ImageHelper.ImageToBytes(image);
 
-                TransCommand.GroupChatPicture m_SingleMessage = new TransCommand.GroupChatPicture();
-                m_SingleMessage.FromUserID = OAuthUserInfo.LocalUser.UserID;
-                m_SingleMessage.SchoolID = OAuthUserInfo.CurrentSchool.ID;
-                m_SingleMessage.ExamID = OAuthUserInfo.CurrentExam.ID;
-                m_SingleMessage.PictrueFile = ImgFile;
-                byte[] ObjData = NetPublicFuncation.Proto_ObjectToBytes<TransCommand.GroupChatPicture>(m_SingleMessage);
+                TransCommand.GroupChatPicture m_GroupPicture = new TransCommand.GroupChatPicture();
+                m_GroupPicture.FromUserID = OAuthUserInfo.LocalUser.UserID;
+                m_GroupPicture.SchoolID = OAuthUserInfo.CurrentSchool.ID;
+                m_GroupPicture.ExamID = OAuthUserInfo.CurrentExam.ID;
+                m_GroupPicture.PictrueFile = ImgFile;
+                byte[] ObjData = NetPublicFuncation.Proto_ObjectToBytes<TransCommand.GroupChatPicture>(m_GroupPicture);
                 TransHeader transHeader = new TransHeader();
                 transHeader.MajorCmd = NetCmd.Cmd_GroupPictrue;
                 transHeader.MinorCmd = 0;
@@ -368,7 +368,7 @@ namespace TelroNor.Net
             {
                 // Same shared-template handling as the single chat: read the template, then clear
                 // it before building the next message.
-                Byte[] User_ByteSingleChat = TelroNor.OAuth.RichTextBoxImageHelper.Instance.GetByteFromParagraphUseDataTemplateString(Content);
+                Byte[] User_ByteGroupChat = TelroNor.OAuth.RichTextBoxImageHelper.Instance.GetByteFromParagraphUseDataTemplateString(Content);
                 String StrDataTemplate = TelroNor.OAuth.RichTextBoxImageHelper.Instance.DataTemplateString;
                 TelroNor.OAuth.RichTextBoxImageHelper.Instance.DataTemplateString = null;
                 TransCommand.GroupChatMessage m_GroupMessage = new TransCommand.GroupChatMessage();
@@ -389,10 +389,10 @@ namespace TelroNor.Net
                 transHeader.Result = 0;
                 transHeader.Length = 16 + ObjData.Length;
                 byte[] CmdData = PropertysConvert.StructToBytes(transHeader);
-                byte[] nullData = new byte[User_ByteSingleChat.Length + 16 + ObjData.Length];
+                byte[] nullData = new byte[User_ByteGroupChat.Length + 16 + ObjData.Length];
                 Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
                 Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
-                Buffer.BlockCopy(User_ByteSingleChat, 0, nullData, 16 + ObjData.Length, User_ByteSingleChat.Length);
+                Buffer.BlockCopy(User_ByteGroupChat, 0, nullData, 16 + ObjData.Length, User_ByteGroupChat.Length);
                 TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
             }
             catch (SocketException k)
@@ -411,7 +411,7 @@ namespace TelroNor.Net
             {
                 // Same ordering as the other chat senders: convert the paragraph first, since that
                 // call fills DataTemplateString.
-                Byte[] User_ByteSingleChat = TelroNor.OAuth.RichTextBoxImageHelper.Instance.GetByteFromParagraphUseDataTemplateString(Content);
+                Byte[] User_ByteBroadMessage = TelroNor.OAuth.RichTextBoxImageHelper.Instance.GetByteFromParagraphUseDataTemplateString(Content);
                 String StrDataTemplate = TelroNor.OAuth.RichTextBoxImageHelper.Instance.DataTemplateString;
                 TelroNor.OAuth.RichTextBoxImageHelper.Instance.DataTemplateString = null;
                 TransCommand.BroadMessage m_BroadMessage = new TransCommand.BroadMessage();
@@ -432,10 +432,10 @@ namespace TelroNor.Net
                 transHeader.Result = 0;
                 transHeader.Length = 16 + ObjData.Length;
                 byte[] CmdData = PropertysConvert.StructToBytes(transHeader);
-                byte[] nullData = new byte[User_ByteSingleChat.Length + 16 + ObjData.Length];
+                byte[] nullData = new byte[User_ByteBroadMessage.Length + 16 + ObjData.Length];
                 Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
                 Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
-                Buffer.BlockCopy(User_ByteSingleChat, 0, nullData, 16 + ObjData.Length, User_ByteSingleChat.Length);
+                Buffer.BlockCopy(User_ByteBroadMessage, 0, nullData, 16 + ObjData.Length, User_ByteBroadMessage.Length);
                 TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
             }
             catch (SocketException k)
@@ -732,10 +732,10 @@ namespace TelroNor.Net
                     for (int k = 0; k < OAuthUserInfo.O_Course[j].exam.Count; k++)
                     {
                         var s = from p in OAuthUserInfo.O_Course[j].exam[k].user where p.UserID == u.UserID select p;
-                        User school = s.SingleOrDefault();
-                        if (school != null)
+                        User member = s.SingleOrDefault();
+                        if (member != null)
                         {
-                            int index = OAuthUserInfo.O_Course[j].exam[k].user.IndexOf(school);
+                            int index = OAuthUserInfo.O_Course[j].exam[k].user.IndexOf(member);
                             OAuthUserInfo.O_Course[j].exam[k].user[index].ExamStatus = ExamStatus.结束考试;
                             // The break ends only the inner loop over exams, so later courses are
                             // still searched.
@@ -778,26 +778,26 @@ namespace TelroNor.Net
         {
             try
             {
-                Byte[] User_ByteSingleChat = TelroNor.OAuth.RichTextBoxImageHelper.Instance.GetByteFromUser(u.ToUser);
-                TransCommand.ExamUserGroup m_SingleMessage = new TransCommand.ExamUserGroup();
-                m_SingleMessage.SID = u.SID;
-                m_SingleMessage.SSID = u.SSID;
-                m_SingleMessage.SchoolID = u.SchoolID;
-                m_SingleMessage.ExamID = u.ExamID;
-                m_SingleMessage.GroupID = u.GroupID;
-                m_SingleMessage.GroupName = u.GroupName;
-                m_SingleMessage.FromUserID = OAuthUserInfo.LocalUser.UserID;
-                byte[] ObjData = NetPublicFuncation.Proto_ObjectToBytes<TransCommand.ExamUserGroup>(m_SingleMessage);
+                Byte[] User_ByteUser = TelroNor.OAuth.RichTextBoxImageHelper.Instance.GetByteFromUser(u.ToUser);
+                TransCommand.ExamUserGroup m_UserGroup = new TransCommand.ExamUserGroup();
+                m_UserGroup.SID = u.SID;
+                m_UserGroup.SSID = u.SSID;
+                m_UserGroup.SchoolID = u.SchoolID;
+                m_UserGroup.ExamID = u.ExamID;
+                m_UserGroup.GroupID = u.GroupID;
+                m_UserGroup.GroupName = u.GroupName;
+                m_UserGroup.FromUserID = OAuthUserInfo.LocalUser.UserID;
+                byte[] ObjData = NetPublicFuncation.Proto_ObjectToBytes<TransCommand.ExamUserGroup>(m_UserGroup);
                 TransHeader transHeader = new TransHeader();
                 transHeader.MajorCmd = NetCmd.Cmd_InsertUser;
                 transHeader.MinorCmd = 0;
                 transHeader.Result = 0;
                 transHeader.Length = 16 + ObjData.Length;
                 byte[] CmdData = PropertysConvert.StructToBytes(transHeader);
-                byte[] nullData = new byte[User_ByteSingleChat.Length + 16 + ObjData.Length];
+                byte[] nullData = new byte[User_ByteUser.Length + 16 + ObjData.Length];
                 Buffer.BlockCopy(CmdData, 0, nullData, 0, 16);
                 Buffer.BlockCopy(ObjData, 0, nullData, 16, ObjData.Length);
-                Buffer.BlockCopy(User_ByteSingleChat, 0, nullData, 16 + ObjData.Length, User_ByteSingleChat.Length);
+                Buffer.BlockCopy(User_ByteUser, 0, nullData, 16 + ObjData.Length, User_ByteUser.Length);
                 TelroNor.OAuth.TcpCore.Instance.Current.Send(nullData);
             }
             catch (SocketException k)
@@ -870,11 +870,11 @@ namespace TelroNor.Net
 
             if (!Form.Dispatcher.CheckAccess())
             {
-                Action ac_CleintAddSchoolAttention = () =>
+                Action reenter = () =>
                 {
                     MessageProcess_ConnectToServer();
                 };
-                Form.Dispatcher.Invoke(ac_CleintAddSchoolAttention);
+                Form.Dispatcher.Invoke(reenter);
             }
         }
         #endregion
@@ -1009,10 +1009,10 @@ namespace TelroNor.Net
                 for (int k = 0; k < OAuthUserInfo.O_Course[j].exam.Count; k++)
                 {
                     var s = from p in OAuthUserInfo.O_Course[j].exam[k].user where p.UserID == u.UserID select p;
-                    User school = s.SingleOrDefault();
-                    if (school != null)
+                    User member = s.SingleOrDefault();
+                    if (member != null)
                     {
-                        int index = OAuthUserInfo.O_Course[j].exam[k].user.IndexOf(school);
+                        int index = OAuthUserInfo.O_Course[j].exam[k].user.IndexOf(member);
                         // Status and time string come from the server's copy of the user.
                         OAuthUserInfo.O_Course[j].exam[k].user[index].ExamStatus = u.ExamStatus;
                         OAuthUserInfo.O_Course[j].exam[k].user[index].CurrentTimeString = u.CurrentTimeString;
@@ -1033,20 +1033,20 @@ namespace TelroNor.Net
             var s = from p in OAuthUserInfo.lFans where p.ToUser.UserID == result.ToUser.UserID select p;
             var f = from p in OAuthUserInfo.lFirend where p.ToUser.UserID == result.ToUser.UserID select p;
 
-            TransCommand.UserFriend removeIn = s.SingleOrDefault();
-            if (removeIn != null)
+            TransCommand.UserFriend fan = s.SingleOrDefault();
+            if (fan != null)
             {
-                OAuthUserInfo.lFans.Remove(removeIn);
+                OAuthUserInfo.lFans.Remove(fan);
             }
-            TransCommand.UserFriend removeout = a.SingleOrDefault();
-            if (removeout != null)
+            TransCommand.UserFriend attention = a.SingleOrDefault();
+            if (attention != null)
             {
-                OAuthUserInfo.lAttention.Remove(removeout);
+                OAuthUserInfo.lAttention.Remove(attention);
             }
-            TransCommand.UserFriend remove = f.SingleOrDefault();
-            if (remove != null)
+            TransCommand.UserFriend friend = f.SingleOrDefault();
+            if (friend != null)
             {
-                OAuthUserInfo.lFirend.Remove(remove);
+                OAuthUserInfo.lFirend.Remove(friend);
             }
             // Added whether or not it was removed first, so after the removal above the friend
             // list holds exactly one entry for this user.
@@ -1063,20 +1063,20 @@ namespace TelroNor.Net
             var a = from p in OAuthUserInfo.lAttention where p.ToUser.UserID == result.ToUser.UserID select p;
             var s = from p in OAuthUserInfo.lFans where p.ToUser.UserID == result.ToUser.UserID select p;
             var f = from p in OAuthUserInfo.lFirend where p.ToUser.UserID == result.ToUser.UserID select p;
-            TransCommand.UserFriend removewin = s.SingleOrDefault();
-            if (removewin != null)
+            TransCommand.UserFriend fan = s.SingleOrDefault();
+            if (fan != null)
             {
-                OAuthUserInfo.lFans.Remove(removewin);
+                OAuthUserInfo.lFans.Remove(fan);
             }
-            TransCommand.UserFriend removeout = a.SingleOrDefault();
-            if (removeout != null)
+            TransCommand.UserFriend attention = a.SingleOrDefault();
+            if (attention != null)
             {
-                OAuthUserInfo.lAttention.Remove(removeout);
+                OAuthUserInfo.lAttention.Remove(attention);
             }
-            TransCommand.UserFriend removein = f.SingleOrDefault();
-            if (removein != null)
+            TransCommand.UserFriend friend = f.SingleOrDefault();
+            if (friend != null)
             {
-                OAuthUserInfo.lFirend.Remove(removein);
+                OAuthUserInfo.lFirend.Remove(friend);
             }
         }
         /// <summary>
@@ -1101,15 +1101,15 @@ namespace TelroNor.Net
             // list; an existing friend entry is not removed first.
             var a = from p in OAuthUserInfo.lAttention where p.ToUser.UserID == result.ToUser.UserID select p;
             var s = from p in OAuthUserInfo.lFans where p.ToUser.UserID == result.ToUser.UserID select p;
-            TransCommand.UserFriend remove = a.SingleOrDefault();
-            if (remove != null)
+            TransCommand.UserFriend attention = a.SingleOrDefault();
+            if (attention != null)
             {
-                OAuthUserInfo.lAttention.Remove(remove);
+                OAuthUserInfo.lAttention.Remove(attention);
             }
-            TransCommand.UserFriend remove2 = s.SingleOrDefault();
-            if (remove2 != null)
+            TransCommand.UserFriend fan = s.SingleOrDefault();
+            if (fan != null)
             {
-                OAuthUserInfo.lFans.Remove(remove2);
+                OAuthUserInfo.lFans.Remove(fan);
             }
             OAuthUserInfo.lFirend.Add(result);
         }
@@ -1171,7 +1171,7 @@ namespace TelroNor.Net
                 // the last entry and always present, even when the search returned nothing.
                 OAuthUserInfo.allschool = new ObservableCollection<School>(school);
                 Form.lbFindSchool.ItemsSource = OAuthUserInfo.allschool;
-                For_Elapsed(Form);
+                AfterSchoolSearchShown(Form);
                 School c = new School();
                 c.SchoolName = "没有找到?点击这里新增";
                 OAuthUserInfo.allschool.Add(c);
@@ -1252,8 +1252,7 @@ namespace TelroNor.Net
         {
             TransCommand.AllowedUserMessage uam = NetPublicFuncation.Proto_BytesToObject<TransCommand.AllowedUserMessage>(ObjData);
             // Only the first course is searched for the exam.
-            var s = from p in OAuthUserInfo.O_Course[0].exam where p.ID == uam.ExamID select p;
-            TelroNor.OAuth.O_Examination index = OAuthUserInfo.O_Course[0].exam.Where(p => p.ID == uam.ExamID).SingleOrDefault();
+            TelroNor.OAuth.O_Examination target = OAuthUserInfo.O_Course[0].exam.Where(p => p.ID == uam.ExamID).SingleOrDefault();
             // A permission already held for the same exam, school and user is replaced, so only
             // one stays in the list.
             var a = from p in OAuthUserInfo.O_AllowedUserMessage where p.ExamID == uam.ExamID && p.SchoolID == uam.SchoolID && p.UserID == uam.UserID select p;
@@ -1263,9 +1262,9 @@ namespace TelroNor.Net
                 OAuthUserInfo.O_AllowedUserMessage.Remove(AllowedUserMessage);
             }
             OAuthUserInfo.O_AllowedUserMessage.Add(uam);
-            // If the exam is not in the first course, index is null, IndexOf returns -1 and the
+            // If the exam is not in the first course, target is null, IndexOf returns -1 and the
             // indexer throws.
-            OAuthUserInfo.O_Course[0].exam[OAuthUserInfo.O_Course[0].exam.IndexOf(index)].user.Add(uam.user);
+            OAuthUserInfo.O_Course[0].exam[OAuthUserInfo.O_Course[0].exam.IndexOf(target)].user.Add(uam.user);
             // The data is updated before this check, so it stays current even when the welcome
             // screen is showing and no view refresh happens.
             if (System.Windows.Application.Current.MainWindow is Welvidex_Main)

@@ -11,8 +11,8 @@ namespace TelroNor.Net
     {
         /// <summary>
         /// Routes a reply of the TCP side (TcpCore) on its MajorCmd, which is the request's, to
-        /// its handler in TransMessageProcess.4.cs. As in TransProcess, commands without a case
-        /// are ignored and exceptions are swallowed.
+        /// its handler in TransMessageProcess.TcpCommands.cs. As in TransProcess, commands
+        /// without a case are ignored and exceptions are swallowed.
         /// </summary>
         public static void TcpProcess(TransHeader header, byte[] ObjData)
         {
@@ -87,7 +87,7 @@ namespace TelroNor.Net
         /// <summary>
         /// 学校搜索结果显示之后；界面已由调用方复位
         /// </summary>
-        public static void For_Elapsed(SchoolMain sm)
+        public static void AfterSchoolSearchShown(SchoolMain sm)
         {
         }
 
