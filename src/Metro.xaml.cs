@@ -24,11 +24,11 @@ namespace TelroNor
 
         private void Metro_Loaded(object sender, RoutedEventArgs e)
         {
-            List<aaa> aaaa = new List<aaa>();
+            List<ScoreListRow> rows = new List<ScoreListRow>();
 
             for (int i = 0; i < 100;i++ )
             {
-                aaaa.Add(new aaa()
+                rows.Add(new ScoreListRow()
                 {
                     AddDateTime = "2016-08-12 17:08:12",
                     NickName = "韩 " + i
@@ -37,7 +37,7 @@ namespace TelroNor
 
             // Each of the 100 rows holds the same timestamp and differs only by its index in
             // NickName, so 0 to 99.
-            dgScoreList.ItemsSource = aaaa;
+            dgScoreList.ItemsSource = rows;
 
         }
 
@@ -53,7 +53,7 @@ namespace TelroNor
     /// Row type for the score grid; the grid generates its columns from these two public
     /// properties.
     /// </summary>
-    public class aaa
+    public class ScoreListRow
     {
         public string NickName { get; set; }
         public string AddDateTime { get; set; }
