@@ -1,6 +1,0 @@
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
-
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
