@@ -24,7 +24,7 @@ namespace TelroNor
     {
         String Action = string.Empty;
         private DispatcherTimer timerExamTask = new DispatcherTimer();
-        bool flag = false;
+        bool closeConfirmed = false;
 
         //试卷对象
         O_Examination exam;
@@ -119,10 +119,10 @@ namespace TelroNor
                 var postData = OAuthFunc.PostForm("http://" + URLConfig.Dic_URL["ExamHost"] + "/EA/ExamPaper.ashx", param);
                 String getData = await postData;
 
-                var ids = Newtonsoft.Json.JsonConvert.DeserializeObject<ShowMessage>(getData);
+                var reply = Newtonsoft.Json.JsonConvert.DeserializeObject<ShowMessage>(getData);
                 // The server returns the new progress ID in Message, and it replaces the stored
                 // one.
-                md.ProgressID = ids.Message;
+                md.ProgressID = reply.Message;
                 PublicProperty.PS.Md.AttachInfo = Newtonsoft.Json.JsonConvert.SerializeObject(md);
             }
 
@@ -165,11 +165,11 @@ namespace TelroNor
         //关闭窗口事件      
         async void ExamWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            // The first close attempt is always cancelled because flag starts false; the dialog
-            // then decides, and the Close call below re-enters this handler with flag set, so that
+            // The first close attempt is always cancelled because closeConfirmed starts false; the
+            // dialog then decides, and the Close call below re-enters this handler with it set, so that
             // pass is let through without asking again.
-            e.Cancel = !flag;
-            if (flag)
+            e.Cancel = !closeConfirmed;
+            if (closeConfirmed)
                 return;
             var mySettings = new MetroDialogSettings()
             {
@@ -182,25 +182,25 @@ namespace TelroNor
 
             MessageDialogResult result = await this.ShowMessageAsync("您确定关闭嘛？", "关闭窗口后，考试会被迫终止",
                 MessageDialogStyle.AffirmativeAndNegative, mySettings);
-            // Only an affirmative answer sets flag, so cancelling the dialog leaves the window
+            // Only an affirmative answer sets closeConfirmed, so cancelling the dialog leaves the window
             // open and the next close asks again.
-            flag = (result == MessageDialogResult.Affirmative);
-            if (flag)
+            closeConfirmed = (result == MessageDialogResult.Affirmative);
+            if (closeConfirmed)
             {
                 // Removing the entry here lets the window be added again under the same type-name
                 // key the next time one loads.
                 PublicProperty.GlobalWindows.Remove(this.GetType().Name);//从全局窗口集合移除
 
                 //向服务器发送消息
-                byte[] myheartbeat = MyClientSocket.CreateCommand(UserCommand.ExamWindowClosed, true);
+                byte[] buffer = MyClientSocket.CreateCommand(UserCommand.ExamWindowClosed, true);
                 // The server is told about the close before the timer stops and the browser is
                 // disposed, so the notice goes out even if teardown fails.
-                MyClientSocket.ws.Send(myheartbeat, 0, myheartbeat.Length);
+                MyClientSocket.ws.Send(buffer, 0, buffer.Length);
 
                 //客户端停止计时
                 timerExamTask.Stop();
-                // The browser is disposed before Close, so nothing should touch it once flag is
-                // true.
+                // The browser is disposed before Close, so nothing should touch it once closeConfirmed
+                // is true.
                 browser.Dispose();
                 this.Close();
             }
