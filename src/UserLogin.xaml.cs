@@ -72,11 +72,11 @@ namespace TelroNor
             // button the user picks.
             if (!string.IsNullOrWhiteSpace(upURL))
             {
-                MessageBoxEx ex = new MessageBoxEx();
-                ex.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
-                ex.Title = "错误";
-                ex.txtMessage.Text = "程序已更新！";
-                if ((bool)ex.ShowDialog())
+                MessageBoxEx updateNotice = new MessageBoxEx();
+                updateNotice.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
+                updateNotice.Title = "错误";
+                updateNotice.txtMessage.Text = "程序已更新！";
+                if ((bool)updateNotice.ShowDialog())
                 {
                     Uri updateUri;
                     // Only absolute http or https addresses are opened, so the server reply cannot
@@ -108,7 +108,7 @@ namespace TelroNor
         private void BtnLogin_Click(object sender, RoutedEventArgs e)
         {
 
-            string strAcc = string.Empty;
+            string account = string.Empty;
 
             // Typed text wins over the selected saved account; with neither present focus returns
             // to the name box.
@@ -119,11 +119,11 @@ namespace TelroNor
                     txtUserName.Focus();
                     return;
                 }
-                strAcc = (txtUserName.SelectedValue as LoalUserInfo).Account;
+                account = (txtUserName.SelectedValue as LoalUserInfo).Account;
             }
             else
             {
-                strAcc = txtUserName.Text;
+                account = txtUserName.Text;
             }
 
 
@@ -139,10 +139,10 @@ namespace TelroNor
             this.BtnLogin.IsEnabled = false;
             this.IsIndeterminatePB.Visibility = Visibility.Visible;
 
-            Encrypt Encrypt = new Encrypt();
+            Encrypt encrypt = new Encrypt();
 
-            User ul = new User();
-            ul.UserName = strAcc;
+            User user = new User();
+            user.UserName = account;
 
             string newPass = string.Empty;
 
@@ -150,25 +150,25 @@ namespace TelroNor
             // with the marker stripped; any other entry is encrypted first.
             if (txtPassword.Password.IndexOf("PWD_CHANGED") < 0)
             {
-                newPass = Encrypt.GetEncryptPassword(txtPassword.Password);
+                newPass = encrypt.GetEncryptPassword(txtPassword.Password);
             }
             else
             {
                 newPass = txtPassword.Password.Replace("PWD_CHANGED", "");
             }
 
-            ul.UserPassword = newPass;
+            user.UserPassword = newPass;
 
-             ul.OS = System.Environment.OSVersion.Version.ToString();
+             user.OS = System.Environment.OSVersion.Version.ToString();
 
             
 
-            byte[] buffer = MyClientSocket.CreateCommand<User>(UserCommand.LOGIN, ul);
+            byte[] buffer = MyClientSocket.CreateCommand<User>(UserCommand.LOGIN, user);
             MyClientSocket.ws.Send(buffer, 0, buffer.Length);
             // Credentials are kept after the send, so they hold the values of the latest attempt
             // whatever the server answers.
-            OAuthFunc.UserName = ul.UserName;
-            OAuthFunc.Password = ul.UserPassword;
+            OAuthFunc.UserName = user.UserName;
+            OAuthFunc.Password = user.UserPassword;
 
             e.Handled = true;
         }
@@ -199,7 +199,7 @@ namespace TelroNor
 
                 if (luInfo != null)
                 {
-                    this.DataContext = (object)luInfo;
+                    this.DataContext = luInfo;
                     this.ckbIsRemember.IsChecked = luInfo.IsRemember;
                     this.ckbIsAutoLogin.IsChecked = luInfo.IsAutoLogin;
                     txtPassword.Password = luInfo.AccountPassword;
