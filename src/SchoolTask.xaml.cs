@@ -123,16 +123,16 @@ namespace TelroNor
             btnLoadTask.Visibility = Visibility.Visible;
 
             // A school no longer followed has no entry in the attention list to refresh.
-            School single = OAuthUserInfo.SchoolAttentionList.Where(p => p.ID == SchoolID).SingleOrDefault();
-            if (single == null)
+            School school = OAuthUserInfo.SchoolAttentionList.Where(p => p.ID == SchoolID).SingleOrDefault();
+            if (school == null)
                 return;
-            int num = OAuthUserInfo.SchoolAttentionList.IndexOf(single);
+            int index = OAuthUserInfo.SchoolAttentionList.IndexOf(school);
 
             // Assigning a new string instance to ID and writing the item back into the list is
-            // what lets bindings on the attention list see a change, per the original comment.
-            single.ID = new string(single.ID.ToCharArray());//一定要赋值，不然绑定不了
+            // what lets bindings on the attention list see a change.
+            school.ID = new string(school.ID.ToCharArray());//一定要赋值，不然绑定不了
 
-            OAuthUserInfo.SchoolAttentionList[num] = single;
+            OAuthUserInfo.SchoolAttentionList[index] = school;
         }
 
         /// <summary>
