@@ -174,15 +174,12 @@ namespace TelroNor
         /// </summary>
         public List<T> GetMany<T>(List<T> listData, int pageIndex, int pageSize, out int totalRecord)
         {
-            totalRecord = 0;
-            var list = listData;
-            totalRecord = list.Count();
+            totalRecord = listData.Count();
             if (totalRecord <= 0)
             {
                 return new List<T>();
             }
-            list = list.Skip((pageIndex - 1) * pageSize).Take(pageSize).ToList();
-            return list.ToList();
+            return listData.Skip((pageIndex - 1) * pageSize).Take(pageSize).ToList();
         }
 
         /// <summary>
