@@ -78,10 +78,9 @@ namespace TelroNor
         /// </summary>
         public void SendSchoolInfo()
         {
-            School schoolInfo = new School();
             // A JSON round trip gives a separate copy, so the shared CurrentSchool is not changed
             // by the values taken from the form.
-            schoolInfo = JsonConvert.DeserializeObject<School>(JsonConvert.SerializeObject(OAuthUserInfo.CurrentSchool));
+            School schoolInfo = JsonConvert.DeserializeObject<School>(JsonConvert.SerializeObject(OAuthUserInfo.CurrentSchool));
             // The numeric box may hold a fraction, which is rounded to an int here.
             schoolInfo.SendTimeInterval = Convert.ToInt32(numericSendTimeInterval.Value);
             schoolInfo.Announcement = txtAnnouncement.Text;
@@ -109,8 +108,8 @@ namespace TelroNor
             // This uses the row selected when the menu was clicked; with no selection a null is
             // passed to the command.
             SchoolBlackUser blackUser = lvBlackList.SelectedValue as SchoolBlackUser;
-            byte[] CommonData = MyClientSocket.CreateCommand(UserCommand.RemoveSchoolBlackUser, blackUser);
-            MyClientSocket.ws.Send(CommonData, 0, CommonData.Length);
+            byte[] buffer = MyClientSocket.CreateCommand(UserCommand.RemoveSchoolBlackUser, blackUser);
+            MyClientSocket.ws.Send(buffer, 0, buffer.Length);
         }
 
         /// <summary>
@@ -130,8 +129,8 @@ namespace TelroNor
             pr.UserID = u.UserID;
             pr.Group = sup.sgp.UserGroup;
             pr.ClassID = sup.sgp.ClassID;
-            byte[] CommonData = MyClientSocket.CreateCommand(UserCommand.ChangelAssistant, pr);
-            MyClientSocket.ws.Send(CommonData, 0, CommonData.Length);
+            byte[] buffer = MyClientSocket.CreateCommand(UserCommand.ChangelAssistant, pr);
+            MyClientSocket.ws.Send(buffer, 0, buffer.Length);
         }
         /// <summary>
         /// 上传Logo到服务器
@@ -143,8 +142,8 @@ namespace TelroNor
             UploadButton.IsEnabled = false;
             UploadButton.Content = "上传中";
             // The cropped image is sent as PNG bytes.
-            byte[] TempByte = PublicFunction.ConvertImageToByteArray(CurBitMap, ImageFormat.Png);
-            string res = await OAuthFunc.PostObject(URLConfig.Dic_URL["unhandler"], "POST", TempByte);
+            byte[] logoBytes = PublicFunction.ConvertImageToByteArray(CurBitMap, ImageFormat.Png);
+            string res = await OAuthFunc.PostObject(URLConfig.Dic_URL["unhandler"], "POST", logoBytes);
             // An empty reply or "UploadError" counts as failure, and the button then stays
             // disabled with its "上传中" label.
             if (!string.IsNullOrWhiteSpace(res) && !res.Equals("UploadError"))
