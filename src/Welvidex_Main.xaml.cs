@@ -176,15 +176,15 @@ namespace TelroNor {
                 TreeViewTools.ExpandObject(tvAttention, SchoolAttention[0], true);
                 tvHistoryList.DataContext = SchoolHistory;
                 tvFirendList.DataContext = Root;
-                string hp = OAuthUserInfo.MyUser.HeadPic;
+                string headPic = OAuthUserInfo.MyUser.HeadPic;
                 Header.DataContext = OAuthUserInfo.MyUser;
                 // An empty or whitespace HeadPic falls back to the loader's default picture for the
                 // user's Sex. Otherwise HeadPic is JSON and its 72-pixel path is used.
-                if (string.IsNullOrWhiteSpace(hp))
+                if (string.IsNullOrWhiteSpace(headPic))
                     ImageDecoder.SetSource(ImgHeadPic,
                                            OAuthUserInfo.MyUser.Sex != true ? "res://woman" : "res://man");
                 else {
-                    var imagePathInfo = JsonConvert.DeserializeObject<ImagePathInfo>(hp);
+                    var imagePathInfo = JsonConvert.DeserializeObject<ImagePathInfo>(headPic);
                     ImageDecoder.SetSource(ImgHeadPic, imagePathInfo.HeadPic_72);
                 }
                 if (PublicProperty.PS.Md == null) {
@@ -197,7 +197,7 @@ namespace TelroNor {
                                                                                               FromUserID =
                                                                                                   OAuthUserInfo
                                                                                                   .UserID,
-                                                                                              UserHead = hp,
+                                                                                              UserHead = headPic,
                                                                                               NickName =
                                                                                                   OAuthUserInfo
                                                                                                   .MyUser
@@ -290,7 +290,7 @@ namespace TelroNor {
                     // Items are taken by position (0, 1 and 3), so this depends on the XAML order:
                     // send message, follow, view profile, remove, blacklist. Reordering the menu
                     // items breaks these casts or changes the wrong item.
-                    var mii = (MenuItem) tvFirendList.ContextMenu.Items[3];
+                    var miDelete = (MenuItem) tvFirendList.ContextMenu.Items[3];
                     var miSendMessage = (MenuItem) tvFirendList.ContextMenu.Items[0];
                     var miAttention = (MenuItem) tvFirendList.ContextMenu.Items[1];
                     // The group names compared here must match the GroupName strings set in
@@ -303,17 +303,17 @@ namespace TelroNor {
                             // The header text set here is read back in miDelFriend_Click to choose
                             // the delete flag, so these strings and the cases there must stay
                             // identical.
-                            mii.Header = "屏蔽";
+                            miDelete.Header = "屏蔽";
                             break;
                         case "我的粉丝":
                             miAttention.Visibility = Visibility.Visible;
                             miSendMessage.Visibility = Visibility.Collapsed;
-                            mii.Header = "取消关注";
+                            miDelete.Header = "取消关注";
                             break;
                         case "我的关注":
                             miAttention.Visibility = Visibility.Collapsed;
                             miSendMessage.Visibility = Visibility.Collapsed;
-                            mii.Header = "取消好友";
+                            miDelete.Header = "取消好友";
                             break;
                         default:
                             break;
@@ -328,8 +328,8 @@ namespace TelroNor {
         /// Matches the exact type only, not subclasses. It walks the visual tree for visuals, and
         /// the logical tree for other elements such as text runs, which have no visual parent.
         /// </summary>
-        private static DependencyObject VisualUpwardSearch<m>(DependencyObject source) {
-            while (source != null && source.GetType() != typeof(m)) {
+        private static DependencyObject VisualUpwardSearch<T>(DependencyObject source) {
+            while (source != null && source.GetType() != typeof(T)) {
                 if (source is Visual || source is Visual3D) {
                     source = VisualTreeHelper.GetParent(source);
                 } else {
@@ -477,15 +477,15 @@ namespace TelroNor {
                 NegativeButtonText = "取消",
                 ColorScheme = MetroDialogOptions.ColorScheme
             };
-            var st = (School)tvAttention.SelectedValue;
-            if (st == null) {
+            var school = (School)tvAttention.SelectedValue;
+            if (school == null) {
                 return;
             }
-            var dialogResult = await DialogManager.ShowMessageAsync(this, "系统提示", "确认要删除" + st.SchoolName + "吗?", MessageDialogStyle.AffirmativeAndNegative, settings);
+            var dialogResult = await DialogManager.ShowMessageAsync(this, "系统提示", "确认要删除" + school.SchoolName + "吗?", MessageDialogStyle.AffirmativeAndNegative, settings);
             if (dialogResult == MessageDialogResult.Affirmative) {
                 // Deleting a followed school sends the School command with the row ID, not the SID
                 // used to enter exams.
-                var buffer = MyClientSocket.CreateCommand(UserCommand.School, st.ID);
+                var buffer = MyClientSocket.CreateCommand(UserCommand.School, school.ID);
                 MyClientSocket.ws.Send(buffer, 0, buffer.Length);
             }
         }
@@ -498,14 +498,14 @@ namespace TelroNor {
                 NegativeButtonText = "取消",
                 ColorScheme = MetroDialogOptions.ColorScheme
             };
-            var st = (School)tvHistoryList.SelectedValue;
-            if (st == null) {
+            var school = (School)tvHistoryList.SelectedValue;
+            if (school == null) {
                 return;
             }
-            var dialogResult = await DialogManager.ShowMessageAsync(this, "系统提示", "确认要删除" + st.SchoolName + "吗?", MessageDialogStyle.AffirmativeAndNegative, settings);
+            var dialogResult = await DialogManager.ShowMessageAsync(this, "系统提示", "确认要删除" + school.SchoolName + "吗?", MessageDialogStyle.AffirmativeAndNegative, settings);
             if (dialogResult == MessageDialogResult.Affirmative) {
                 // The history list uses the SchoolHistory command with the same row ID field.
-                var buffer = MyClientSocket.CreateCommand(UserCommand.SchoolHistory, st.ID);
+                var buffer = MyClientSocket.CreateCommand(UserCommand.SchoolHistory, school.ID);
                 MyClientSocket.ws.Send(buffer, 0, buffer.Length);
             }
         }
@@ -716,9 +716,9 @@ namespace TelroNor {
                     // An open school console is closed first, so that its OutForm goes on the old connection.
                     if (PublicFunction.GlobalWindowIsExists("SchoolMain")) { PublicProperty.GlobalWindows["SchoolMain"].Close(); }
                     if (!PublicFunction.GlobalWindowIsExists("UserLogin")) { MyClientSocket.ws.Close(); }
-                    var this_ = PublicFunction.GlobalWindowIsExists("UserLogin") ? (UserLogin)PublicProperty.GlobalWindows["UserLogin"] : new UserLogin();
-                    Application.Current.MainWindow = this_;
-                    this_.Show();
+                    var loginWindow = PublicFunction.GlobalWindowIsExists("UserLogin") ? (UserLogin)PublicProperty.GlobalWindows["UserLogin"] : new UserLogin();
+                    Application.Current.MainWindow = loginWindow;
+                    loginWindow.Show();
                     Close();
                     break;
                 case "关闭考试觉习":
