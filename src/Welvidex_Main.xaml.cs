@@ -81,7 +81,7 @@ namespace TelroNor {
         /// </summary>
         /// <param name="msg">提示信息</param>
         public async void ShowMessage(string msg) {
-            var dialogResult = await DialogManager.ShowMessageAsync(this, "系统提示", msg, MessageDialogStyle.Affirmative, new MetroDialogSettings {
+            await DialogManager.ShowMessageAsync(this, "系统提示", msg, MessageDialogStyle.Affirmative, new MetroDialogSettings {
                 AffirmativeButtonText = "确定",
                 ColorScheme = MetroDialogOptions.ColorScheme
             });
@@ -92,7 +92,7 @@ namespace TelroNor {
         /// </summary>
         /// <param name="msg">提示信息</param>
         public async void ShowMessageCloseWindow(string msg) {
-            var dialogResult = await DialogManager.ShowMessageAsync(this, "系统提示", msg, MessageDialogStyle.Affirmative, new MetroDialogSettings {
+            await DialogManager.ShowMessageAsync(this, "系统提示", msg, MessageDialogStyle.Affirmative, new MetroDialogSettings {
                 AffirmativeButtonText = "确定",
                 ColorScheme = MetroDialogOptions.ColorScheme
             });
@@ -104,7 +104,7 @@ namespace TelroNor {
         /// 显示通知
         /// </summary>
         public async void NotifyMessage(string title, string msg) {
-            var dialogResult = await DialogManager.ShowMessageAsync(this, title, msg, MessageDialogStyle.Affirmative, new MetroDialogSettings {
+            await DialogManager.ShowMessageAsync(this, title, msg, MessageDialogStyle.Affirmative, new MetroDialogSettings {
                 AffirmativeButtonText = "确定",
                 ColorScheme = MetroDialogOptions.ColorScheme
             });
