@@ -32,7 +32,7 @@ namespace TelroNor {
     /// Welvidex_Main.xaml 的交互逻辑
     /// </summary>
     public partial class Welvidex_Main {
-        #region IDSGetter
+        #region 构造与关闭
 
         public Welvidex_Main() {
             InitializeComponent();
