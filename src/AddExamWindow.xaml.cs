@@ -177,16 +177,16 @@ namespace TelroNor
             // Save stays disabled after sending; the server's reply turns it back on.
             this.btnSave.IsEnabled = false;
             this.btnSave.Content = "正在保存...";
-            Examination emActivate = new Examination();
-            emActivate.ExaminationName = this.txtExamName.Text.Trim();
-            emActivate.ClassID = this.cbCourseList.SelectedValue.ToString();
+            Examination newExam = new Examination();
+            newExam.ExaminationName = this.txtExamName.Text.Trim();
+            newExam.ClassID = this.cbCourseList.SelectedValue.ToString();
             // Needs SelectedItem to be an O_Course, true only for the list-bound branches of the
             // loaded handler.
-            emActivate.SchoolCourseID = (this.cbCourseList.SelectedItem as O_Course).ID;
-            emActivate.SchoolID = OAuthUserInfo.MyUser.SchoolID;
-            emActivate.SSID = ssid;
+            newExam.SchoolCourseID = (this.cbCourseList.SelectedItem as O_Course).ID;
+            newExam.SchoolID = OAuthUserInfo.MyUser.SchoolID;
+            newExam.SSID = ssid;
 
-            byte[] buffer = MyClientSocket.CreateCommand<Examination>(UserCommand.NEW_EXAM, emActivate);
+            byte[] buffer = MyClientSocket.CreateCommand<Examination>(UserCommand.NEW_EXAM, newExam);
             MyClientSocket.ws.Send(buffer, 0, buffer.Length);
 
         }
