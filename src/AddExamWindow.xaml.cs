@@ -103,8 +103,7 @@ namespace TelroNor
                     {
                         // A permission with no matching course adds null to the list; two courses
                         // sharing a ClassID make SingleOrDefault throw.
-                        O_Course _tmpOc = OAuthUserInfo.O_Course.Where(p => p.ClassID == item.ClassID).SingleOrDefault();
-                        ocList.Add(_tmpOc);
+                        ocList.Add(OAuthUserInfo.O_Course.Where(p => p.ClassID == item.ClassID).SingleOrDefault());
                     }
 
                     this.cbCourseList.ItemsSource = ocList;
