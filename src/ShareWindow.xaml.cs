@@ -64,8 +64,7 @@ namespace TelroNor
                     break;
                 case "signup-b.example":
                     // signup-b gets only its own page script, with no hiding or clicking.
-                    string js = "scriptSportItSetEasy()";
-                    browser.Browser.GetMainFrame().ExecuteJavaScript(js, null, 0);
+                    browser.Browser.GetMainFrame().ExecuteJavaScript("scriptSportItSetEasy()", null, 0);
                     break;
                 case "signup-c.example":
                     id = "divBtnReg,btnEnroll";
@@ -103,9 +102,9 @@ namespace TelroNor
                 if (idarr.Length > 1)
                 {
                     // The page function, named without quotes, is bound to the button's click.
-                    string st = "$('#"+idarr[1]+"')." + "bind('click'," +
+                    string bindScript = "$('#"+idarr[1]+"')." + "bind('click'," +
                     jsfuncname + ");";
-                    browser.Browser.GetMainFrame().ExecuteJavaScript(st, null, 0);
+                    browser.Browser.GetMainFrame().ExecuteJavaScript(bindScript, null, 0);
                 }
                 
             }
