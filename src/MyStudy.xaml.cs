@@ -28,9 +28,9 @@ namespace TelroNor
             ShowIconOnTitleBar = false;
             // The shared attach info is read, changed and written back as JSON, so any fields not
             // in IDS are dropped from it.
-            IDS ic = JsonConvert.DeserializeObject<IDS>(PublicProperty.PS.Md.AttachInfo);
-            ic.ToUserID = OAuthUserInfo.MyUser.UserID;
-            PublicProperty.PS.Md.AttachInfo = JsonConvert.SerializeObject(ic);
+            IDS ids = JsonConvert.DeserializeObject<IDS>(PublicProperty.PS.Md.AttachInfo);
+            ids.ToUserID = OAuthUserInfo.MyUser.UserID;
+            PublicProperty.PS.Md.AttachInfo = JsonConvert.SerializeObject(ids);
             // Action is appended directly after "_Content", so it must carry its own separator and
             // query text.
             this.browser.StartUrl = PublicProperty.WelvidexMainHome + "/api/ExamPlateform/_Content" + Action;
