@@ -14,7 +14,7 @@ namespace TelroNor
         /// <summary>
         /// 已更新的学校数 and 学校总数: when the first reaches the second, the school IP is sent.
         /// </summary>
-        public int schoolUPDatecount = 0;
+        public int schoolUpdatedCount = 0;
         public int schoolCount = 0;
 
         public ChatListWindow()

@@ -345,8 +345,8 @@ namespace TelroNor.Net
                 gWin.Activate();
 
                 ChatListWindow chat_list = (ChatListWindow)gWin;
-                chat_list.schoolUPDatecount++;
-                if(chat_list.schoolUPDatecount == chat_list.schoolCount)
+                chat_list.schoolUpdatedCount++;
+                if(chat_list.schoolUpdatedCount == chat_list.schoolCount)
                 {
                     UDPserver.SendToHost(new System.Net.IPEndPoint(new System.Net.IPAddress(UDPserver.headerIPAddress),
                             UDPserver.SendPort), System.Text.UTF8Encoding.Default.GetBytes(OAuthUserInfo.CurrentSchool.SchoolIP));
