@@ -680,15 +680,15 @@ namespace TelroNor {
         /// </summary>
         private void txtSID_TextChanged(object sender, TextChangedEventArgs e) {
             var txt = sender as TextBox;
-            var cs = new TextChange[e.Changes.Count];
-            e.Changes.CopyTo(cs, 0);
-            int offset = cs[0].Offset;
-            if (cs[0].AddedLength > 0) {
+            var changes = new TextChange[e.Changes.Count];
+            e.Changes.CopyTo(changes, 0);
+            int offset = changes[0].Offset;
+            if (changes[0].AddedLength > 0) {
                 Double num = 0;
                 // Double.TryParse accepts more than plain digits, such as a decimal point. The
                 // digit-only rule is kept by the preview and paste handlers, not by this check.
                 if (!Double.TryParse(txt.Text, out num)) {
-                    txt.Text = txt.Text.Remove(offset, cs[0].AddedLength);
+                    txt.Text = txt.Text.Remove(offset, changes[0].AddedLength);
                     txt.Select(offset, 0);
                 }
             }
