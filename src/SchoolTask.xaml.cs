@@ -123,16 +123,16 @@ namespace TelroNor
             btnLoadTask.Visibility = Visibility.Visible;
 
             // A school no longer followed has no entry in the attention list to refresh.
-            School single = OAuthUserInfo.SchoolAttentionList.Where(p => p.ID == SchoolID).SingleOrDefault();
-            if (single == null)
+            School school = OAuthUserInfo.SchoolAttentionList.Where(p => p.ID == SchoolID).SingleOrDefault();
+            if (school == null)
                 return;
-            int num = OAuthUserInfo.SchoolAttentionList.IndexOf(single);
+            int index = OAuthUserInfo.SchoolAttentionList.IndexOf(school);
 
             // Assigning a new string instance to ID and writing the item back into the list is
-            // what lets bindings on the attention list see a change, per the original comment.
-            single.ID = new string(single.ID.ToCharArray());//一定要赋值，不然绑定不了
+            // what lets bindings on the attention list see a change.
+            school.ID = new string(school.ID.ToCharArray());//一定要赋值，不然绑定不了
 
-            OAuthUserInfo.SchoolAttentionList[num] = single;
+            OAuthUserInfo.SchoolAttentionList[index] = school;
         }
 
         /// <summary>
@@ -174,15 +174,12 @@ namespace TelroNor
         /// </summary>
         public List<T> GetMany<T>(List<T> listData, int pageIndex, int pageSize, out int totalRecord)
         {
-            totalRecord = 0;
-            var list = listData;
-            totalRecord = list.Count();
+            totalRecord = listData.Count();
             if (totalRecord <= 0)
             {
                 return new List<T>();
             }
-            list = list.Skip((pageIndex - 1) * pageSize).Take(pageSize).ToList();
-            return list.ToList();
+            return listData.Skip((pageIndex - 1) * pageSize).Take(pageSize).ToList();
         }
 
         /// <summary>
