@@ -21,10 +21,10 @@ namespace TelroNor.BrowserCommon
                 case "Cef2CsNatively":
                     try
                     {
-                        string ModuleName = arguments[0].GetStringValue();
-                        string MethodName = arguments[1].GetStringValue();
+                        string methodName = arguments[0].GetStringValue();
+                        string paramValues = arguments[1].GetStringValue();
 
-                        string result = Global.CallMethod(ObjectJs, ModuleName, MethodName);
+                        string result = Global.CallMethod(ObjectJs, methodName, paramValues);
 
                         returnValue = CefV8Value.CreateString(result);
                     }
