@@ -13,7 +13,7 @@ namespace TelroNor.BrowserCommon
             // JsFuncShowMessage with argument 0.
             if (message.Name == "Cef2CsNatively")
             {
-                var math = message.Arguments.GetString(0);
+                var messageText = message.Arguments.GetString(0);
                 var mainFrameCtx = browser.GetMainFrame().V8Context;
                 // V8 calls need an entered context, and the finally block exits it on every path.
                 mainFrameCtx.Enter();
@@ -21,7 +21,7 @@ namespace TelroNor.BrowserCommon
                 {
                     var global = mainFrameCtx.GetGlobal();
                     var jsFunc = global.GetValue("JsFuncShowMessage");
-                    var jsArg = CefV8Value.CreateString(math);
+                    var jsArg = CefV8Value.CreateString(messageText);
                     var result = jsFunc.ExecuteFunctionWithContext(mainFrameCtx, jsFunc, new[] { jsArg });
 
                     // A script error is sent back as message plus line number, and false is
@@ -45,17 +45,14 @@ namespace TelroNor.BrowserCommon
                     if (result.IsInt)
                     {
                         _lst2.SetInt(0, result.GetIntValue());
-                        var p = result.GetIntValue();
                     }
                     if (result.IsDouble)
                     {
                         _lst2.SetDouble(0, result.GetDoubleValue());
-                        var p = result.GetDoubleValue();
                     }
                     if (result.IsBool)
                     {
                         _lst2.SetBool(0, result.GetBoolValue());
-                        var p = result.GetBoolValue();
                     }
                     // Dates are passed as strings, so the receiver must parse them again.
                     if (result.IsDate) _lst2.SetString(0, result.GetDateValue().ToString());
