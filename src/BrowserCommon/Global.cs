@@ -4,8 +4,8 @@ namespace TelroNor.BrowserCommon
 {
 	public static class Global
 	{
-		// flag为true则重启浏览器
-		public static bool flag = false;
+		// 为true则重启浏览器
+		public static bool RestartBrowser = false;
 		// JS执行返回的值
 		public static object JsEvaResult = "";
 		/// <summary>
@@ -15,7 +15,6 @@ namespace TelroNor.BrowserCommon
 		internal static string CallMethod(object ObjectJs, string methodName, string paramValues)
 		{
 			Type type = ObjectJs.GetType();
-			object obj = ObjectJs;
 			if (type == null)
 			{
 				return "类型为null";
@@ -40,11 +39,9 @@ namespace TelroNor.BrowserCommon
 			{
 				return "参数不匹配";
 			}
-			int index = 0;
-			System.Reflection.ParameterInfo[] array = sysParams;
-			for (int i = 0; i < array.Length; index++, i++)
+			for (int index = 0; index < sysParams.Length; index++)
 			{
-				System.Reflection.ParameterInfo sysParam = array[i];
+				System.Reflection.ParameterInfo sysParam = sysParams[index];
 				// Only string, int, bool and double are converted; other parameter types stay
 				// null, and a bad number or bool throws FormatException.
 				switch (sysParam.ParameterType.Name)
@@ -77,7 +74,7 @@ namespace TelroNor.BrowserCommon
 			}
 			// A null return yields an empty string, as do failures nowhere else; error messages
 			// share this return channel.
-			object res = method.Invoke(obj, parameters);
+			object res = method.Invoke(ObjectJs, parameters);
 			string result = string.Empty;
 			if (res != null)
 			{
