@@ -23,7 +23,7 @@ namespace TelroNor.ChatRichTextBox
 
         public static readonly DependencyProperty TextDecorationProperty =
             DependencyProperty.Register("TextDecoration", typeof(bool), typeof(ChatRichTextBox),
-            new UIPropertyMetadata(false, new PropertyChangedCallback(UnderlinePropertyChangedCallback)));
+            new UIPropertyMetadata(false, new PropertyChangedCallback(TextDecorationPropertyChangedCallback)));
 
         public ChatRichTextBox()
         {
@@ -108,22 +108,22 @@ namespace TelroNor.ChatRichTextBox
         }
 
         //绑定属性改变时候调用
-        public static void UnderlinePropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        public static void TextDecorationPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             if (e.NewValue != null)
             {
-                ChatRichTextBox sInformation = (ChatRichTextBox)d;
-                if (sInformation.TextDecoration)
+                ChatRichTextBox box = (ChatRichTextBox)d;
+                if (box.TextDecoration)
                 {
                     // Both style keys must resolve through the merged dictionary, or FindResource
                     // throws.
-                    Style style = sInformation.FindResource("NoBorderForRichTextBox") as Style;
-                    sInformation.Style = style;
+                    Style style = box.FindResource("NoBorderForRichTextBox") as Style;
+                    box.Style = style;
                 }
                 else
                 {
-                    Style style = sInformation.FindResource("ChatRichTextBoxStyle") as Style;
-                    sInformation.Style = style;
+                    Style style = box.FindResource("ChatRichTextBoxStyle") as Style;
+                    box.Style = style;
                 }
             } 
         }
