@@ -39,7 +39,7 @@ namespace TelroNor.ChatRichTextBox
         private static extern int DeleteObject(IntPtr o);
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void AnimatedImageControl(string path)
+        private void LoadAnimation(string path)
         {
             // Image.FromFile keeps the file locked while the bitmap is alive.
             m_Bitmap = (Bitmap)System.Drawing.Image.FromFile(path);
@@ -47,7 +47,7 @@ namespace TelroNor.ChatRichTextBox
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void AnimatedImageControl(StreamResourceInfo imageStream)
+        private void LoadAnimation(StreamResourceInfo imageStream)
         {
             m_Bitmap = new Bitmap(imageStream.Stream);
             CreateGifAnimation(m_Bitmap);
@@ -75,7 +75,7 @@ namespace TelroNor.ChatRichTextBox
                 uri = new Uri(source, UriKind.RelativeOrAbsolute);
                 if (uri.IsAbsoluteUri)
                 {
-                    AnimatedImageControl(source);
+                    LoadAnimation(source);
                     return;
                 }
             }
@@ -83,10 +83,10 @@ namespace TelroNor.ChatRichTextBox
             {
                 // Any parse or load failure in this block surfaces as FileNotFoundException
                 // carrying the original source text.
-                throw new FileNotFoundException("Gif source not found", (string)source);
+                throw new FileNotFoundException("Gif source not found", source);
             }
 
-            AnimatedImageControl(GetGifStreamFromPack(uri));
+            LoadAnimation(GetGifStreamFromPack(uri));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
