@@ -183,15 +183,15 @@ namespace TelroNor.ChatRichTextBox
                 {
                     break;
                 }
-                string str1 = sMsg.Substring(0, nLeft);
+                string textBefore = sMsg.Substring(0, nLeft);
                 nLeft += ProtocolFactory.bmpLeft.Length;
-                string str2 = sMsg.Substring(nLeft, nRight - nLeft);
+                string imageKey = sMsg.Substring(nLeft, nRight - nLeft);
 
-                if (!string.IsNullOrEmpty(str1))
+                if (!string.IsNullOrEmpty(textBefore))
                 {
-                    AppendMsgRichTextBox(paraEnd, font, str1);
+                    AppendMsgRichTextBox(paraEnd, font, textBefore);
                 }
-                AddUserImage(paraEnd, str2, listBmpObj);
+                AddUserImage(paraEnd, imageKey, listBmpObj);
                 nRight += ProtocolFactory.bmpRight.Length;
                 sMsg = sMsg.Substring(nRight);
             }
@@ -259,11 +259,11 @@ namespace TelroNor.ChatRichTextBox
                 {
                     break;
                 }
-                string str1 = tempMes.Substring(0, nLeft);
-                string str2 = tempMes.Substring(nLeft, nRight - nLeft);
+                string textBefore = tempMes.Substring(0, nLeft);
+                string emoticon = tempMes.Substring(nLeft, nRight - nLeft);
 
-                TextRun(str1, font, para);
-                AddEmoticon(para, str2);
+                TextRun(textBefore, font, para);
+                AddEmoticon(para, emoticon);
 
                 tempMes = tempMes.Substring(nRight);
             }
@@ -312,13 +312,13 @@ namespace TelroNor.ChatRichTextBox
         /// <param name="Emoticon">表情名</param>
         public static void AddEmoticon(Paragraph para, string Emoticon)
         {
-            string ment = Emoticon.Replace(ProtocolFactory.EmoticonLeft, "").Replace(ProtocolFactory.EmoticonRight, "");
+            string emoticonName = Emoticon.Replace(ProtocolFactory.EmoticonLeft, "").Replace(ProtocolFactory.EmoticonRight, "");
 
             ImageExtendControl imgEx = new ImageExtendControl();
             imgEx.Stretch = Stretch.None;
             imgEx.Visibility = Visibility.Visible;
 
-            string filePath = syscomponent + ment + ".png";
+            string filePath = syscomponent + emoticonName + ".png";
             try
             {
                 Stream sr = Application.GetResourceStream(new Uri(filePath, UriKind.Relative)).Stream;
@@ -537,10 +537,9 @@ namespace TelroNor.ChatRichTextBox
 
         public static void ReplaceReceiveRichTextBoxImage(System.Windows.Controls.RichTextBox _rtb)
         {
-            foreach (var rtb in LoadingImgList)
+            foreach (var image in LoadingImgList)
             {
-                var rtbexp = rtb as ImageExtendControl;
-                rtbexp.Image = OperateImage.OpenFileToBitmap("loading.gif");
+                image.Image = OperateImage.OpenFileToBitmap("loading.gif");
             }
         }
 
