@@ -36,7 +36,6 @@ namespace TelroNor.ChatRichTextBox
         public static string RichTextBoxToString(System.Windows.Controls.RichTextBox _rtb)
         {
             string resualtMes = ""; ;
-            FlowDocument flowdoc = _rtb.Document;
             IEnumerable paragraphCollection = LogicalTreeHelper.GetChildren(_rtb.Document);
             string EnterCode = ProtocolFactory.EnterCode;
 
@@ -398,15 +397,12 @@ namespace TelroNor.ChatRichTextBox
         /// <remarks>转换返回消息内容后还没判断唯一性，因为返回JSON字符串</remarks>
         public static string GetSendMessageContent(System.Windows.Controls.RichTextBox _rtbSend, string FromUID, FontClass _FontClass, HeaderColor hColor = HeaderColor.Blue)
         {
-            Paragraph newPara = new Paragraph();
-
             IEnumerable paragraphCollection = LogicalTreeHelper.GetChildren(_rtbSend.Document);
 
             List<MessageContent> messageContentList = new List<MessageContent>();
 
             foreach (Paragraph child in paragraphCollection.OfType<Paragraph>())
             {
-                Paragraph paraInSend = new Paragraph();
                 foreach (var inline in child.Inlines)
                 {
                     if (inline is Run)
@@ -423,7 +419,6 @@ namespace TelroNor.ChatRichTextBox
                     }
                     else if (inline is InlineUIContainer)
                     {
-                        paraInSend = new Paragraph();
                         InlineUIContainer InlineUI = inline as InlineUIContainer;
                         if (InlineUI.Child is ImageExtendControl)
                         {
@@ -470,7 +465,6 @@ namespace TelroNor.ChatRichTextBox
 
             foreach (Paragraph child in paragraphCollection.OfType<Paragraph>())
             {
-                Paragraph paraInSend = new Paragraph();
                 foreach (var inline in child.Inlines)
                 {
                     if (inline is Run)
@@ -480,7 +474,6 @@ namespace TelroNor.ChatRichTextBox
                     }
                     else if (inline is InlineUIContainer)
                     {
-                        paraInSend = new Paragraph();
                         InlineUIContainer InlineUI = inline as InlineUIContainer;
                         if (InlineUI.Child is ImageExtendControl)
                         {
