@@ -31,21 +31,21 @@ namespace TelroNor.Controls
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private static void ImageQueue_OnComplate(Image i, string u, BitmapImage b)
+		private static void ImageQueue_OnComplate(Image image, string url, BitmapImage bitmap)
 		{
-			string source = ImageDecoder.GetSource(i);
-			if (source == u.ToString())
+			string source = ImageDecoder.GetSource(image);
+			if (source == url)
 			{
-				i.Source = b;
+				image.Source = bitmap;
 				Storyboard storyboard = new Storyboard();
 				DoubleAnimation animation = new DoubleAnimation(0.0, 1.0, new Duration(TimeSpan.FromMilliseconds(500.0)));
 				storyboard.Children.Add(animation);
-				Storyboard.SetTarget(animation, i);
+				Storyboard.SetTarget(animation, image);
 				Storyboard.SetTargetProperty(animation, new PropertyPath("Opacity", new object[0]));
 				storyboard.Begin();
-				if (i.Parent is Grid)
+				if (image.Parent is Grid)
 				{
-					Grid grid = i.Parent as Grid;
+					Grid grid = image.Parent as Grid;
 					foreach (UIElement control in grid.Children)
 					{
 						if (control is WaitingProgress)
@@ -63,7 +63,7 @@ namespace TelroNor.Controls
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private static void OnSourceWithSourceChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
+		private static void OnSourceChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
 		{
 			ImageQueue.Queue((Image)o, (string)e.NewValue);
 		}
@@ -74,6 +74,6 @@ namespace TelroNor.Controls
 			ImageQueue.OnComplate += ImageDecoder.ImageQueue_OnComplate;
 		}
 
-		private static readonly DependencyProperty SourceProperty = DependencyProperty.RegisterAttached("SourcePropertyPlaceholder", typeof(string), typeof(ImageDecoder), new PropertyMetadata(new PropertyChangedCallback(ImageDecoder.OnSourceWithSourceChanged)));
+		private static readonly DependencyProperty SourceProperty = DependencyProperty.RegisterAttached("Source", typeof(string), typeof(ImageDecoder), new PropertyMetadata(new PropertyChangedCallback(ImageDecoder.OnSourceChanged)));
 	}
 }

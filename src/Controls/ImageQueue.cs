@@ -24,12 +24,12 @@ namespace TelroNor.Controls
             public Image image { set; get; }
             public string url { set; get; }
         }
-        public delegate void ComplateDelegate(Image i, String u, BitmapImage b);
+        public delegate void ComplateDelegate(Image image, String url, BitmapImage bitmap);
         public static event ComplateDelegate OnComplate;
         /// <summary>
         /// 队列集合
         /// </summary>
-        private static Queue<ImageQueueInfo> Stacks = new Queue<ImageQueueInfo>();
+        private static Queue<ImageQueueInfo> PendingImages = new Queue<ImageQueueInfo>();
         /// <summary>
         /// 队列信号
         /// </summary>
@@ -56,12 +56,12 @@ namespace TelroNor.Controls
             while (true)
             {
                 ImageQueueInfo info = null;
-                lock (Stacks)
+                lock (PendingImages)
                 {
-                    if (Stacks.Count > 0)
+                    if (PendingImages.Count > 0)
                     {
                         //取出队列中的图片
-                        info = Stacks.Dequeue();
+                        info = PendingImages.Dequeue();
                     }
                 }
                 if (info != null)
@@ -138,7 +138,7 @@ namespace TelroNor.Controls
                 
                 // Set is called after every enqueue, so a signal raised between this check and
                 // WaitOne is not lost; at worst the loop runs once more and finds nothing.
-                if (Stacks.Count <= 0)
+                if (PendingImages.Count <= 0)
                 {
                     autoEvent.WaitOne();
                 }
@@ -154,9 +154,9 @@ namespace TelroNor.Controls
             {
                 return;
             }
-            lock (Stacks)
+            lock (PendingImages)
             {
-                Stacks.Enqueue(new ImageQueueInfo() { url = url, image = img });
+                PendingImages.Enqueue(new ImageQueueInfo() { url = url, image = img });
                 autoEvent.Set();
             }
         }
