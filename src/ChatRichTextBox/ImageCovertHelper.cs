@@ -39,9 +39,8 @@ namespace TelroNor.ChatRichTextBox
                 fileStream.Read(buffer, 0, byteLength);
 
                 MemoryStream stream = new MemoryStream(buffer);
-                Stream ss = stream;
 
-                Bitmap image = new Bitmap(ss);
+                Bitmap image = new Bitmap(stream);
 
                 fileStream.Flush();
                 fileStream.Close();

@@ -46,8 +46,7 @@ namespace TelroNor.ChatRichTextBox
                 ms.Write(bmpBytes, 0, bmpBytes.Length);
                 // Rewinds to the start so the bitmap decoder reads from the first byte.
                 ms.Position = 0;
-                System.Drawing.Bitmap result = new System.Drawing.Bitmap(ms);
-                return result;
+                return new System.Drawing.Bitmap(ms);
             }
             catch (System.ArgumentException)
             {
@@ -63,8 +62,7 @@ namespace TelroNor.ChatRichTextBox
             // Throws FormatException when the input is not valid base64.
             byte[] imagebytes = Convert.FromBase64String(base64string);
             MemoryStream ms = new MemoryStream(imagebytes);
-            System.Drawing.Bitmap result = new System.Drawing.Bitmap( ms);
-            return result;
+            return new System.Drawing.Bitmap(ms);
         }
 
         public static string GetBase64FromFileStream(string imagefile)

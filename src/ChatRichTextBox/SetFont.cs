@@ -17,7 +17,7 @@ namespace TelroNor.ChatRichTextBox
             // A null font leaves the Run untouched.
             if (_FontClass != null)
             {
-                r.FontSize = (double)_FontClass.FontSize;
+                r.FontSize = _FontClass.FontSize;
                 r.FontFamily = new FontFamily(_FontClass.FamilyName);
                 // Bold and Italic hold the names IsBold and IsItalic write ("Bold", "Italic" or
                 // "Regular"); underline is a real bool.
