@@ -13,7 +13,7 @@ namespace TelroNor.ChatRichTextBox {
         /// <summary>
         /// 接收输入的文本框文字，自动匹配网址并设置为超链接，修改至文本框中
         /// </summary>
-        public static void SetHyperText(string text, Paragraph tb, FontClass fontclass) {
+        public static void SetHyperText(string text, Paragraph para, FontClass fontclass) {
             string regstring = "([a-zA-z0-9\\.\\/]+\\:\\/\\/)?[a-zA-Z0-9]+\\.[a-zA-Z0-9\\-\\_]+[a-zA-Z0-9\\/\\-\\_\\.]*";
             Regex reg = new Regex(regstring, RegexOptions.IgnoreCase);
             MatchCollection match = reg.Matches(text);
@@ -54,13 +54,13 @@ namespace TelroNor.ChatRichTextBox {
                     } else {
                         run = SetFont.SetRunFontEx(run, fontclass);
                     }
-                    tb.Inlines.Add(run);
+                    para.Inlines.Add(run);
                 }
             } else {
                 Run r = new System.Windows.Documents.Run();
                 r.Text = text;
                 r = SetFont.SetRunFontEx(r, fontclass);
-                tb.Inlines.Add(r);
+                para.Inlines.Add(r);
             }
         }
         public static void ToLink(object sender, MouseButtonEventArgs e) {
