@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using TelroNor.ChatRichTextBox;
 
 namespace TelroNor.ChatRichTextBox
@@ -16,7 +15,6 @@ namespace TelroNor.ChatRichTextBox
         public static FontClass SchoolFont;
 
         // Methods
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public AppCommon()
         {
         }
@@ -25,7 +23,6 @@ namespace TelroNor.ChatRichTextBox
         /// Static constructor makes all four fields non-null before first use; code that reassigns
         /// them drops existing PropertyChanged subscribers.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         static AppCommon()
         {
             Quick = new QuickSet();

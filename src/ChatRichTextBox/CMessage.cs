@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 
 namespace TelroNor.ChatRichTextBox
@@ -25,12 +24,10 @@ namespace TelroNor.ChatRichTextBox
         [DataMember(Name = "fontface")]
         public string FontFace
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this._fontFace;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this._fontFace = value;
@@ -39,12 +36,10 @@ namespace TelroNor.ChatRichTextBox
         [DataMember(Name = "fontcolor")]
         public int FontColor
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this._fontColor;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this._fontColor = value;
@@ -53,12 +48,10 @@ namespace TelroNor.ChatRichTextBox
         [DataMember(Name = "fontflag")]
         public int FontFlag
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this._FontFlag;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this._FontFlag = value;
@@ -67,12 +60,10 @@ namespace TelroNor.ChatRichTextBox
         [DataMember(Name = "msg")]
         public string Msg
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this._Msg;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this._Msg = value;
@@ -81,12 +72,10 @@ namespace TelroNor.ChatRichTextBox
         [DataMember(Name = "fontsize")]
         public int FontSize
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this._FontSize;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this._FontSize = value;
@@ -94,7 +83,6 @@ namespace TelroNor.ChatRichTextBox
         }
 
         // Methods
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public FontClass ConvertWPFFont()
         {
             // Only face and size are copied; color, bold and italic come from FontClass defaults,
@@ -109,7 +97,6 @@ namespace TelroNor.ChatRichTextBox
         /// Defaults differ from FontClass: size 10 here against 13 there, so a default message
         /// converts to a 13-point FontClass only if the size is set afterwards.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public CMessage()
         {
             this._fontFace = "宋体";

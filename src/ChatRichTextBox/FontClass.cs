@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using TelroNor;
 using System.ComponentModel;
 
@@ -26,12 +25,10 @@ namespace TelroNor.ChatRichTextBox
         // Properties
         public int FontSize
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this._FontSize;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this._FontSize = value;
@@ -40,12 +37,10 @@ namespace TelroNor.ChatRichTextBox
         }
         public string FamilyName
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this._FamilyName;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this._FamilyName = value;
@@ -57,12 +52,10 @@ namespace TelroNor.ChatRichTextBox
         /// </summary>
         public string Bold
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this._Bold;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this._Bold = value;
@@ -71,12 +64,10 @@ namespace TelroNor.ChatRichTextBox
         }
         public string Italic
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this._Italic;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this._Italic = value;
@@ -85,12 +76,10 @@ namespace TelroNor.ChatRichTextBox
         }
         public bool IsUnderline
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this._IsUnderline;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this._IsUnderline = value;
@@ -99,12 +88,10 @@ namespace TelroNor.ChatRichTextBox
         }
         public string FontColor
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this._FontColor;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this._FontColor = value;
@@ -113,12 +100,10 @@ namespace TelroNor.ChatRichTextBox
         }
         public bool IsBold
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this._IsBold;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 // Setting Bold below raises "Bold" itself; "IsBold" is raised after it.
@@ -136,12 +121,10 @@ namespace TelroNor.ChatRichTextBox
         }
         public bool IsItalic
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this._IsItalic;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 // Same pattern as IsBold: Italic gets "Italic" or "Regular", then "IsItalic" is
@@ -160,7 +143,6 @@ namespace TelroNor.ChatRichTextBox
         }
 
         // Methods
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnProperty(string _name)
         {
             // With no listeners attached the event is null, so the check keeps a bare instance
@@ -175,7 +157,6 @@ namespace TelroNor.ChatRichTextBox
         /// The constructor writes the fields directly, so no notices fire for these defaults;
         /// IsBold and IsItalic start false, matching "Regular".
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public FontClass()
         {
             this._FontSize = 13;

@@ -9,7 +9,6 @@ using System.Windows.Interop;
 using System.Windows.Media.Imaging;
 using System.Windows.Resources;
 using System.Windows.Threading;
-using System.Runtime.CompilerServices;
 
 namespace TelroNor.ChatRichTextBox
 {
@@ -38,7 +37,6 @@ namespace TelroNor.ChatRichTextBox
         [DllImport("gdi32")]
         private static extern int DeleteObject(IntPtr o);
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void LoadAnimation(string path)
         {
             // Image.FromFile keeps the file locked while the bitmap is alive.
@@ -46,14 +44,12 @@ namespace TelroNor.ChatRichTextBox
             CreateGifAnimation(m_Bitmap);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void LoadAnimation(StreamResourceInfo imageStream)
         {
             m_Bitmap = new Bitmap(imageStream.Stream);
             CreateGifAnimation(m_Bitmap);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void CreateGifAnimation(Bitmap bitmap)
         {
             // Starts animation on the field, not the parameter; every caller sets m_Bitmap first,
@@ -64,7 +60,6 @@ namespace TelroNor.ChatRichTextBox
             Source = bitmapSource;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void CreateFromSourceString(string source)
         {
             Uri uri;
@@ -89,7 +84,6 @@ namespace TelroNor.ChatRichTextBox
             LoadAnimation(GetGifStreamFromPack(uri));
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private StreamResourceInfo GetGifStreamFromPack(Uri uri)
         {
             StreamResourceInfo info = null;
@@ -111,21 +105,16 @@ namespace TelroNor.ChatRichTextBox
 
         public string GifSource
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return (string)GetValue(GifSourceProperty); }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { SetValue(GifSourceProperty, value); }
         }
 
         public System.Drawing.Image Image
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return (System.Drawing.Image)GetValue(ImageProperty); }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { SetValue(ImageProperty, value); }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         static void ImagePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ImageExtendControl c = d as ImageExtendControl;
@@ -135,7 +124,6 @@ namespace TelroNor.ChatRichTextBox
             c.CreateGifAnimation(c.m_Bitmap);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnFrameChanged(object sender, EventArgs e)
         {
             // ImageAnimator raises this on its own timer thread; Source and the frame update must
@@ -143,7 +131,6 @@ namespace TelroNor.ChatRichTextBox
             Dispatcher.BeginInvoke(DispatcherPriority.Normal, new OnFrameChangedDelegate(OnFrameChangedInMainThread));
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnFrameChangedInMainThread()
         {
             // Advances m_Bitmap to its current frame before it is copied; without it the same
@@ -156,7 +143,6 @@ namespace TelroNor.ChatRichTextBox
             InvalidateVisual();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private BitmapSource GetBitmapSource()
         {
             IntPtr handle = m_Bitmap.GetHbitmap();

@@ -1,5 +1,3 @@
-using System.Runtime.CompilerServices;
-
 namespace TelroNor.ChatRichTextBox
 {
     /// <summary>
@@ -19,12 +17,10 @@ namespace TelroNor.ChatRichTextBox
         // Properties
         public TelroNor.ChatRichTextBox.FontClass fontClass
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this._fontClass;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this._fontClass = value;
@@ -32,12 +28,10 @@ namespace TelroNor.ChatRichTextBox
         }
         public object messageContent
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this._messageContent;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this._messageContent = value;
@@ -45,12 +39,10 @@ namespace TelroNor.ChatRichTextBox
         }
         public MessageType msgType
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this._msgType;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this._msgType = value;
@@ -58,7 +50,6 @@ namespace TelroNor.ChatRichTextBox
         }
 
         // Methods
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public MessageContent()
         {
         }
