@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using TelroNor.BrowserCommon.MemoryShare;
 using TelroNor.BrowserCommon.Pipe;
-using System.Runtime.CompilerServices;
 namespace TelroNor.BrowserCommon
 {
    public sealed class JsEvent
@@ -13,12 +12,10 @@ namespace TelroNor.BrowserCommon
         /// requests go out under the same ClientID.
         /// </summary>
         public static PipeClient client = new PipeClient();
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public JsEvent()
         {
         }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public static string GetToken(string Call, string Method)
     { 
          // The send is one-way, so client.Md is read before this request's reply may have come:
@@ -42,7 +39,6 @@ namespace TelroNor.BrowserCommon
         return JsonConvert.SerializeObject(dic);
     }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void ShowWindow(string PaperID, string PaperTitle, string SchoolExaminationID, string ProgressID,string Action)
         {
             client.SendtoServer(JsonConvert.SerializeObject(new PipeCommandData
@@ -57,7 +53,6 @@ namespace TelroNor.BrowserCommon
         }
 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetExamPaper(string PaperID,string state,string time)
         {
             client.SendtoServer(JsonConvert.SerializeObject(new PipeCommandData
@@ -72,7 +67,6 @@ namespace TelroNor.BrowserCommon
         }
 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void UpdateExamScore(string ProgressId)
         {
             client.SendtoServer(JsonConvert.SerializeObject(new PipeCommandData
@@ -85,7 +79,6 @@ namespace TelroNor.BrowserCommon
                 }
             }));
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void GetExamInfo(string CourseID)
         {
             client.SendtoServer(JsonConvert.SerializeObject(new PipeCommandData
@@ -98,7 +91,6 @@ namespace TelroNor.BrowserCommon
                 }
             }));
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void EnterExam(string SID, string SSID)
         {
             client.SendtoServer(JsonConvert.SerializeObject(new PipeCommandData
@@ -112,7 +104,6 @@ namespace TelroNor.BrowserCommon
             }));
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void OpenURL(string URL)
         {
             client.SendtoServer(JsonConvert.SerializeObject(new PipeCommandData
@@ -125,7 +116,6 @@ namespace TelroNor.BrowserCommon
                 }
             }));
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetURL(string URL)
         {
             client.SendtoServer(JsonConvert.SerializeObject(new PipeCommandData
@@ -143,7 +133,6 @@ namespace TelroNor.BrowserCommon
         }
 
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void PostShare(string site)
         {
             client.SendtoServer(JsonConvert.SerializeObject(new PipeCommandData
@@ -157,7 +146,6 @@ namespace TelroNor.BrowserCommon
             }));
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void ShowMyStudy(string action)
         {
             client.SendtoServer(JsonConvert.SerializeObject(new PipeCommandData

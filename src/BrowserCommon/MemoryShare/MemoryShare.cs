@@ -2,7 +2,6 @@ using ProtoBuf;
 using System;
 using System.IO.MemoryMappedFiles;
 using System.IO.Pipes;
-using System.Runtime.CompilerServices;
 
 namespace TelroNor.BrowserCommon.MemoryShare
 {
@@ -21,9 +20,7 @@ namespace TelroNor.BrowserCommon.MemoryShare
         [ProtoMember(1)]
         public String ServerID
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return serverID; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { serverID = value; }
         }
 
@@ -41,18 +38,14 @@ namespace TelroNor.BrowserCommon.MemoryShare
         [ProtoMember(1)]
         public String Token
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return token; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { token = value; }
         }
 
         [ProtoMember(2)]
         public string AttachInfo
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return attachInfo; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { attachInfo = value; }
         }
     }
@@ -75,18 +68,14 @@ namespace TelroNor.BrowserCommon.MemoryShare
         [ProtoMember(1)]
         public String CommmdText
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return commmdText; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { commmdText = value; }
         }
 
         [ProtoMember(2)]
         public Guid ClientID
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return clientID; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { clientID = value; }
         }
 
@@ -97,18 +86,14 @@ namespace TelroNor.BrowserCommon.MemoryShare
         [ProtoMember(3)]
         public MemoryData md
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return memoryData; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { memoryData = value; }
         }
 
         [ProtoMember(4)]
         public string Action
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return action; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { action = value; }
         }
 
@@ -145,9 +130,7 @@ namespace TelroNor.BrowserCommon.MemoryShare
         [ProtoMember(1)]
         public string SchoolID
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return schoolID; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { schoolID = value; }
         }
 
@@ -157,9 +140,7 @@ namespace TelroNor.BrowserCommon.MemoryShare
         [ProtoMember(2)]
         public string PaperID
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return paperID; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { paperID = value; }
         }
 
@@ -169,18 +150,14 @@ namespace TelroNor.BrowserCommon.MemoryShare
         [ProtoMember(11)]
         public string PaperTitle
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return paperTitle; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { paperTitle = value; }
         }
 
         [ProtoMember(3)]
         public string ProgressID
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return progressID; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { progressID = value; }
         }
 
@@ -190,9 +167,7 @@ namespace TelroNor.BrowserCommon.MemoryShare
         [ProtoMember(4)]
         public string SchoolExaminationID
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return schoolExaminationID; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { schoolExaminationID = value; }
         }
 
@@ -202,9 +177,7 @@ namespace TelroNor.BrowserCommon.MemoryShare
         [ProtoMember(5)]
         public string ClassID
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return classID; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { classID = value; }
         }
 
@@ -214,9 +187,7 @@ namespace TelroNor.BrowserCommon.MemoryShare
         [ProtoMember(6)]
         public string CourseID
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return courseID; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { courseID = value; }
         }
 
@@ -226,9 +197,7 @@ namespace TelroNor.BrowserCommon.MemoryShare
         [ProtoMember(7)]
         public string ToUserID
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return toUserID; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { toUserID = value; }
         }
 
@@ -238,36 +207,28 @@ namespace TelroNor.BrowserCommon.MemoryShare
         [ProtoMember(8)]
         public string FromUserID
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return fromUserID; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { fromUserID = value; }
         }
 
         [ProtoMember(9)]
         public string UserHead
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return userHead; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { userHead = value; }
         }
 
         [ProtoMember(10)]
         public string NickName
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return nickName; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { nickName = value; }
         }
 
         [ProtoMember(12)]
         public string TopicIDOffset
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return topicIDOffset; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { topicIDOffset = value; }
         }
 
@@ -278,9 +239,7 @@ namespace TelroNor.BrowserCommon.MemoryShare
         [ProtoMember(13)]
         public int TopicIndex
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return topicIndex; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { topicIndex = value; }
         }
     }
@@ -299,27 +258,21 @@ namespace TelroNor.BrowserCommon.MemoryShare
         [ProtoMember(1)]
         public string TopicIDOffset
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return topicIDOffset; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { topicIDOffset = value; }
         }
 
         [ProtoMember(2)]
         public int TopicIndex
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return topicIndex; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { topicIndex = value; }
         }
 
         [ProtoMember(3)]
         public string ProgressID
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return progressID; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { progressID = value; }
         }
     }
