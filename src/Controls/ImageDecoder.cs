@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using System.Runtime.CompilerServices;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 
@@ -10,7 +9,6 @@ namespace TelroNor.Controls
 {
 	public static class ImageDecoder
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static string GetSource(Image image)
 		{
 			if (image == null)
@@ -20,7 +18,6 @@ namespace TelroNor.Controls
 			return (string)image.GetValue(ImageDecoder.SourceProperty);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void SetSource(Image image, string value)
 		{
 			if (image == null)
@@ -30,7 +27,6 @@ namespace TelroNor.Controls
 			image.SetValue(ImageDecoder.SourceProperty, value);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static void ImageQueue_OnComplate(Image image, string url, BitmapImage bitmap)
 		{
 			string source = ImageDecoder.GetSource(image);
@@ -62,13 +58,11 @@ namespace TelroNor.Controls
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static void OnSourceChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
 		{
 			ImageQueue.Queue((Image)o, (string)e.NewValue);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		static ImageDecoder()
 		{
 			ImageQueue.OnComplate += ImageDecoder.ImageQueue_OnComplate;
