@@ -8,6 +8,6 @@ namespace TelroNor.BrowserCommon
         /// <summary>
         /// ExamWindow action that shows a finished exam's scores: no start request, no countdown.
         /// </summary>
-        public static string ExamPath = "scoring";
+        public static string ScoringAction = "scoring";
     }
 }

@@ -154,7 +154,7 @@ namespace TelroNor.Net
                 {
                     return;
                 }
-                ExamWindow winExamWindow = new ExamWindow(BrowserCommon.CONST.ExamPath, ExamExam, ExamCourse);
+                ExamWindow winExamWindow = new ExamWindow(BrowserCommon.CONST.ScoringAction, ExamExam, ExamCourse);
                 winExamWindow.Show();
                 winExamWindow.Activate();
 
