@@ -26,9 +26,9 @@ namespace TelroNor.BrowserCommon.Pipe
             for (var index = 0; index < processesByName.Length; index++)
             {
                 processIndexdName = index == 0 ? processName : processName + "#" + index;
-                using (var processId = new PerformanceCounter("Process", "ID Process", processIndexdName))
+                using (var idCounter = new PerformanceCounter("Process", "ID Process", processIndexdName))
                 {
-                    if ((int)processId.NextValue() == pid)
+                    if ((int)idCounter.NextValue() == pid)
                     {
                         return processIndexdName;
                     }
@@ -40,13 +40,13 @@ namespace TelroNor.BrowserCommon.Pipe
             return processIndexdName;
         }
 
-        private static Process FindPidFromIndexedProcessName(string indexedProcessName)
+        private static Process FindParentFromIndexedProcessName(string indexedProcessName)
         {
             // The Creating Process ID counter holds the parent PID. GetProcessById throws if that
             // parent has already exited.
-            using (var parentId = new PerformanceCounter("Process", "Creating Process ID", indexedProcessName))
+            using (var parentIdCounter = new PerformanceCounter("Process", "Creating Process ID", indexedProcessName))
             {
-                return Process.GetProcessById((int)parentId.NextValue());
+                return Process.GetProcessById((int)parentIdCounter.NextValue());
             }
         }
 
@@ -55,7 +55,7 @@ namespace TelroNor.BrowserCommon.Pipe
         /// </summary>
         public static Process Parent(this Process process)
         {
-            return FindPidFromIndexedProcessName(FindIndexedProcessName(process.Id));
+            return FindParentFromIndexedProcessName(FindIndexedProcessName(process.Id));
         }
 
     }
