@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using System.Runtime.CompilerServices;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 
@@ -10,7 +9,6 @@ namespace TelroNor.Controls
 {
 	public static class ImageDecoder
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static string GetSource(Image image)
 		{
 			if (image == null)
@@ -20,7 +18,6 @@ namespace TelroNor.Controls
 			return (string)image.GetValue(ImageDecoder.SourceProperty);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void SetSource(Image image, string value)
 		{
 			if (image == null)
@@ -30,22 +27,21 @@ namespace TelroNor.Controls
 			image.SetValue(ImageDecoder.SourceProperty, value);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		private static void ImageQueue_OnComplate(Image i, string u, BitmapImage b)
+		private static void ImageQueue_OnComplate(Image image, string url, BitmapImage bitmap)
 		{
-			string source = ImageDecoder.GetSource(i);
-			if (source == u.ToString())
+			string source = ImageDecoder.GetSource(image);
+			if (source == url)
 			{
-				i.Source = b;
+				image.Source = bitmap;
 				Storyboard storyboard = new Storyboard();
 				DoubleAnimation animation = new DoubleAnimation(0.0, 1.0, new Duration(TimeSpan.FromMilliseconds(500.0)));
 				storyboard.Children.Add(animation);
-				Storyboard.SetTarget(animation, i);
+				Storyboard.SetTarget(animation, image);
 				Storyboard.SetTargetProperty(animation, new PropertyPath("Opacity", new object[0]));
 				storyboard.Begin();
-				if (i.Parent is Grid)
+				if (image.Parent is Grid)
 				{
-					Grid grid = i.Parent as Grid;
+					Grid grid = image.Parent as Grid;
 					foreach (UIElement control in grid.Children)
 					{
 						if (control is WaitingProgress)
@@ -62,18 +58,16 @@ namespace TelroNor.Controls
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		private static void OnSourceWithSourceChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
+		private static void OnSourceChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
 		{
 			ImageQueue.Queue((Image)o, (string)e.NewValue);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		static ImageDecoder()
 		{
 			ImageQueue.OnComplate += ImageDecoder.ImageQueue_OnComplate;
 		}
 
-		private static readonly DependencyProperty SourceProperty = DependencyProperty.RegisterAttached("SourcePropertyPlaceholder", typeof(string), typeof(ImageDecoder), new PropertyMetadata(new PropertyChangedCallback(ImageDecoder.OnSourceWithSourceChanged)));
+		private static readonly DependencyProperty SourceProperty = DependencyProperty.RegisterAttached("Source", typeof(string), typeof(ImageDecoder), new PropertyMetadata(new PropertyChangedCallback(ImageDecoder.OnSourceChanged)));
 	}
 }
