@@ -103,7 +103,7 @@ namespace TelroNor
             if (user.UserID == OAuthUserInfo.MyUser.UserID)
             {
                 KillUserDialog();
-                ShowReLoginAndClose(null);
+                ShowReLoginAndClose();
                 return;
             }
             PublicFunction.DeleteUserTreeViewItem(user.UserID);

@@ -27,7 +27,7 @@ namespace TelroNor
         /// <summary>
         /// This is async void, so the caller cannot await it or catch its exceptions.
         /// </summary>
-        async public void ShowReLoginAndClose(Action unused)
+        async public void ShowReLoginAndClose()
         {
             var mySettings = new MetroDialogSettings();
 

@@ -49,28 +49,7 @@ namespace TelroNor.Net
                     Type = "addschoolattention",
                     Data = user,
                 };
-                string json = JsonConvert.SerializeObject(mm);
-                // Every handler here writes to the same named shared-memory map, which the
-                // companion process must already have created, otherwise OpenExisting throws. The
-                // companion reads the message as a JSON command whose Type string selects the
-                // action.
-                MemoryMappedFile mmf = MemoryMappedFile.OpenExisting(@"WelvidexMessageExchangeCenter");
-                // The view starts at offset 0 of the map, so every message is written over the
-                // start of the same region.
-                MemoryMappedViewStream stream = mmf.CreateViewStream();//创建一个视图流用来写入信息，视图流不能与内存映射文件同步释放，应该写完成后再释放
-                BinaryWriter binWriter = new BinaryWriter(stream);//使用二进制流写入信息
-                AutoResetEvent are = new AutoResetEvent(true);
-                are.WaitOne();
-                // This must run before the length and body are written, so the lock state on the
-                // map is set before the new message lands in it.
-                MemoryMappedFileOperation.NoReadLockDataBySize(mmf);
-                // The 4-byte int prefix lets the reader take the length first and then read
-                // exactly that much, instead of the rest of the view. The length counts the encoded
-                // bytes: a JSON of 100 ASCII and 10 Chinese characters is 120 bytes in a two-byte
-                // default code page, written as the int 120 followed by those bytes.
-                binWriter.Write(Encoding.Default.GetByteCount(json));//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字节。否则会出现很大的空格。
-                binWriter.Write(Encoding.Default.GetBytes(json));
-                binWriter.Dispose(); are.Dispose(); mmf.Dispose();//写完成后再释放视图流、事件与映射句柄
+                WriteToMessageExchange(mm);
             });
         }
         /// <summary>
@@ -89,16 +68,7 @@ namespace TelroNor.Net
                     Type = "addfirend",
                     Data = firend
                 };
-                string json = JsonConvert.SerializeObject(mm);
-                MemoryMappedFile mmf = MemoryMappedFile.OpenExisting(@"WelvidexMessageExchangeCenter");
-                MemoryMappedViewStream stream = mmf.CreateViewStream();//创建一个视图流用来写入信息，视图流不能与内存映射文件同步释放，应该写完成后再释放
-                BinaryWriter binWriter = new BinaryWriter(stream);//使用二进制流写入信息
-                AutoResetEvent are = new AutoResetEvent(true);
-                are.WaitOne();
-                MemoryMappedFileOperation.NoReadLockDataBySize(mmf);
-                binWriter.Write(Encoding.Default.GetByteCount(json));//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字节。否则会出现很大的空格。
-                binWriter.Write(Encoding.Default.GetBytes(json));
-                binWriter.Dispose(); are.Dispose(); mmf.Dispose();//写完成后再释放视图流、事件与映射句柄
+                WriteToMessageExchange(mm);
                 // A fan followed back becomes a friend; anyone else goes to 我的关注.
                 if (OAuthUserInfo.lFans.Any(p => p.ToUser.UserID == firend.ToUser.UserID))
                     MessageProcess_Code_DeleteFriendsAndApplyFinished(ObjData);
@@ -122,16 +92,7 @@ namespace TelroNor.Net
                     Type = "addfans",
                     Data = fans
                 };
-                string json = JsonConvert.SerializeObject(mm);
-                MemoryMappedFile mmf = MemoryMappedFile.OpenExisting(@"WelvidexMessageExchangeCenter");
-                MemoryMappedViewStream stream = mmf.CreateViewStream();//创建一个视图流用来写入信息，视图流不能与内存映射文件同步释放，应该写完成后再释放
-                BinaryWriter binWriter = new BinaryWriter(stream);//使用二进制流写入信息
-                AutoResetEvent are = new AutoResetEvent(true);
-                are.WaitOne();
-                MemoryMappedFileOperation.NoReadLockDataBySize(mmf);
-                binWriter.Write(Encoding.Default.GetByteCount(json));//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字节。否则会出现很大的空格。
-                binWriter.Write(Encoding.Default.GetBytes(json));
-                binWriter.Dispose(); are.Dispose(); mmf.Dispose();//写完成后再释放视图流、事件与映射句柄
+                WriteToMessageExchange(mm);
                 // One the user follows becomes a friend; anyone else is a new fan.
                 if (OAuthUserInfo.lAttention.Any(p => p.ToUser.UserID == fans.ToUser.UserID))
                     MessageProcess_Code_DeleteFriendsAndApplyFinished(ObjData);
@@ -160,16 +121,7 @@ namespace TelroNor.Net
                     Type = "Delworkhistory",
                     Data = school,
                 };
-                string json = JsonConvert.SerializeObject(mm);
-                MemoryMappedFile mmf = MemoryMappedFile.OpenExisting(@"WelvidexMessageExchangeCenter");
-                MemoryMappedViewStream stream = mmf.CreateViewStream();//创建一个视图流用来写入信息，视图流不能与内存映射文件同步释放，应该写完成后再释放
-                BinaryWriter binWriter = new BinaryWriter(stream);//使用二进制流写入信息
-                AutoResetEvent are = new AutoResetEvent(true);
-                are.WaitOne();
-                MemoryMappedFileOperation.NoReadLockDataBySize(mmf);
-                binWriter.Write(Encoding.Default.GetByteCount(json));//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字节。否则会出现很大的空格。
-                binWriter.Write(Encoding.Default.GetBytes(json));
-                binWriter.Dispose(); are.Dispose(); mmf.Dispose();//写完成后再释放视图流、事件与映射句柄
+                WriteToMessageExchange(mm);
             });
         }
         private static void DeleteSchoolAttention(byte[] ObjData, WebSocket ws)
@@ -190,16 +142,7 @@ namespace TelroNor.Net
                     Type = "Delschoolattention",
                     Data = school,
                 };
-                string json = JsonConvert.SerializeObject(mm);
-                MemoryMappedFile mmf = MemoryMappedFile.OpenExisting(@"WelvidexMessageExchangeCenter");
-                MemoryMappedViewStream stream = mmf.CreateViewStream();//创建一个视图流用来写入信息，视图流不能与内存映射文件同步释放，应该写完成后再释放
-                BinaryWriter binWriter = new BinaryWriter(stream);//使用二进制流写入信息
-                AutoResetEvent are = new AutoResetEvent(true);
-                are.WaitOne();
-                MemoryMappedFileOperation.NoReadLockDataBySize(mmf);
-                binWriter.Write(Encoding.Default.GetByteCount(json));//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字节。否则会出现很大的空格。
-                binWriter.Write(Encoding.Default.GetBytes(json));
-                binWriter.Dispose(); are.Dispose(); mmf.Dispose();//写完成后再释放视图流、事件与映射句柄
+                WriteToMessageExchange(mm);
             });
         }
         /// <summary>
@@ -242,16 +185,7 @@ namespace TelroNor.Net
 
                         }
                     };
-                    var json = JsonConvert.SerializeObject(mm);
-                    MemoryMappedFile mmf = MemoryMappedFile.OpenExisting(@"WelvidexMessageExchangeCenter");
-                    MemoryMappedViewStream stream = mmf.CreateViewStream();//创建一个视图流用来写入信息，视图流不能与内存映射文件同步释放，应该写完成后再释放
-                    BinaryWriter binWriter = new BinaryWriter(stream);//使用二进制流写入信息
-                    AutoResetEvent are = new AutoResetEvent(true);
-                    are.WaitOne();
-                    MemoryMappedFileOperation.NoReadLockDataBySize(mmf);
-                    binWriter.Write(Encoding.Default.GetByteCount(json));//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字节。否则会出现很大的空格。
-                    binWriter.Write(Encoding.Default.GetBytes(json));
-                    binWriter.Dispose(); are.Dispose(); mmf.Dispose();//写完成后再释放视图流、事件与映射句柄
+                    WriteToMessageExchange(mm);
                 });
                 // The user leaves the fans, friend and attention lists, which the trees are bound to.
                 AttentionUserOK(null, UserId, delegate { }, mainWindow, new WS_Net.ReturnMessageEventArgs());
@@ -280,19 +214,37 @@ namespace TelroNor.Net
                     Type = "deletefirend",
                     Data = df
                 };
-                string json = JsonConvert.SerializeObject(mm);
-                MemoryMappedFile mmf = MemoryMappedFile.OpenExisting(@"WelvidexMessageExchangeCenter");
-                MemoryMappedViewStream stream = mmf.CreateViewStream();//创建一个视图流用来写入信息，视图流不能与内存映射文件同步释放，应该写完成后再释放
-                BinaryWriter binWriter = new BinaryWriter(stream);//使用二进制流写入信息
-                AutoResetEvent are = new AutoResetEvent(true);
-                are.WaitOne();
-                MemoryMappedFileOperation.NoReadLockDataBySize(mmf);
-                binWriter.Write(Encoding.Default.GetByteCount(json));//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字节。否则会出现很大的空格。
-                binWriter.Write(Encoding.Default.GetBytes(json));
-                binWriter.Dispose(); are.Dispose(); mmf.Dispose();//写完成后再释放视图流、事件与映射句柄
+                WriteToMessageExchange(mm);
             });
             // The DeleteFirend flags move or remove the entry in the bound lists.
             RemoveAttentionOK(df, delegate { }, mainWindow, new WS_Net.ReturnMessageEventArgs());
+        }
+        /// <summary>
+        /// 把命令以JSON写入与伴随进程共享的内存映射区，写完即释放
+        /// </summary>
+        private static void WriteToMessageExchange(MemoryMappedFileCommand mm)
+        {
+            string json = JsonConvert.SerializeObject(mm);
+            // Every message goes to the same named shared-memory map, which the companion
+            // process must already have created, otherwise OpenExisting throws. The companion
+            // reads the message as a JSON command whose Type string selects the action.
+            MemoryMappedFile mmf = MemoryMappedFile.OpenExisting(@"WelvidexMessageExchangeCenter");
+            // The view starts at offset 0 of the map, so every message is written over the
+            // start of the same region.
+            MemoryMappedViewStream stream = mmf.CreateViewStream();//创建一个视图流用来写入信息，视图流不能与内存映射文件同步释放，应该写完成后再释放
+            BinaryWriter binWriter = new BinaryWriter(stream);//使用二进制流写入信息
+            AutoResetEvent are = new AutoResetEvent(true);
+            are.WaitOne();
+            // This must run before the length and body are written, so the lock state on the
+            // map is set before the new message lands in it.
+            MemoryMappedFileOperation.NoReadLockDataBySize(mmf);
+            // The 4-byte int prefix lets the reader take the length first and then read
+            // exactly that much, instead of the rest of the view. The length counts the encoded
+            // bytes: a JSON of 100 ASCII and 10 Chinese characters is 120 bytes in a two-byte
+            // default code page, written as the int 120 followed by those bytes.
+            binWriter.Write(Encoding.Default.GetByteCount(json));//每个进程将自己所需要写入的东西前加个长度，当读取数据的时候，先读取长度，然后再根据长度读取所需要的字节。否则会出现很大的空格。
+            binWriter.Write(Encoding.Default.GetBytes(json));
+            binWriter.Dispose(); are.Dispose(); mmf.Dispose();//写完成后再释放视图流、事件与映射句柄
         }
         /// <summary>
         /// 修改资料
